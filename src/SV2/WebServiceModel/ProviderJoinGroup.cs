@@ -1,0 +1,21 @@
+using ServiceStack;
+
+namespace SV2.WebServiceModel
+{
+    /// <summary>
+    /// ServiceStack binds POST on this route to the request; the response carries a status and a
+    /// name.
+    /// </summary>
+    [Route("/api/updater/provider/v1/group", "POST")]
+    public class ProviderJoinGroupRequest : IReturn<ProviderJoinGroupResponse>
+    {
+        public string UpdateGroup { get; set; }
+    }
+
+    public class ProviderJoinGroupResponse
+    {
+        public string Status { get; set; }
+
+        public string Name { get; set; }
+    }
+}
