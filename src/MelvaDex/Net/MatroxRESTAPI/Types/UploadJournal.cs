@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using ServiceStack;
-using MelvaDex.Device.UploadJournal;
+using static MelvaDex.Device.UploadJournal;
 
 namespace MelvaDex.Net.MatroxRESTAPI.Types
 {

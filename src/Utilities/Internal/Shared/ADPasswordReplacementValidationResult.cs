@@ -1,0 +1,9 @@
+namespace Utilities.Internal.Shared
+{
+    public enum ADPasswordReplacementValidationResult
+    {
+        Success,
+        Failure,
+        UnsupportedData
+    }
+}
