@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using MelvaDex.Configure;
 using MelvaDex.Configure.Extensions;
 using Xunit;
@@ -23,6 +24,88 @@ namespace Sv2Updater.Tests
             Assert.Equal(configuration, copy);
             Assert.Equal("key:1", copy.TalmevelUri.GetUserInfos().Item2);
             copy.Validate();
+        }
+
+        [Theory]
+        [InlineData("192.0.2.10", "ipAddress")]
+        [InlineData("2001:db8::1", "ipAddress")]
+        [InlineData("pool.ntp.example", "dnsName")]
+        [InlineData("time_server-1", "dnsName")]
+        public void NtpAddressKeepsAnAddressOrANameThroughSerialization(string address, string field)
+        {
+            var configuration = new TalmevelConfiguration { TalmevelUri = UriExtensions.Create("https", "talmevel.example", null, "key"), NtpAddress = new NtpAddress(address) };
+
+            var json = configuration.Serialize();
+
+            Assert.Contains("\"NtpAddress\":{\"" + field + "\":\"" + address + "\"}", json);
+            Assert.Equal(address, TalmevelConfiguration.Deserialize(json).NtpAddress.ToString());
+        }
+
+        [Theory]
+        [InlineData("ntp server")]
+        [InlineData("ntp/server")]
+        [InlineData("pool.ntp.example.")]
+        public void NtpAddressRefusesBadNames(string name)
+        {
+            Assert.ThrowsAny<Exception>(() => new NtpAddress(name).Validate());
+        }
+
+        [Fact]
+        public void NtpAddressNamesAreLimitedTo255Characters()
+        {
+            new NtpAddress(new string('a', 255)).Validate();
+            Assert.ThrowsAny<Exception>(() => new NtpAddress(new string('a', 256)).Validate());
+            Assert.ThrowsAny<Exception>(() => new NtpAddress((IPAddress)null).Validate());
+        }
+
+        [Theory]
+        [InlineData("{\"dnsName\":\"ntp server\"}")]
+        [InlineData("{\"ipAddress\":\"192.0.2.10\",\"dnsName\":\"pool.ntp.example\"}")]
+        [InlineData("{\"port\":\"123\"}")]
+        [InlineData("{}")]
+        public void NtpAddressRefusesBadStoredValues(string stored)
+        {
+            var json = new TalmevelConfiguration { TalmevelUri = UriExtensions.Create("https", "talmevel.example", null, "key") }.Serialize();
+            var bad = json.Replace("{\"dnsName\":\"time.vendor.example\"}", stored);
+            Assert.NotEqual(json, bad);
+
+            Assert.ThrowsAny<Exception>(() => TalmevelConfiguration.Deserialize(bad));
+        }
+
+        [Theory]
+        [InlineData(ProxyStreamOptions.ProxyScheme.Unicast, 0, 554, true)]
+        [InlineData(ProxyStreamOptions.ProxyScheme.Multicast, 0, 554, true)]
+        [InlineData(ProxyStreamOptions.ProxyScheme.Multicast, 1026, 554, true)]
+        [InlineData(ProxyStreamOptions.ProxyScheme.Multicast, 65526, 8554, true)]
+        [InlineData(ProxyStreamOptions.ProxyScheme.Multicast, 1025, 554, false)]
+        [InlineData(ProxyStreamOptions.ProxyScheme.Multicast, 65527, 554, false)]
+        [InlineData(ProxyStreamOptions.ProxyScheme.Unicast, 5000, 554, false)]
+        [InlineData(ProxyStreamOptions.ProxyScheme.Interleaved, 5000, 554, false)]
+        [InlineData(ProxyStreamOptions.ProxyScheme.Unicast, 0, 0, false)]
+        [InlineData((ProxyStreamOptions.ProxyScheme)3, 0, 554, false)]
+        public void ProxyStreamOptionsValidation(ProxyStreamOptions.ProxyScheme scheme, int basePort, int rtspPort, bool valid)
+        {
+            var options = new ProxyStreamOptions { Scheme = scheme, BasePort = (ushort)basePort, RTSPPort = (ushort)rtspPort };
+
+            var error = Record.Exception(() => options.Validate());
+
+            Assert.Equal(valid, error == null);
+        }
+
+        [Theory]
+        [InlineData(100, 0, 0, true)]
+        [InlineData(0, 0, 1, true)]
+        [InlineData(101, 0, 0, false)]
+        [InlineData(0, 101, 0, false)]
+        [InlineData(0, 0, 101, false)]
+        [InlineData(0, 0, 0, false)]
+        public void LightColorValidation(int red, int green, int blue, bool valid)
+        {
+            var light = new LightColor { Red = (byte)red, Green = (byte)green, Blue = (byte)blue };
+
+            var error = Record.Exception(() => light.Validate());
+
+            Assert.Equal(valid, error == null);
         }
     }
 }
