@@ -16,7 +16,7 @@ namespace Matrox
 			Identifier = address;
 			NetworkAddress = address;
 			UserName = userName;
-			Password = password;
+			Password = MatroxCommon.GetSecureString(password);
 			UpdateHandler = updateDelegate;
 			UniqueIdentifier = uniqueIdentifier;
             LocalizationResources = resources;

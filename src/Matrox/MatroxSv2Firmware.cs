@@ -1,4 +1,3 @@
-using IDeviceLockInterface;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

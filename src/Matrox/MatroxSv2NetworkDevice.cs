@@ -10,7 +10,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using Sv2Updater;
 using Matrox.Ssh;
-using MatroxSv2FirmwareComponents;
+using static Matrox.MatroxSv2FirmwareComponents;
 using ServiceStack;
 using Utilities.Device;
 
@@ -99,7 +99,7 @@ namespace Matrox
         public string UserName { get; set; }
 
         /// <summary>
-        /// The password used to log in to the device.
+        /// The password used to log in to the device, in its protected form (MatroxCommon.GetSecureString).
         /// </summary>
         public string Password { get; set; }
 
@@ -146,7 +146,7 @@ namespace Matrox
 
 			// Store username and password
 			this.UserName = userName;
-			this.Password = password;
+			this.Password = MatroxCommon.GetSecureString(password);
 
             this.UpdateHandler = updateDelegate;
             this.UniqueIdentifier = uniqueIdentifier;
@@ -502,7 +502,7 @@ namespace Matrox
                     {
                         // Zero means a restart is needed before any file can be sent, so no reboot
                         // is marked per component and the outer loop restarts the device first.
-                        int maximumFilesToUpload = this.Firmware.ComponentRequiresRestart(fileContents);
+                        int maximumFilesToUpload = this.Firmware.ComponentRequiresRestart(fileContents, false);
 
                         if (maximumFilesToUpload == 0)
                         {

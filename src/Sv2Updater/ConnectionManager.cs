@@ -5,7 +5,6 @@ using System.Text;
 using System.Windows.Forms;
 using System.IO;
 using System.Net.NetworkInformation;
-using Matrox.Logging;
 using System.Net.Sockets;
 using System.Net;
 using System.Threading;
@@ -708,7 +707,7 @@ namespace Sv2Updater
                             SecureNameValuePair inputPair;
                             if (IsDomain(authenticateForm.textBoxUserName.Text))
                             {
-                                inputPair = new SecureNameValuePair(authenticateForm.textBoxUserName.Text, userSuppliedPassword);
+                                inputPair = new SecureNameValuePair(authenticateForm.textBoxUserName.Text, MatroxCommon.GetSecureString(userSuppliedPassword));
                             }
                             else
                             {
@@ -854,7 +853,7 @@ namespace Sv2Updater
 
             using (var sw = new StreamWriter(tokenRequest.GetRequestStream()))
             {
-                sw.Write(Newtonsoft.Json.JsonConvert.SerializeObject(new { user = user, password = password }));
+                sw.Write(Newtonsoft.Json.JsonConvert.SerializeObject(new { user = user, password = MatroxCommon.GetString(password) }));
             }
 
             try

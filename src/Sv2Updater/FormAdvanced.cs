@@ -1,7 +1,7 @@
 using Matrox;
-using MelvaDex.Device.UploadJournal;
+using static MelvaDex.Device.UploadJournal;
 using MelvaDex.Net.MatroxRESTAPI.Types;
-using MelvaDex.Net.MatroxRESTAPI.Types.ProxyStreams;
+using static MelvaDex.Net.MatroxRESTAPI.Types.ProxyStreams;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

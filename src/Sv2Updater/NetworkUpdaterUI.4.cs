@@ -8,7 +8,7 @@ using System.Threading;
 using System.IO;
 using System.Linq;
 using Matrox;
-using Matrox.MatroxSv2FirmwareComponents;
+using static Matrox.MatroxSv2FirmwareComponents;
 using Mono.Upnp;
 using Utilities.Device;
 

@@ -577,10 +577,5 @@ namespace Sv2Updater
 			this.ResumeLayout(false);
 			this.PerformLayout();
 		}
-
-		/// <summary>
-		/// Raised per device; carries the SSDP device that finished updating.
-		/// </summary>
-		public delegate void OnDeviceUpdatedEventHandler(PELVELIN.SSDP.Device device);
 	}
 }

@@ -1,15 +1,11 @@
 using System.Windows.Forms;
-using Matrox.MatroxConfigurator;
 using System.Net.Sockets;
 using System.Xml.Serialization;
-using System.Web.Services;
-using System.Web.Services.Protocols;
 using System.ServiceProcess;
 using Matrox;
 using log4net;
 using log4net.Repository.Hierarchy;
 using System.Security.Cryptography.X509Certificates;
-using ServiceStack.Text;
 
 
 namespace Sv2Updater

@@ -192,7 +192,7 @@ namespace Sv2Updater
 										}
 
 										/* Store the output information from the device */
-										deviceInfoResult = WebUpdaterClient.GetDeviceInfo(device.Address, ":8443/api/v1/device/info", networkDevice.UserName, MatroxCommon.GetSecureString(networkDevice.Password), networkDevice.UserName.Contains("@"),
+										deviceInfoResult = WebUpdaterClient.GetDeviceInfo(device.Address, ":8443/api/v1/device/info", networkDevice.UserName, networkDevice.Password, networkDevice.UserName.Contains("@"),
 											networkDevice.Token, "8443");
 
 										// Names are normalized to upper case without quotes or
@@ -887,7 +887,7 @@ namespace Sv2Updater
 															// A failed selection after confirmation means the
 															// unit is busy; it is unlocked and marked
 															// unauthorized.
-															if (noRecordingInProgress && !progressTracker.SelectItem(device.SerialNumber, true))
+															if (noRecordingInProgress && !(selected = progressTracker.SelectItem(device.SerialNumber, true)))
 															{
 																if (networkDevice.Firmware.ProductInformation.ProductIdentifier.ToUpperInvariant().Contains("RECORDER"))
 																{
@@ -941,7 +941,7 @@ namespace Sv2Updater
 															}
 														}
 
-														// Success without being selected for configuration
+														// Success without being selected for the update
 														// is reported as up to date.
 														if (status == UpdateReturnState.Success && !selected)
 														{

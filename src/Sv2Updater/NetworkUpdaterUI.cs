@@ -13,12 +13,10 @@ using Matrox;
 using System.Windows.Forms.VisualStyles;
 using System.Security;
 using System.Drawing;
-using PELVELIN.SOAP;
 using System.Reflection;
 using System.Globalization;
 using BrandingExtension;
 using log4net;
-using Sv2Updater.Branding;
 using Sv2Updater.DevModeLib;
 using System.Resources;
 using System.Drawing.Text;
@@ -215,11 +213,12 @@ namespace Sv2Updater
             }
 
             ipAddressesUI = new IPAddressesUI();
-            this.Icon = (Icon)MatroxCommon.GetResourceObject("MainIcon", CultureInfo.CurrentUICulture);
+            this.Icon = (System.Drawing.Icon)MatroxCommon.GetResourceObject("MainIcon", CultureInfo.CurrentUICulture);
             DeviceProgressIndicatorControl.LabelSerialNumber = MatroxCommon.GetResourceString("LabelSerialNumber");
             DeviceProgressIndicatorControl.LabelName = MatroxCommon.GetResourceString("LabelFriendlyName");
             DeviceProgressIndicatorControl.LabelAddress = MatroxCommon.GetResourceString("LabelAddress");
             DeviceProgressIndicatorControl.LabelVersion = MatroxCommon.GetResourceString("LabelVersion");
+            Resources = MatroxCommon.ResourceManager;
             DeviceProgressIndicatorControl.Resources = Resources;
 
             this.InitializeComponent();

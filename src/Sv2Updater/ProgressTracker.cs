@@ -6,11 +6,8 @@ using System.Threading;
 using System.Reflection;
 
 using Matrox;
-using Matrox.MatroxSv2FirmwareComponents;
+using static Matrox.MatroxSv2FirmwareComponents;
 using DeviceLocater;
-using MatroxProductLicense;
-using Sv2Updater.Authentication;
-using VegaNetworkDataStructures.Cryptography;
 
 namespace Sv2Updater
 {

@@ -175,12 +175,12 @@ namespace Sv2Updater
             // kept, "A.MP4" is not.
             var mediaFiles = sessionData.MediaFiles.Select(p => p).Where(p => p.FileName.Contains(".mp4")).ToList();
 
-            // Row 0 is the row AddMediaFile clones as a template, and the last row is skipped too,
-            // so neither is ever updated or removed here.
-            foreach (DataGridViewRow fileInfoControl in FilesGrid.Rows)
+            // The last row is the grid's new row, so it is never updated or removed here. The rows
+            // are walked in a copy, since rows are removed on the way.
+            foreach (DataGridViewRow fileInfoControl in FilesGrid.Rows.Cast<DataGridViewRow>().ToList())
             {
                 int index = fileInfoControl.Index;
-                if (index <= 0)
+                if (index < 0)
                     continue;
 
                 if (index >= FilesGrid.Rows.Count - 1)

@@ -248,7 +248,7 @@ namespace Sv2Updater
         /// Removes a leading "uuid:" prefix, matched without regard to case. For example,
         /// "uuid:ABC123" becomes "ABC123". Any other string is returned as it is.
         /// </summary>
-        private static string GetSerialFromUDN(string uniqueDeviceName)
+        internal static string GetSerialFromUDN(string uniqueDeviceName)
         {
             if (!string.IsNullOrEmpty(uniqueDeviceName) && uniqueDeviceName.StartsWith("uuid:", StringComparison.OrdinalIgnoreCase))
             {

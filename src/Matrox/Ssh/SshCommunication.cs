@@ -1,7 +1,4 @@
-using BrandingExtension;
-using CodeProject.Security;
 using log4net;
-using NetworkUpdater;
 using Renci.SshNet;
 using Renci.SshNet.Common;
 using Renci.SshNet.Compression;

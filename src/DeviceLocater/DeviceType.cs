@@ -1,0 +1,11 @@
+namespace DeviceLocater
+{
+    /// <summary>
+    /// How a device was found.
+    /// </summary>
+    public enum DeviceType
+    {
+        Unknown,
+        UpnpDevice
+    }
+}
