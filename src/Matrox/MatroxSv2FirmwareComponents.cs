@@ -458,8 +458,16 @@ namespace Matrox
 		/// </summary>
 		/// <param name="includeAllComponentFiles">True for the files of every component, false for those of the components to update.</param>
 		/// <param name="totalFileSize">Total size of the listed files that exist.</param>
+		/// <remarks>The files are looked for beside the contents file when it was read from a folder: for a network
+		/// device the source folder is the device's own folder, which this computer does not have.</remarks>
 		public static List<string> GetRequiredFilesList(UpdatePackageContents fileContents, string sourceFolder, bool includeAllComponentFiles, out long totalFileSize)
 		{
+			string packageFolder = Path.GetDirectoryName(fileContents.FileName ?? string.Empty);
+			if (!string.IsNullOrEmpty(packageFolder))
+			{
+				sourceFolder = packageFolder + Path.DirectorySeparatorChar;
+			}
+
 			List<string> files = new List<string>();
 			files.Add(Path.GetFileName(fileContents.FileName));
 			foreach (FirmwareComponent component in includeAllComponentFiles ? fileContents.CompleteFirmwareComponentList : fileContents.FirmwareComponentList)

@@ -12,8 +12,8 @@ namespace Sv2Updater
     /// <summary>
     /// One row of the device list, added by ProgressTracker for each device: its model, name,
     /// serial number, address and version, its latest progress text and bar, a check box that
-    /// shows whether it is selected for the update, a Configure button (FormAdvanced) and, while a
-    /// search runs, an Abort/Retry button for the detection of a device not yet detected.
+    /// shows whether it is selected for the update, a Configure button (FormAdvanced) and, until an
+    /// automatic search stops, an Abort/Retry button for the detection of a device not yet detected.
     /// A selected device is locked for this updater: selecting it locks it (the selection fails
     /// when the lock does), deselecting it unlocks it. Clicking the row toggles the selection when
     /// the main window allows it. The properties may be set from any thread.
@@ -66,7 +66,7 @@ namespace Sv2Updater
         private volatile bool isSelected;
         private volatile UpdateStatus status = UpdateStatus.InProgress;
         private volatile bool abortEnabled = true;
-        private volatile bool detectionRunning;
+        private volatile bool abortRedoEnabled = true;
         private string address;
         private string version;
         private string productName;
@@ -278,12 +278,12 @@ namespace Sv2Updater
         }
 
         /// <summary>
-        /// Offers the Abort/Retry button, while a search runs (enable), on a device not detected:
-        /// still in progress, locked or unauthorized.
+        /// Offers the Abort/Retry button (from the start: rows are made during a search) on a
+        /// device not detected: still in progress, locked or unauthorized.
         /// </summary>
         public void EnableNonDetectedAbortRedoButton(bool enable)
         {
-            detectionRunning = enable;
+            abortRedoEnabled = enable;
             OnUiThread(ShowAbortRedoButton);
         }
 
@@ -344,7 +344,7 @@ namespace Sv2Updater
         private void ShowAbortRedoButton()
         {
             bool notDetected = status == UpdateStatus.InProgress || status == UpdateStatus.Locked || status == UpdateStatus.Unauthorized;
-            buttonAbortRedo.Visible = detectionRunning && notDetected && locatedDevice != null;
+            buttonAbortRedo.Visible = abortRedoEnabled && notDetected && locatedDevice != null;
             buttonAbortRedo.Text = MatroxCommon.GetResourceString(abortEnabled ? "ButtonAbort" : "ButtonRedo");
         }
 

@@ -136,7 +136,7 @@ namespace Sv2Updater
             this.GroupBoxHDMI.Controls.Add(this.LabelQualityLevelValue);
             this.GroupBoxHDMI.Location = new System.Drawing.Point(2, 3);
             this.GroupBoxHDMI.Name = "GroupBoxHDMI";
-            this.GroupBoxHDMI.Size = new System.Drawing.Size(285, 158);
+            this.GroupBoxHDMI.Size = new System.Drawing.Size(265, 158);
             this.GroupBoxHDMI.TabIndex = 0;
             this.GroupBoxHDMI.TabStop = false;
             this.GroupBoxHDMI.Text = "HDMI";
@@ -151,7 +151,7 @@ namespace Sv2Updater
             // LabelResolutionValue
             // 
             this.LabelResolutionValue.AutoSize = true;
-            this.LabelResolutionValue.Location = new System.Drawing.Point(110, 20);
+            this.LabelResolutionValue.Location = new System.Drawing.Point(100, 20);
             this.LabelResolutionValue.Name = "LabelResolutionValue";
             // 
             // LabelAudio
@@ -164,7 +164,7 @@ namespace Sv2Updater
             // LabelAudioValue
             // 
             this.LabelAudioValue.AutoSize = true;
-            this.LabelAudioValue.Location = new System.Drawing.Point(110, 42);
+            this.LabelAudioValue.Location = new System.Drawing.Point(100, 42);
             this.LabelAudioValue.Name = "LabelAudioValue";
             // 
             // LabelPort
@@ -177,7 +177,7 @@ namespace Sv2Updater
             // LabelPortValue
             // 
             this.LabelPortValue.AutoSize = true;
-            this.LabelPortValue.Location = new System.Drawing.Point(110, 64);
+            this.LabelPortValue.Location = new System.Drawing.Point(100, 64);
             this.LabelPortValue.Name = "LabelPortValue";
             // 
             // LabelPassThrough
@@ -190,7 +190,7 @@ namespace Sv2Updater
             // LabelPassThroughValue
             // 
             this.LabelPassThroughValue.AutoSize = true;
-            this.LabelPassThroughValue.Location = new System.Drawing.Point(110, 86);
+            this.LabelPassThroughValue.Location = new System.Drawing.Point(100, 86);
             this.LabelPassThroughValue.Name = "LabelPassThroughValue";
             // 
             // LabelQualityLevel
@@ -202,7 +202,7 @@ namespace Sv2Updater
             // 
             // NumericQualityLevel
             // 
-            this.NumericQualityLevel.Location = new System.Drawing.Point(110, 109);
+            this.NumericQualityLevel.Location = new System.Drawing.Point(100, 109);
             this.NumericQualityLevel.Name = "NumericQualityLevel";
             this.NumericQualityLevel.Size = new System.Drawing.Size(40, 20);
             this.NumericQualityLevel.TabIndex = 1;
@@ -220,7 +220,7 @@ namespace Sv2Updater
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.Controls.Add(this.GroupBoxHDMI);
             this.Name = "HDMIPanel";
-            this.Size = new System.Drawing.Size(290, 164);
+            this.Size = new System.Drawing.Size(270, 164);
             this.GroupBoxHDMI.ResumeLayout(false);
             this.GroupBoxHDMI.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.NumericQualityLevel)).EndInit();

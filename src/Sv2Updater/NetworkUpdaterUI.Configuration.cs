@@ -31,7 +31,7 @@ namespace Sv2Updater
         /// </summary>
         private void buttonSetDevicePassword_Click(object sender, EventArgs e)
         {
-            AuthenticatorTalmevel authenticator = new AuthenticatorTalmevel(this, Resources, true);
+            AuthenticatorTalmevel authenticator = new AuthenticatorTalmevel(this, Resources, false);
             authenticator.SetUserNameFields(true);
             authenticator.authenticateForm.labelMessage.Text = labelSetDevicePassword.Text;
 

@@ -83,7 +83,7 @@ namespace Sv2Updater
             catch (Exception exception)
             {
                 control.UpdateError = true;
-                ProgressReport(-100, control.Identifier + ColonSpace + UpdateFailed + (extraLogging ? ColonSpace + exception : string.Empty));
+                ProgressReport(-100, control.Identifier + ColonSpace + UpdateFailed + (extraLogging ? " " + exception : string.Empty));
             }
 
             control.Status = control.UpdateError ? DeviceProgressIndicatorControl.UpdateStatus.RequiresUpdate : DeviceProgressIndicatorControl.UpdateStatus.UpToDate;

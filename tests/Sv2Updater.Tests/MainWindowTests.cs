@@ -1,0 +1,314 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Security.Cryptography.Xml;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml;
+using Matrox;
+using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Security;
+using Org.BouncyCastle.X509;
+using Xunit;
+
+namespace Sv2Updater.Tests
+{
+    /// <summary>
+    /// The main window. Its jobs run in the program itself, started from its command line in a
+    /// folder of its own with two signed packages, against stand-in devices on 127.0.6.x; what it
+    /// did is read from its exit code, its per-device log files and the devices.
+    /// </summary>
+    public class MainWindowTests : IClassFixture<MainWindowTests.ProgramCopy>
+    {
+        private const string EncoderPackage = @"<?xml version=""1.0"" encoding=""utf-8""?>
+<UpdatePackageContents>
+  <Version>1.00.00.002</Version>
+  <DevicePath>/dev/mmcblk0</DevicePath>
+  <PasswordProtected>Full</PasswordProtected>
+  <Manufacturer>Vendor</Manufacturer>
+  <ProductIdentifierList><string>07043548:2017</string></ProductIdentifierList>
+  <ExcludedPcbRevisionList><string>07043548-02</string></ExcludedPcbRevisionList>
+  <ModelList><string>2017::Encoder</string></ModelList>
+  <Components>
+    <Component>
+      <Name>FIRMWARE</Name>
+      <FriendlyName>Firmware</FriendlyName>
+      <UpdateFileName>firmware.bin</UpdateFileName>
+      <VersionList><string>1.00.00.002</string></VersionList>
+      <ComponentImportance>Primary</ComponentImportance>
+    </Component>
+  </Components>
+</UpdatePackageContents>";
+
+        private const string DecoderPackage = @"<?xml version=""1.0"" encoding=""utf-8""?>
+<UpdatePackageContents>
+  <Version>2.00.00.001</Version>
+  <DevicePath>/dev/mmcblk0</DevicePath>
+  <PasswordProtected>Full</PasswordProtected>
+  <ProductIdentifierList><string>07043600-00</string></ProductIdentifierList>
+  <ModelList><string>2100::Decoder</string></ModelList>
+  <Components>
+    <Component>
+      <Name>FIRMWARE</Name>
+      <UpdateFileName>decoder.bin</UpdateFileName>
+      <VersionList><string>2.00.00.001</string></VersionList>
+      <ComponentImportance>Primary</ComponentImportance>
+    </Component>
+  </Components>
+</UpdatePackageContents>";
+
+        /// <summary>
+        /// A copy of the program with the packages, signed by a key whose certificate lies beside it,
+        /// and the stand-in devices.
+        /// </summary>
+        public sealed class ProgramCopy : IDisposable
+        {
+            public readonly string Folder = Path.Combine(Path.GetTempPath(), "MainWindowTests-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+
+            public readonly DeviceStandIn StandIn = DeviceStandIn.Start(
+                Device("127.0.6.2", "07043548-01", "2017", "Vendor"),
+                Device("127.0.6.3", "07043548-01", "2017", "Vendor"),
+                Device("127.0.6.4", "07043548-02", "2017", "Vendor"),
+                Device("127.0.6.5", "07043548-01", "2018", "Vendor"),
+                Device("127.0.6.6", "07043600", "2100", "Vendor"),
+                Device("127.0.6.7", "07043548-01", "2017", "Other"));
+
+            public ProgramCopy()
+            {
+                Directory.CreateDirectory(Folder);
+                string[] plugIns = { "Legacy.dll", "DevMode.dll", "BrandingExtension.dll" };
+                foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory).Where(file => !plugIns.Contains(Path.GetFileName(file))))
+                {
+                    File.Copy(file, Folder + Path.GetFileName(file));
+                }
+
+                RSA key = new RSACryptoServiceProvider(2048);
+                var keyPair = DotNetUtilities.GetRsaKeyPair(key);
+                X509V3CertificateGenerator generator = new X509V3CertificateGenerator();
+                generator.SetSerialNumber(BigInteger.One);
+                generator.SetIssuerDN(new X509Name("CN=Main window tests"));
+                generator.SetSubjectDN(new X509Name("CN=Main window tests"));
+                generator.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+                generator.SetNotAfter(DateTime.UtcNow.AddDays(1));
+                generator.SetPublicKey(keyPair.Public);
+                File.WriteAllBytes(Folder + MatroxCommon.GetResourceString("PackageSigningCertificate"), generator.Generate(new Asn1SignatureFactory("SHA256WITHRSA", keyPair.Private)).GetEncoded());
+
+                WriteSigned(Folder + "encoder.contents.xml", EncoderPackage, key);
+                WriteSigned(Folder + "decoder.contents.xml", DecoderPackage, key);
+                File.WriteAllBytes(Folder + "firmware.bin", new byte[100000]);
+                File.WriteAllBytes(Folder + "decoder.bin", new byte[1000]);
+            }
+
+            /// <summary>
+            /// Runs the program with these switches until it ends (or is stopped after the time given).
+            /// </summary>
+            /// <returns>Its exit code; null when it had to be stopped.</returns>
+            public int? Run(string switches, int seconds, Func<bool> done = null)
+            {
+                bool windows = Path.DirectorySeparatorChar == '\\';
+                ProcessStartInfo startInfo = new ProcessStartInfo(windows ? Folder + "Sv2Updater.exe" : "mono", (windows ? string.Empty : "\"" + Folder + "Sv2Updater.exe\" ") + switches)
+                {
+                    UseShellExecute = false,
+                    WorkingDirectory = Folder,
+                };
+                using (Process process = Process.Start(startInfo))
+                {
+                    DateTime limit = DateTime.Now.AddSeconds(seconds);
+                    while (!process.WaitForExit(500))
+                    {
+                        if (DateTime.Now > limit || (done != null && done()))
+                        {
+                            process.Kill();
+                            process.WaitForExit();
+                            return null;
+                        }
+                    }
+
+                    return process.ExitCode;
+                }
+            }
+
+            /// <summary>
+            /// The lines that the program logged for a device (its serial number.log).
+            /// </summary>
+            public string Log(string serialNumber)
+            {
+                string file = Folder + serialNumber + ".log";
+                return File.Exists(file) ? File.ReadAllText(file) : string.Empty;
+            }
+
+            public void Dispose()
+            {
+                StandIn.Dispose();
+                Directory.Delete(Folder, true);
+            }
+
+            private static DeviceStandIn.Device Device(string address, string pcbNumber, string subsysId, string manufacturer)
+            {
+                return new DeviceStandIn.Device
+                {
+                    Address = address,
+                    Serial = "SN" + address.Replace("127.0.", string.Empty).Replace(".", string.Empty),
+                    ProductName = "Product",
+                    PcbNumber = pcbNumber,
+                    SubsysId = subsysId,
+                    Manufacturer = manufacturer,
+                    Versions = new Dictionary<string, string> { ["FIRMWARE"] = "1.00.00.001" },
+                    Users = new Dictionary<string, string> { ["admin"] = "admin" },
+                    StepSeconds = 1,
+                };
+            }
+
+            private static void WriteSigned(string file, string contents, RSA key)
+            {
+                XmlDocument document = new XmlDocument { PreserveWhitespace = true };
+                document.LoadXml(contents);
+                SignedXml signedXml = new SignedXml(document) { SigningKey = key };
+                Reference reference = new Reference(string.Empty);
+                reference.AddTransform(new XmlDsigEnvelopedSignatureTransform());
+                signedXml.AddReference(reference);
+                signedXml.ComputeSignature();
+                document.DocumentElement.AppendChild(document.ImportNode(signedXml.GetXml(), true));
+                using (XmlWriter writer = XmlWriter.Create(file, new XmlWriterSettings { Encoding = new UTF8Encoding(false) }))
+                {
+                    document.Save(writer);
+                }
+            }
+        }
+
+        private readonly ProgramCopy program;
+
+        public MainWindowTests(ProgramCopy program)
+        {
+            this.program = program;
+        }
+
+        [Fact]
+        public void SearchByAddressListsTheSignedInDeviceUnderItsModelAndEnds()
+        {
+            int? exitCode = program.Run("-add=127.0.6.2 -ap=admin:admin -search", 120);
+
+            Assert.Equal(0, exitCode);
+            string log = program.Log("SN62");
+            Assert.Contains(MatroxCommon.GetResourceString("DeviceDetected").Replace("%address%", "127.0.6.2"), log);
+            Assert.Contains(MatroxCommon.GetResourceString("DeviceIdentifiedAs") + "Encoder", log);
+        }
+
+        [Fact]
+        public void UpdateFromTheCommandLineSendsThePackageWithoutAClickAndEndsWithZero()
+        {
+            int? exitCode = program.Run("-add=127.0.6.3 -ap=admin:admin -g", 400);
+
+            Assert.Equal(0, exitCode);
+            Assert.Contains(WebUpdaterClient.GetDeviceInfo("127.0.6.3", "/api/updater/info"), pair => pair.Name.ToUpperInvariant() == "FIRMWARE" && pair.Value == "1.00.00.002");
+            Assert.Contains(MatroxCommon.GetResourceString("UpdateCompleteTime").Split('%')[0], program.Log("SN63"));
+        }
+
+        [Fact]
+        public void ABrandingSwitchWithoutTheBrandingExtensionEndsTheProgramWith17()
+        {
+            Assert.Equal(17, program.Run("-g -setbrand", 60));
+        }
+
+        /// <summary>
+        /// The package goes by PCB number prefix and subsystem ID, less its excluded PCB revisions
+        /// and other manufacturers; a PCB number without revision counts as revision 00.
+        /// </summary>
+        [Fact]
+        public void DetectionMatchesEachDeviceToThePackageOfItsPcbNumberAndSubsystem()
+        {
+            string unsupported = MatroxCommon.GetResourceString("ErrorUnsupported");
+            string[] rejected = { "SN64", "SN65", "SN67" };
+            string decoder = MatroxCommon.GetResourceString("DeviceIdentifiedAs") + "Decoder";
+
+            program.Run("-add=127.0.6.4 -add=127.0.6.5 -add=127.0.6.6 -add=127.0.6.7 -ap=admin:admin -search", 120,
+                () => rejected.All(serial => program.Log(serial).Contains(unsupported)) && program.Log("SN66").Contains(decoder));
+
+            Assert.All(rejected, serial => Assert.Contains(unsupported, program.Log(serial)));
+            Assert.Contains(decoder, program.Log("SN66"));
+            Assert.DoesNotContain(unsupported, program.Log("SN66"));
+        }
+
+        /// <summary>
+        /// A report "key: text" goes to key.log, with the time the text starts with in brackets, if
+        /// any; the missing-device log shows in the window as WARNING; EMPTY writes a blank line.
+        /// </summary>
+        [Fact]
+        public void ProgressReportLogsToTheKeysFileWithTheDevicesTime()
+        {
+            NetworkUpdaterUI window = (NetworkUpdaterUI)FormatterServices.GetUninitializedObject(typeof(NetworkUpdaterUI));
+            GC.SuppressFinalize(window);
+            ListBox log = new ListBox();
+            IntPtr handle = log.Handle;
+            SetField(window, "listBoxLog", log);
+            SetField(window, "progressTracker", new ProgressTracker(new ProgressBar(), new FlowLayoutPanel(), null, window));
+            string key = "MainWindowTests-" + Guid.NewGuid().ToString("N");
+            string missingDeviceLog = MatroxCommon.GetResourceString("DeviceNotDetected");
+
+            try
+            {
+                Internals.Call(window, "ProgressReport", -1, key + ": [2020-01-02 3:04:05] ok");
+                Internals.Call(window, "ProgressReport", 40, key + ": EMPTY");
+                Internals.Call(window, "ProgressReport", -1, "missing_device.log: " + missingDeviceLog);
+                Application.DoEvents();
+
+                Assert.Equal(new[] { new DateTime(2020, 1, 2, 3, 4, 5) + ":  ok", string.Empty }, File.ReadAllLines(key + ".log"));
+                Assert.EndsWith(": " + missingDeviceLog, File.ReadAllLines("missing_device.log").Last());
+                Assert.Equal(new[] { key + ":  ok", string.Empty, "WARNING: " + missingDeviceLog }, log.Items.Cast<string>().ToArray());
+            }
+            finally
+            {
+                File.Delete(key + ".log");
+                File.Delete("missing_device.log");
+            }
+        }
+
+        /// <summary>
+        /// Sorting by name groups the rows by model in order of first appearance; by serial number
+        /// and address it sorts them as text; by update need it puts those requiring an update
+        /// first, then those updating, then the unauthorized ones.
+        /// </summary>
+        [Fact]
+        public void SortingOrdersTheDeviceList()
+        {
+            FlowLayoutPanel list = new FlowLayoutPanel();
+            IntPtr handle = list.Handle;
+            ProgressTracker tracker = new ProgressTracker(new ProgressBar(), list, null, null);
+            AddRow(tracker, "SN2", "Decoder", "127.0.0.9", DeviceProgressIndicatorControl.UpdateStatus.RequiresUpdate);
+            AddRow(tracker, "SN1", "Encoder", "127.0.0.10", DeviceProgressIndicatorControl.UpdateStatus.UpToDate);
+            AddRow(tracker, "SN3", "Decoder", "127.0.0.2", DeviceProgressIndicatorControl.UpdateStatus.Unauthorized);
+            Func<string[]> order = () => list.Controls.Cast<DeviceProgressIndicatorControl>().Select(row => row.Identifier).ToArray();
+
+            tracker.SortItems(ProgressTracker.SortByCriteria.Name);
+            Assert.Equal(new[] { "SN2", "SN3", "SN1" }, order());
+            tracker.SortItems(ProgressTracker.SortByCriteria.SerialNumber);
+            Assert.Equal(new[] { "SN1", "SN2", "SN3" }, order());
+            tracker.SortItems(ProgressTracker.SortByCriteria.Address);
+            Assert.Equal(new[] { "SN1", "SN3", "SN2" }, order());
+            tracker.SortItems(ProgressTracker.SortByCriteria.RequiresUpdate);
+            Assert.Equal(new[] { "SN2", "SN3", "SN1" }, order());
+        }
+
+        private static void AddRow(ProgressTracker tracker, string serialNumber, string model, string address, DeviceProgressIndicatorControl.UpdateStatus status)
+        {
+            MatroxSv2NetworkDevice device = new MatroxSv2NetworkDevice(address, null, string.Empty, string.Empty, serialNumber, null, string.Empty, string.Empty);
+            tracker.AddItem(serialNumber, model + "-" + serialNumber, device, new DeviceLocater.Device { Address = address, SerialNumber = serialNumber });
+            tracker.SetName(serialNumber, model);
+            tracker.SetAddress(serialNumber, address);
+            tracker.SetStatus(serialNumber, status);
+        }
+
+        private static void SetField(object target, string name, object value)
+        {
+            target.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
+        }
+    }
+}
