@@ -291,8 +291,10 @@ namespace Matrox
         /// ":8443/api/v1/device/info"), one pair per value of the JSON answer (values of nested
         /// objects included). A domain user signs in with its token, others with the user and
         /// password (protected form); without a user the request goes unauthenticated. An empty
-        /// list when the device cannot be reached; an HTTP error answer (such as 401) is thrown as
-        /// a WebException.
+        /// list when the device cannot be reached by an unauthenticated read (the waits for a
+        /// restarting device poll so); an HTTP error answer (such as 401), or no answer to a
+        /// signed-in request (which the sign-in checks read as an error, not a wrong password), is
+        /// thrown as a WebException.
         /// </summary>
         public static List<NameValuePair> GetDeviceInfo(string address, string path, string user = null, string password = null, bool isDomain = false, string token = null, string port = null)
         {
@@ -303,7 +305,7 @@ namespace Matrox
                 Response response = Exchange("GET", BuildUrl(address, path, port), authorization, null, null, null, null);
                 AddPairs(pairs, JToken.Parse(response.Text));
             }
-            catch (WebException e) when (e.Response == null)
+            catch (WebException e) when (e.Response == null && user == null)
             {
             }
 

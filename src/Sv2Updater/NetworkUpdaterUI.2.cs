@@ -347,6 +347,8 @@ namespace Sv2Updater
         /// </summary>
         private void NetworkUpdaterUI_Load(object sender, EventArgs e)
         {
+            // Mono raises Load again when the silent switch below changes ShowInTaskbar.
+            if (running) return;
             running = true;
 
             DeviceProgressIndicatorControl.parentForm = this;
@@ -977,6 +979,8 @@ namespace Sv2Updater
                         panelDetection.Enabled = false;
                     }));
                 }
+                // The static constructor of AuthenticatorSv2 sets the default credentials added below.
+                RuntimeHelpers.RunClassConstructor(typeof(AuthenticatorSv2).TypeHandle);
                 bool foundDefaultCredentials = false;
                 foreach (SecureNameValuePair value in Authenticator.PasswordList)
                 {

@@ -107,6 +107,7 @@ namespace Sv2Updater
             else
             {
                 ProgressReport(-100, control.Identifier + ColonSpace + MatroxCommon.GetResourceString("ErrorUpdateCannotProceed"));
+                control.UpdateError = true;
                 return processed;
             }
 

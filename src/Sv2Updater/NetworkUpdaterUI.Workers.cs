@@ -91,7 +91,8 @@ namespace Sv2Updater
 
         /// <summary>
         /// Keeps selectedDeviceCount, which enables the update step, and the status line
-        /// ("Selected devices: n") in step with the device list while the window runs.
+        /// ("Selected devices: n") in step with the device list while the window runs; its first
+        /// pass sets the steps that start enabled in the designer.
         /// </summary>
         private void backgroundWorkerCheckSelection_DoWork(object sender, DoWorkEventArgs e)
         {
@@ -101,7 +102,7 @@ namespace Sv2Updater
                 int count = GetDeviceControls(control => control.IsSelected).Count;
 
                 selectedDeviceCountLocker.EnterWriteLock();
-                bool changed = selectedDeviceCount != count;
+                bool changed = selectedDeviceCount != count || shownCount == -1;
                 selectedDeviceCount = count;
                 selectedDeviceCountLocker.ExitWriteLock();
 

@@ -896,7 +896,7 @@ namespace Sv2Updater
 
             // The tracker is updated even for empty texts, so percentage-only reports still move
             // progress.
-            this.progressTracker.UpdateItem(key, percentComplete, message);
+            this.progressTracker?.UpdateItem(key, percentComplete, message);
         }
 
         /// <summary>

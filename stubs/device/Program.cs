@@ -728,7 +728,7 @@ namespace DeviceStandIn
                 XDocument document;
                 try
                 {
-                    document = XDocument.Parse(Encoding.UTF8.GetString(file.Value.ToArray()));
+                    document = XDocument.Load(new MemoryStream(file.Value.ToArray()));
                 }
                 catch (System.Xml.XmlException)
                 {
@@ -771,7 +771,8 @@ namespace DeviceStandIn
         /// <summary>
         /// Starts the local update: the received files are copied, then each component whose version
         /// differs from the package's is updated from its file (checked against the package MD5),
-        /// writing the update log as it goes.
+        /// writing the update log as it goes. The host keeps its lock through the update and the
+        /// restart that ends it, so that a pre-requisite package can be followed by the main one.
         /// </summary>
         private Reply StartUpdate(int flags, string remote)
         {
@@ -893,8 +894,6 @@ namespace DeviceStandIn
                 }
                 updateResult = failed ? "Failed" : "Success";
                 updateRunning = false;
-                lockOwner = null;
-                lockRemote = null;
                 files.Clear();
             }
             if ((flags & 2048) == 0)
@@ -942,7 +941,8 @@ namespace DeviceStandIn
 
         /// <summary>
         /// Applies an IPv4 change. A static address moves the device there (it must be a local
-        /// address for the device to be reached again); DHCP keeps the lease it has.
+        /// address for the device to be reached again), and the new settings show with the new
+        /// address once the device answers there; DHCP keeps the lease it has.
         /// </summary>
         private Reply SetNetwork(JsonObject change)
         {
@@ -969,16 +969,24 @@ namespace DeviceStandIn
             }
 
             bool move = networkInterface.Address != address.ToString();
-            networkInterface.Method = "manual";
-            networkInterface.Netmask = netmask.ToString();
-            networkInterface.Gateway = (string)change["gateway"] ?? string.Empty;
-            networkInterface.Nameservers = servers.ToList();
+            Action apply = () =>
+            {
+                networkInterface.Method = "manual";
+                networkInterface.Address = address.ToString();
+                networkInterface.Netmask = netmask.ToString();
+                networkInterface.Gateway = (string)change["gateway"] ?? string.Empty;
+                networkInterface.Nameservers = servers.ToList();
+            };
+            if (!move)
+            {
+                apply();
+            }
             return Reply.Object(new JsonObject { ["status"] = "Success" }, !move ? null : async () =>
             {
                 await StopAsync();
                 lock (gate)
                 {
-                    networkInterface.Address = address.ToString();
+                    apply();
                     certificate = null;
                 }
                 await StartAsync();

@@ -71,12 +71,23 @@ namespace Sv2Updater.Tests
         /// </summary>
         public static DeviceStandIn Start(params Device[] devices)
         {
+            return StartIn(null, devices);
+        }
+
+        /// <summary>
+        /// Starts the devices inside a network namespace (ip netns exec), where automatic search may
+        /// multicast, or on this machine's loopback when networkNamespace is null; in a namespace it
+        /// waits until the stand-in says it is ready.
+        /// </summary>
+        public static DeviceStandIn StartIn(string networkNamespace, params Device[] devices)
+        {
             string settings = JsonConvert.SerializeObject(new { devices = devices }, new JsonSerializerSettings
             {
                 NullValueHandling = NullValueHandling.Ignore,
                 ContractResolver = new CamelCasePropertyNamesContractResolver(),
             });
-            ProcessStartInfo startInfo = new ProcessStartInfo("dotnet", "\"" + FindStandIn() + "\" - --parent " + Process.GetCurrentProcess().Id)
+            string arguments = "\"" + FindStandIn() + "\" - --parent " + Process.GetCurrentProcess().Id;
+            ProcessStartInfo startInfo = new ProcessStartInfo(networkNamespace == null ? "dotnet" : "ip", networkNamespace == null ? arguments : "netns exec " + networkNamespace + " dotnet " + arguments)
             {
                 UseShellExecute = false,
                 RedirectStandardInput = true,
@@ -87,6 +98,17 @@ namespace Sv2Updater.Tests
             process.StandardInput.Write(settings);
             process.StandardInput.Close();
             DeviceStandIn standIn = new DeviceStandIn(process);
+
+            if (networkNamespace != null)
+            {
+                if (process.StandardOutput.ReadLine() == "ready")
+                {
+                    return standIn;
+                }
+
+                standIn.Dispose();
+                throw new InvalidOperationException("The device stand-in did not start in " + networkNamespace);
+            }
 
             DateTime limit = DateTime.Now.AddSeconds(60);
             foreach (Device device in devices)

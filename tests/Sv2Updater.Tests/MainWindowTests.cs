@@ -34,6 +34,7 @@ namespace Sv2Updater.Tests
   <DevicePath>/dev/mmcblk0</DevicePath>
   <PasswordProtected>Full</PasswordProtected>
   <Manufacturer>Vendor</Manufacturer>
+  <UpnpIdentifier>Sv2UpnpDevice:1</UpnpIdentifier>
   <ProductIdentifierList><string>07043548:2017</string></ProductIdentifierList>
   <ExcludedPcbRevisionList><string>07043548-02</string></ExcludedPcbRevisionList>
   <ModelList><string>2017::Encoder</string></ModelList>
@@ -81,6 +82,8 @@ namespace Sv2Updater.Tests
                 Device("127.0.6.6", "07043600", "2100", "Vendor"),
                 Device("127.0.6.7", "07043548-01", "2017", "Other"));
 
+            private readonly RSA key = new RSACryptoServiceProvider(2048);
+
             public ProgramCopy()
             {
                 Directory.CreateDirectory(Folder);
@@ -90,7 +93,6 @@ namespace Sv2Updater.Tests
                     File.Copy(file, Folder + Path.GetFileName(file));
                 }
 
-                RSA key = new RSACryptoServiceProvider(2048);
                 var keyPair = DotNetUtilities.GetRsaKeyPair(key);
                 X509V3CertificateGenerator generator = new X509V3CertificateGenerator();
                 generator.SetSerialNumber(BigInteger.One);
@@ -108,10 +110,11 @@ namespace Sv2Updater.Tests
             }
 
             /// <summary>
-            /// Runs the program with these switches until it ends (or is stopped after the time given).
+            /// Runs the program with these switches until it ends (or is stopped after the time given),
+            /// inside the network namespace given, if any.
             /// </summary>
             /// <returns>Its exit code; null when it had to be stopped.</returns>
-            public int? Run(string switches, int seconds, Func<bool> done = null)
+            public int? Run(string switches, int seconds, Func<bool> done = null, string networkNamespace = null)
             {
                 bool windows = Path.DirectorySeparatorChar == '\\';
                 ProcessStartInfo startInfo = new ProcessStartInfo(windows ? Folder + "Sv2Updater.exe" : "mono", (windows ? string.Empty : "\"" + Folder + "Sv2Updater.exe\" ") + switches)
@@ -119,6 +122,12 @@ namespace Sv2Updater.Tests
                     UseShellExecute = false,
                     WorkingDirectory = Folder,
                 };
+                if (networkNamespace != null)
+                {
+                    startInfo.Arguments = "netns exec " + networkNamespace + " " + startInfo.FileName + " " + startInfo.Arguments;
+                    startInfo.FileName = "ip";
+                }
+
                 using (Process process = Process.Start(startInfo))
                 {
                     DateTime limit = DateTime.Now.AddSeconds(seconds);
@@ -145,13 +154,21 @@ namespace Sv2Updater.Tests
                 return File.Exists(file) ? File.ReadAllText(file) : string.Empty;
             }
 
+            /// <summary>
+            /// Writes one more package contents file into the folder, signed like the others.
+            /// </summary>
+            public void AddPackage(string fileName, string contents)
+            {
+                WriteSigned(Folder + fileName, contents, key);
+            }
+
             public void Dispose()
             {
                 StandIn.Dispose();
                 Directory.Delete(Folder, true);
             }
 
-            private static DeviceStandIn.Device Device(string address, string pcbNumber, string subsysId, string manufacturer)
+            internal static DeviceStandIn.Device Device(string address, string pcbNumber, string subsysId, string manufacturer)
             {
                 return new DeviceStandIn.Device
                 {
@@ -191,15 +208,47 @@ namespace Sv2Updater.Tests
             this.program = program;
         }
 
+        /// <summary>
+        /// Run silent (hidden window): the switch that makes Mono raise the window's Load again.
+        /// </summary>
         [Fact]
         public void SearchByAddressListsTheSignedInDeviceUnderItsModelAndEnds()
         {
-            int? exitCode = program.Run("-add=127.0.6.2 -ap=admin:admin -search", 120);
+            int? exitCode = program.Run("-add=127.0.6.2 -ap=admin:admin -search -silent", 120);
 
             Assert.Equal(0, exitCode);
             string log = program.Log("SN62");
             Assert.Contains(MatroxCommon.GetResourceString("DeviceDetected").Replace("%address%", "127.0.6.2"), log);
             Assert.Contains(MatroxCommon.GetResourceString("DeviceIdentifiedAs") + "Encoder", log);
+        }
+
+        /// <summary>
+        /// Automatic search (add=upnp) finds over SSDP the devices of the packages' UPnP type and
+        /// detects them; it runs, with its device, in a network namespace of its own.
+        /// </summary>
+        [Fact]
+        public void AutomaticSearchFindsTheDeviceOfThePackagesUpnpTypeAndDetectsIt()
+        {
+            string space = "sv2tests-" + Process.GetCurrentProcess().Id;
+            string identified = MatroxCommon.GetResourceString("DeviceIdentifiedAs") + "Encoder";
+            Ip("netns add " + space);
+            try
+            {
+                Ip("netns exec " + space + " ip link set lo up");
+                Ip("netns exec " + space + " ip link set lo multicast on");
+                Ip("netns exec " + space + " ip route add 239.0.0.0/8 dev lo");
+                using (DeviceStandIn.StartIn(space, ProgramCopy.Device("127.0.6.8", "07043548-01", "2017", "Vendor")))
+                {
+                    program.Run("-add=upnp -ap=admin:admin -search", 60, () => program.Log("SN68").Contains(identified), space);
+                }
+            }
+            finally
+            {
+                Ip("netns delete " + space);
+            }
+
+            Assert.Contains(MatroxCommon.GetResourceString("DeviceDetected").Replace("%address%", "127.0.6.8"), program.Log("SN68"));
+            Assert.Contains(identified, program.Log("SN68"));
         }
 
         [Fact]
@@ -210,6 +259,51 @@ namespace Sv2Updater.Tests
             Assert.Equal(0, exitCode);
             Assert.Contains(WebUpdaterClient.GetDeviceInfo("127.0.6.3", "/api/updater/info"), pair => pair.Name.ToUpperInvariant() == "FIRMWARE" && pair.Value == "1.00.00.002");
             Assert.Contains(MatroxCommon.GetResourceString("UpdateCompleteTime").Split('%')[0], program.Log("SN63"));
+        }
+
+        /// <summary>
+        /// A package that requires the licence agreement ends the program at its start while the
+        /// agreement is not accepted (here it cannot be: no EULA.rtf lies beside the program to
+        /// show); once EULA_ACCEPTED.txt records the acceptance, the program runs.
+        /// </summary>
+        [Fact]
+        public void APackageThatRequiresTheEulaEndsTheProgramUntilItIsAccepted()
+        {
+            program.AddPackage("eula.contents.xml", EncoderPackage.Replace("</PasswordProtected>", "</PasswordProtected><RequiresEula>true</RequiresEula>"));
+            string accepted = program.Folder + "EULA_ACCEPTED.txt";
+            try
+            {
+                Assert.Equal(0, program.Run(string.Empty, 60));
+                Assert.False(File.Exists(accepted));
+                File.WriteAllText(accepted, "YES");
+                Assert.Null(program.Run(string.Empty, 10));
+            }
+            finally
+            {
+                File.Delete(program.Folder + "eula.contents.xml");
+                File.Delete(accepted);
+            }
+        }
+
+        /// <summary>
+        /// With Legacy.dll beside the program, a package whose signature does not check is taken
+        /// (without it, a message tells of the rejected package and the program waits): the program
+        /// goes on to its switches, where a branding switch without its extension ends it with 17.
+        /// </summary>
+        [Fact]
+        public void TheLegacyPlugInMakesAnUnsignedPackageAcceptable()
+        {
+            File.WriteAllText(program.Folder + "unsigned.contents.xml", EncoderPackage);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Legacy.dll"), program.Folder + "Legacy.dll");
+            try
+            {
+                Assert.Equal(17, program.Run("-g -setbrand", 60));
+            }
+            finally
+            {
+                File.Delete(program.Folder + "unsigned.contents.xml");
+                File.Delete(program.Folder + "Legacy.dll");
+            }
         }
 
         [Fact]
@@ -235,6 +329,32 @@ namespace Sv2Updater.Tests
             Assert.All(rejected, serial => Assert.Contains(unsupported, program.Log(serial)));
             Assert.Contains(decoder, program.Log("SN66"));
             Assert.DoesNotContain(unsupported, program.Log("SN66"));
+        }
+
+        /// <summary>
+        /// A package whose signature does not check is rejected, while the window is made (before
+        /// its progress tracker exists), with the error on which the program ends with 18.
+        /// </summary>
+        [Fact]
+        public void AnUnsignedPackageIsRejectedAsCorrupted()
+        {
+            NetworkUpdaterUI window = (NetworkUpdaterUI)FormatterServices.GetUninitializedObject(typeof(NetworkUpdaterUI));
+            GC.SuppressFinalize(window);
+            string folder = Path.Combine(Path.GetTempPath(), "MainWindowTests-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(folder + "unsigned.contents.xml", EncoderPackage);
+            SetField(window, "componentReader", new MatroxSv2FirmwareComponents());
+            window.SourceFolder = folder;
+
+            try
+            {
+                Exception rejected = Assert.ThrowsAny<Exception>(() => Internals.Call(window, "ReadContentsFiles"));
+                Assert.Contains("Corrupted xml file rejected", rejected.Message);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
 
         /// <summary>
@@ -304,6 +424,14 @@ namespace Sv2Updater.Tests
             tracker.SetName(serialNumber, model);
             tracker.SetAddress(serialNumber, address);
             tracker.SetStatus(serialNumber, status);
+        }
+
+        private static void Ip(string arguments)
+        {
+            using (Process ip = Process.Start(new ProcessStartInfo("ip", arguments) { UseShellExecute = false }))
+            {
+                ip.WaitForExit();
+            }
         }
 
         private static void SetField(object target, string name, object value)

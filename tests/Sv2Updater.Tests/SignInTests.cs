@@ -146,5 +146,20 @@ namespace Sv2Updater.Tests
             Assert.Equal(Authenticator.ReturnState.Success, authenticator.State);
             Assert.NotEmpty(authenticator.authenticatedToken);
         }
+
+        /// <summary>
+        /// A typed address where nothing answers gets the 7112-family sign-in (no updater service
+        /// answered); it must end in Error without asking for a password, so that the address is
+        /// reported as not contacted.
+        /// </summary>
+        [Fact]
+        public void SignInWhereNothingAnswersIsAnErrorAndAsksNothing()
+        {
+            var authenticator = (Authenticator)Activator.CreateInstance(Internals.Type("Sv2Updater.Authenticator7112"), window, MatroxCommon.ResourceManager, false);
+
+            Assert.False(authenticator.Authenticate("127.0.5.99", "127.0.5.99"));
+
+            Assert.Equal(Authenticator.ReturnState.Error, authenticator.State);
+        }
     }
 }
