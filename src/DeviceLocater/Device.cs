@@ -24,8 +24,14 @@ namespace DeviceLocater
         /// </summary>
         public bool ContactedByIpAddress { get; set; }
 
+        /// <summary>
+        /// The name the device gives itself (its product identifier when it gives none).
+        /// </summary>
         public string Name { get; set; }
 
+        /// <summary>
+        /// The serial number the device gives once it is contacted.
+        /// </summary>
         public string UniqueIdentifier { get; set; }
 
         /// <summary>
@@ -33,8 +39,14 @@ namespace DeviceLocater
         /// </summary>
         public CancellationTokenSource cancelTokenSource;
 
+        /// <summary>
+        /// The address family the device was found under.
+        /// </summary>
         public Location Location { get; set; }
 
+        /// <summary>
+        /// How the device was found.
+        /// </summary>
         public DeviceType Type { get; set; }
 
         /// <summary>

@@ -24,32 +24,12 @@ namespace Matrox
 		/// </summary>
 		public bool CheckFtpConnection(string uri)
 		{
-			try
-			{
-				using (CreateRequest(uri, WebRequestMethods.Ftp.ListDirectory).GetResponse())
-				{
-					return true;
-				}
-			}
-			catch (WebException)
-			{
-				return false;
-			}
+			return Succeeds(uri, WebRequestMethods.Ftp.ListDirectory);
 		}
 
 		public bool DeleteFile(string uri)
 		{
-			try
-			{
-				using (CreateRequest(uri, WebRequestMethods.Ftp.DeleteFile).GetResponse())
-				{
-					return true;
-				}
-			}
-			catch (WebException)
-			{
-				return false;
-			}
+			return Succeeds(uri, WebRequestMethods.Ftp.DeleteFile);
 		}
 
 		/// <summary>
@@ -96,6 +76,24 @@ namespace Matrox
 				}
 			}
 			catch (Exception e) when (e is WebException || e is IOException)
+			{
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// True if the server carries out a request that sends nothing.
+		/// </summary>
+		private bool Succeeds(string uri, string method)
+		{
+			try
+			{
+				using (CreateRequest(uri, method).GetResponse())
+				{
+					return true;
+				}
+			}
+			catch (WebException)
 			{
 				return false;
 			}

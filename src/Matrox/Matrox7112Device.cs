@@ -21,27 +21,18 @@ namespace Matrox
 		/// </summary>
 		public override ProductInformation GetProductInformation()
 		{
-			ProductInformation productInformation = new ProductInformation();
-			productInformation.FpgaTemperatureList = new List<NameValuePair>();
 			try
 			{
 				DevicePersistentInfoUpdater deviceInfo = new DevicePersistentInfoUpdater(WebUpdaterClient.GetDeviceInfo(this.NetworkAddress, ":8443/api/v1/device/info", this.UserName, this.Password, this.UserName.Contains("@"), this.Token, "8443"));
-				productInformation.SerialNumber = deviceInfo.GetValueFromCombinedPersistentInfo("SerialNumber");
-				productInformation.PcbNumber = deviceInfo.GetValueFromCombinedPersistentInfo("PcbNumber", string.Empty);
-				productInformation.ProductIdentifier = deviceInfo.GetValueFromCombinedPersistentInfo("ProductName");
-				productInformation.SubsysID = deviceInfo.GetValueFromCombinedPersistentInfo("SubsysID", string.Empty);
+				ProductInformation productInformation = ReadProductInformation(deviceInfo);
 				productInformation.Sv2Temperature = deviceInfo.GetValueFromCombinedPersistentInfo("Temperature");
-				int hardwareRevision;
-				if (int.TryParse(deviceInfo.GetValueFromCombinedPersistentInfo(MatroxSv2Firmware.HardwareVersion), out hardwareRevision))
-				{
-					productInformation.HardwareRevision = hardwareRevision;
-				}
+				return productInformation;
 			}
 			catch (Exception e)
 			{
 				Log.Debug("The device information could not be read", e);
+				return new ProductInformation { FpgaTemperatureList = new List<NameValuePair>() };
 			}
-			return productInformation;
 		}
 
 		/// <summary>

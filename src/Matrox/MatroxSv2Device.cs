@@ -58,7 +58,16 @@ namespace Matrox
 		/// </summary>
 		public virtual ProductInformation GetProductInformation()
 		{
-			DevicePersistentInfoUpdater persistentInfo = Firmware.DevicePersistentInfo;
+			ProductInformation productInformation = ReadProductInformation(Firmware.DevicePersistentInfo);
+			Firmware.ProductInformation = productInformation;
+			return productInformation;
+		}
+
+		/// <summary>
+		/// The identity of a device (serial number, PCB number, product name, subsystem ID, hardware revision) from its persistent information.
+		/// </summary>
+		protected static ProductInformation ReadProductInformation(DevicePersistentInfoUpdater persistentInfo)
+		{
 			ProductInformation productInformation = new ProductInformation();
 			productInformation.FpgaTemperatureList = new List<NameValuePair>();
 			productInformation.SerialNumber = persistentInfo.GetValueFromCombinedPersistentInfo("SerialNumber");
@@ -70,7 +79,6 @@ namespace Matrox
 			{
 				productInformation.HardwareRevision = hardwareRevision;
 			}
-			Firmware.ProductInformation = productInformation;
 			return productInformation;
 		}
 	}

@@ -517,7 +517,7 @@ namespace Matrox
 			return component.ProductIdentifierList.Count == 0 || component.ProductIdentifierList.Any(identifier => ProductMatches(identifier, productInformation));
 		}
 
-		private static bool ProductMatches(string productIdentifier, ProductInformation productInformation)
+		internal static bool ProductMatches(string productIdentifier, ProductInformation productInformation)
 		{
 			string[] parts = productIdentifier.Split(':');
 			return productInformation != null && (productInformation.PcbNumber ?? string.Empty).StartsWith(parts[0]) &&

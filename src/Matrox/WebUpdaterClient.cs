@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Security;
 using System.Net.Sockets;
-using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -234,7 +233,7 @@ namespace Matrox
             VersionInformation version = new VersionInformation { CurrentVersion = -1, MinimumSupportedVersion = -1 };
             try
             {
-                JObject answer = JObject.Parse(Exchange("GET", BuildUrl(address, "/api/updater/version", null), null, null, null, null, null).Text);
+                JObject answer = JObject.Parse(Exchange("GET", BuildUrl(address, "/api/updater/version", null), null, null, null, null).Text);
                 version.CurrentVersion = (int)answer["currentVersion"];
                 version.MinimumSupportedVersion = (int)answer["minimumSupportedVersion"];
                 record.ServiceVersion = version;
@@ -273,7 +272,7 @@ namespace Matrox
         {
             try
             {
-                JArray services = JArray.Parse(Exchange("GET", BuildUrl(address, "/api/updater/network/interfaces", null), null, null, null, null, null).Text);
+                JArray services = JArray.Parse(Exchange("GET", BuildUrl(address, "/api/updater/network/interfaces", null), null, null, null, null).Text);
                 return services.OfType<JObject>().Select(service => new DeviceNetworkInterface(
                     service["Ethernet"]?.ToObject<Dictionary<string, string>>(),
                     service["IPv4"]?.ToObject<Dictionary<string, string>>(),
@@ -302,7 +301,7 @@ namespace Matrox
             try
             {
                 string authorization = isDomain ? "Bearer " + token : BasicAuthorization(user, password);
-                Response response = Exchange("GET", BuildUrl(address, path, port), authorization, null, null, null, null);
+                Response response = Exchange("GET", BuildUrl(address, path, port), authorization, null, null, null);
                 AddPairs(pairs, JToken.Parse(response.Text));
             }
             catch (WebException e) when (e.Response == null && user == null)
@@ -441,6 +440,9 @@ namespace Matrox
             return Post("/api/updater/reboot", new { maintenance = false, force = true }) == Status.Success;
         }
 
+        /// <summary>
+        /// Reboots the device into maintenance mode.
+        /// </summary>
         public bool RebootIntoMaintenanceMode()
         {
             return Reboot(true);
@@ -473,6 +475,9 @@ namespace Matrox
             this.password = Authenticator.DefaultCredentials.Value;
         }
 
+        /// <summary>
+        /// True when the device bonds its network ports into one interface.
+        /// </summary>
         public bool IsNetworkBondingEnabled()
         {
             return (bool?)Get("/api/updater/network/mode")?["bonding"] ?? false;
@@ -512,6 +517,9 @@ namespace Matrox
             return (bool?)Get("/api/updater/talmevel/state")?["recording"] ?? false;
         }
 
+        /// <summary>
+        /// Lets an interface take its IPv4 address from DHCP.
+        /// </summary>
         public bool SetNetworkIPv4Dhcp(string networkInterface)
         {
             return Post("/api/updater/network/ipv4", new { @interface = networkInterface, method = "dhcp" }) == Status.Success;
@@ -552,6 +560,9 @@ namespace Matrox
             });
         }
 
+        /// <summary>
+        /// Deletes the device's debug logs.
+        /// </summary>
         public Task<Status> DeleteDebugLogsAsync()
         {
             return Task.Run(() => Send("DELETE", "/api/updater/logs", null));
@@ -667,13 +678,12 @@ namespace Matrox
         private bool IsPackageForDevice(MatroxSv2FirmwareComponents.UpdatePackageContents package)
         {
             List<NameValuePair> info = GetDeviceInfo(Address, "/api/updater/info");
-            string pcbNumber = info.Where(p => p.Name == "PCBNUMBER").Select(p => p.Value).FirstOrDefault() ?? string.Empty;
-            string subsysId = info.Where(p => p.Name == "SUBSYSID").Select(p => p.Value).FirstOrDefault() ?? string.Empty;
-            return package.ProductIdentifierList.Any(identifier =>
+            ProductInformation product = new ProductInformation
             {
-                string[] parts = identifier.Split(':');
-                return pcbNumber.StartsWith(parts[0]) && (parts.Length == 1 || string.Equals(parts[1], subsysId, StringComparison.OrdinalIgnoreCase));
-            });
+                PcbNumber = info.Where(p => p.Name == "PCBNUMBER").Select(p => p.Value).FirstOrDefault(),
+                SubsysID = info.Where(p => p.Name == "SUBSYSID").Select(p => p.Value).FirstOrDefault() ?? string.Empty
+            };
+            return package.ProductIdentifierList.Any(identifier => MatroxSv2FirmwareComponents.ProductMatches(identifier, product));
         }
 
         private Status LockRequest(string path)
@@ -722,7 +732,7 @@ namespace Matrox
 
         private Response Request(string method, string path, byte[] body, string contentType)
         {
-            return Exchange(method, BuildUrl(Address, path, null), BasicAuthorization(userName, password), body, contentType, connectionGroup, null);
+            return Exchange(method, BuildUrl(Address, path, null), BasicAuthorization(userName, password), body, contentType, connectionGroup);
         }
 
         private static Status ToStatus(Exception e)
@@ -738,7 +748,7 @@ namespace Matrox
             {
                 try
                 {
-                    Exchange("GET", BuildUrl(Address, "/api/updater/version", null), null, null, null, Guid.NewGuid().ToString(), null);
+                    Exchange("GET", BuildUrl(Address, "/api/updater/version", null), null, null, null, Guid.NewGuid().ToString());
                 }
                 catch (Exception)
                 {
@@ -764,21 +774,12 @@ namespace Matrox
             }
         }
 
+        /// <summary>
+        /// The HTTPS URL of path on the device at address; port is added unless path starts with one.
+        /// </summary>
         private static string BuildUrl(string address, string path, string port)
         {
-            string host = address;
-            IPAddress ipAddress;
-            if (!host.StartsWith("[") && IPAddress.TryParse(host, out ipAddress) && ipAddress.AddressFamily == AddressFamily.InterNetworkV6)
-            {
-                host = "[" + host.Replace("%", "%25") + "]";
-            }
-
-            if (!string.IsNullOrEmpty(port) && !path.StartsWith(":"))
-            {
-                host = host + ":" + port;
-            }
-
-            return "https://" + host + path;
+            return FixIPv6Address("https://" + address, true, path.StartsWith(":") ? null : port) + path;
         }
 
         private static string BasicAuthorization(string user, string protectedPassword)
@@ -800,11 +801,10 @@ namespace Matrox
 
         private static string ComputeMd5(string file)
         {
-            using (MD5 md5 = MD5.Create())
-            using (FileStream stream = File.OpenRead(file))
-            {
-                return BitConverter.ToString(md5.ComputeHash(stream)).Replace("-", string.Empty).ToLower();
-            }
+            long size;
+            string md5;
+            MatroxSv2FirmwareComponents.GetFileInfo(file, true, out size, out md5);
+            return md5;
         }
 
         private static void AddPairs(List<NameValuePair> pairs, JToken token)
@@ -842,14 +842,14 @@ namespace Matrox
         /// Sends one HTTPS request and reads the answer. The certificate is accepted and recorded
         /// for the host. An HTTP error answer or no answer is thrown as a WebException.
         /// </summary>
-        internal static Response Exchange(string method, string url, string authorization, byte[] body, string contentType, string connectionGroup, string accept)
+        internal static Response Exchange(string method, string url, string authorization, byte[] body, string contentType, string connectionGroup)
         {
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = method;
             request.Proxy = null;
             request.Timeout = RequestTimeout;
             request.ReadWriteTimeout = RequestTimeout;
-            request.Accept = accept ?? "application/json";
+            request.Accept = "application/json";
             request.ConnectionGroupName = connectionGroup;
             string host = new Uri(url).Host;
             request.ServerCertificateValidationCallback = (sender, certificate, chain, errors) =>

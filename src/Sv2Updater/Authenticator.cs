@@ -111,27 +111,16 @@ namespace Sv2Updater
         /// </summary>
         internal virtual void DisplayAuthenticateForm(ref bool ok, ref string userSuppliedPassword, ref bool saveUserNamePassword, string serialNumber, IWin32Window parentWindow)
         {
-            if (this is Authenticator7112)
-            {
-                if (Authenticator7112.SkipRemainingUnknown7100) return;
-                authenticateForm.labelMessage.Text = MatroxCommon.GetResourceString("EnterCredentials7100") + serialNumber + ".";
-                ok = authenticateForm.GetUserNameAndPassword(parentWindow);
+            bool is7112 = this is Authenticator7112, isSv2 = this is AuthenticatorSv2;
+            if (is7112 ? Authenticator7112.SkipRemainingUnknown7100 : isSv2 ? AuthenticatorSv2.SkipRemainingUnknown6100 : AuthenticatorGarvevik1.SkipRemainingUnknown5100) return;
+            authenticateForm.labelMessage.Text = MatroxCommon.GetResourceString(is7112 ? "EnterCredentials7100" : isSv2 ? "EnterCredentials6100" : "EnterCredentials5100") + serialNumber + ".";
+            ok = authenticateForm.GetUserNameAndPassword(parentWindow);
+            if (is7112)
                 Authenticator7112.SkipRemainingUnknown7100 = authenticateForm.SkipRemainingUnknown;
-            }
-            else if (this is AuthenticatorSv2)
-            {
-                if (AuthenticatorSv2.SkipRemainingUnknown6100) return;
-                authenticateForm.labelMessage.Text = MatroxCommon.GetResourceString("EnterCredentials6100") + serialNumber + ".";
-                ok = authenticateForm.GetUserNameAndPassword(parentWindow);
+            else if (isSv2)
                 AuthenticatorSv2.SkipRemainingUnknown6100 = authenticateForm.SkipRemainingUnknown;
-            }
             else
-            {
-                if (AuthenticatorGarvevik1.SkipRemainingUnknown5100) return;
-                authenticateForm.labelMessage.Text = MatroxCommon.GetResourceString("EnterCredentials5100") + serialNumber + ".";
-                ok = authenticateForm.GetUserNameAndPassword(parentWindow);
                 AuthenticatorGarvevik1.SkipRemainingUnknown5100 = authenticateForm.SkipRemainingUnknown;
-            }
 
             if (ok)
             {

@@ -20,6 +20,9 @@ namespace Sv2Updater
     /// </summary>
     public class DeviceProgressIndicatorControl : UserControl
     {
+        /// <summary>
+        /// The state of the row's device, from its detection to its update.
+        /// </summary>
         public enum UpdateStatus
         {
             InProgress,

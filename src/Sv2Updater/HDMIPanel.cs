@@ -14,14 +14,11 @@ namespace Sv2Updater
     /// </summary>
     public class HDMIPanel : UserControl
     {
-        private ResourceManager resources;
         private InputsResponse.QualityLevel[] qualityLevels = new InputsResponse.QualityLevel[] { };
 
         public HDMIPanel(ResourceManager resourcesManager)
         {
             InitializeComponent();
-
-            resources = resourcesManager;
 
             // The English fallback applies when the resource lookup returns null.
             LabelResolution.Text = MatroxCommon.GetResourceString("LabelHDMIResolution") ?? "Resolution";
@@ -31,26 +28,41 @@ namespace Sv2Updater
             LabelQualityLevel.Text = MatroxCommon.GetResourceString("LabelHDMIQualityLevel") ?? "Quality level";
         }
 
+        /// <summary>
+        /// Shows the input's name as the title of the panel.
+        /// </summary>
         public void SetName(string name)
         {
             GroupBoxHDMI.Text = name;
         }
 
+        /// <summary>
+        /// Shows the resolution of the input.
+        /// </summary>
         public void SetResolution(string resolution)
         {
             LabelResolutionValue.Text = resolution;
         }
 
+        /// <summary>
+        /// Shows whether audio is detected on the input.
+        /// </summary>
         public void SetAudioDetected(bool detected)
         {
             SetYesNo(LabelAudioValue, detected, "LabelIsTrue", "Yes", "LabelIsFalse", "No");
         }
 
+        /// <summary>
+        /// Shows whether the port is active.
+        /// </summary>
         public void SetPortActive(bool active)
         {
             SetYesNo(LabelPortValue, active, "LabelIsActive", "Active", "LabelIsNotActive", "Not Active");
         }
 
+        /// <summary>
+        /// Shows whether the input is passed through.
+        /// </summary>
         public void SetPassThrough(bool passThrough)
         {
             SetYesNo(LabelPassThroughValue, passThrough, "LabelIsTrue", "Yes", "LabelIsFalse", "No");

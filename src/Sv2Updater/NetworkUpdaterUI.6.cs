@@ -1,6 +1,8 @@
 using System.Windows.Forms;
 using System.Net.Sockets;
 using System.Xml.Serialization;
+using System.Web.Services;
+using System.Web.Services.Protocols;
 using System.ServiceProcess;
 using Matrox;
 using log4net;

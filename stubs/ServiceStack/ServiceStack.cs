@@ -19,15 +19,12 @@ namespace ServiceStack
             Verbs = verbs;
         }
 
-        public string Path { get; set; }
+        public string Path { get; }
 
-        public string Verbs { get; set; }
+        public string Verbs { get; }
     }
 
     public class ResponseStatus
     {
-        public string ErrorCode { get; set; }
-
-        public string Message { get; set; }
     }
 }

@@ -63,8 +63,6 @@ namespace UPNPLib
     public interface IUPnPAddressFamilyControl
     {
         void SetAddressFamily(int dwFlags);
-
-        int GetAddressFamily();
     }
 
     /// <summary>

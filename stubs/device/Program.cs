@@ -6,8 +6,9 @@
 // program's clients call: the updater service under /api/updater/ and the recorder REST API under
 // /api/recorder/v1 on port 443, the 7112-family routes under /api/v1/ on port 8443, and a UPnP
 // device description over HTTP on port 80. It answers SSDP M-SEARCH on 239.255.255.250:1900 on
-// the loopback interface. Every answer is computed from the state the requests leave behind
-// (files received, lock, versions, update log, network settings, logs, recorder sessions...).
+// the loopback interface. Every answer is computed from the settings and the state the requests
+// leave behind (files received, lock, versions, update log, network settings, logs, recorder
+// sessions...).
 //
 // Usage: dotnet Device.dll SETTINGS.json|- [--parent PID]   ("-" reads the settings from standard
 // input). It prints "ready" once every device listens, and runs until Ctrl+C, SIGTERM or the end
@@ -70,6 +71,35 @@ namespace DeviceStandIn
         public double StepSeconds { get; set; } = 0.5;
         public long SsdCapacity { get; set; } = 512L * 1024 * 1024 * 1024;
         public List<JsonObject> Sessions { get; set; } = new List<JsonObject>();
+        public int MinimumSupportedVersion { get; set; }
+        /// <summary>Users with administrator rights; when left out, every user.</summary>
+        public List<string> Admins { get; set; }
+        public string RecordingState { get; set; } = "Previewing";
+        public string CurrentUploadStatus { get; set; } = "Idle";
+        public double Temperature { get; set; } = 40;
+        /// <summary>Scheduled recordings (Id, Name, StartTime, EndTime, IsBroadcast).</summary>
+        public List<JsonObject> Recordings { get; set; } = new List<JsonObject>();
+        /// <summary>
+        /// Upload journal entries (SessionId, Title, TotalSize, UploadStartTime, UploadEndTime,
+        /// UploadSpeed, HasSucceeded, UploadType), numbered from 1 in their order.
+        /// </summary>
+        public List<JsonObject> UploadJournal { get; set; } = new List<JsonObject>();
+        /// <summary>
+        /// The recorder's inputs and outputs, as its inputs and outputs answers give them; by default
+        /// a 1080p60 signal with audio on HDMI1, nothing on HDMI2, a microphone plugged in, and the
+        /// preview on the display port.
+        /// </summary>
+        public JsonObject Inputs { get; set; } = JsonNode.Parse("""
+            {"HDMIs": [
+                {"Name": "HDMI1", "IsActive": true, "IsPassThroughActive": true, "IsAudio": true, "Resolution": {"Width": 1920, "Height": 1080, "Fps_num": 60000, "Fps_denom": 1000},
+                 "CurrentQualityLadders": [{"VideoBitRate": 6000000, "AudioBitRate": 128000, "Resolution": {"Width": 1920, "Height": 1080, "Fps_num": 30000, "Fps_denom": 1000}}]},
+                {"Name": "HDMI2", "IsActive": false, "IsPassThroughActive": false, "IsAudio": false, "Resolution": {"Width": 0, "Height": 0, "Fps_num": 0, "Fps_denom": 1}, "CurrentQualityLadders": []}],
+             "AnalogAudios": [{"Name": "LineIn1", "IsConnected": false}, {"Name": "LineIn2", "IsConnected": false}, {"Name": "Mic", "IsConnected": true}],
+             "PrimaryVideo": "HDMI1", "PrimaryAudio": "HDMI1"}
+            """).AsObject();
+        public JsonObject Outputs { get; set; } = JsonNode.Parse("""
+            {"DisplayPort": {"IsActive": true, "PreviewMode": "Preview", "Resolution": {"Width": 1920, "Height": 1080, "Fps_num": 60000, "Fps_denom": 1000}}, "Headphone": {"IsConnected": false}}
+            """).AsObject();
     }
 
     public static class Program
@@ -116,7 +146,7 @@ namespace DeviceStandIn
 
         /// <summary>
         /// Answers SSDP M-SEARCH requests received on the loopback interface, for each running
-        /// device whose type, UDN, upnp:rootdevice or ssdp:all is searched for.
+        /// device whose type or ssdp:all is searched for.
         /// </summary>
         private static void AnswerSearches()
         {
@@ -212,7 +242,6 @@ namespace DeviceStandIn
         private readonly List<string> systemLog = new List<string>();
         private readonly List<NetworkSettings> interfaces = new List<NetworkSettings>();
         private readonly List<JsonObject> sessions;
-        private readonly List<JsonObject> uploadJournal = new List<JsonObject>();
         private string lockOwner;
         private string lockRemote;
         private bool transferOpen;
@@ -221,8 +250,6 @@ namespace DeviceStandIn
         private bool maintenanceMode;
         private bool running;
         private string talmevelConfiguration;
-        private string recordingState = "Previewing";
-        private DateTime recordingStart;
         private string remoteDebuggingRequest;
         private JsonObject power;
 
@@ -312,25 +339,17 @@ namespace DeviceStandIn
         }
 
         /// <summary>
-        /// The SSDP answers for a search target, one per matching notification type.
+        /// The SSDP answer for a search target: one for the device's type (the target that the
+        /// program's searches send) or ssdp:all, none for any other.
         /// </summary>
         public IEnumerable<string> SearchAnswers(string target)
         {
-            if (!running)
+            if (running && (target == "ssdp:all" || string.Equals(target, Urn, StringComparison.OrdinalIgnoreCase)))
             {
-                yield break;
-            }
-
-            string udn = "uuid:" + settings.Serial;
-            foreach (string type in new[] { "upnp:rootdevice", udn, Urn })
-            {
-                if (target == "ssdp:all" || string.Equals(target, type, StringComparison.OrdinalIgnoreCase))
-                {
-                    yield return "HTTP/1.1 200 OK\r\nCACHE-CONTROL: max-age=1800\r\nEXT:\r\n" +
-                        "LOCATION: http://" + Address + ":80/description.xml\r\n" +
-                        "SERVER: Linux/5 UPnP/1.0 DeviceStandIn/1.0\r\n" +
-                        "ST: " + type + "\r\nUSN: " + (type == udn ? udn : udn + "::" + type) + "\r\n\r\n";
-                }
+                yield return "HTTP/1.1 200 OK\r\nCACHE-CONTROL: max-age=1800\r\nEXT:\r\n" +
+                    "LOCATION: http://" + Address + ":80/description.xml\r\n" +
+                    "SERVER: Linux/5 UPnP/1.0 DeviceStandIn/1.0\r\n" +
+                    "ST: " + Urn + "\r\nUSN: uuid:" + settings.Serial + "::" + Urn + "\r\n\r\n";
             }
         }
 
@@ -372,7 +391,7 @@ namespace DeviceStandIn
                 }
                 else if (port == 443 && settings.Recorder && path.StartsWith("/api/recorder/v1/"))
                 {
-                    reply = HandleRecorder(request, path, body);
+                    reply = HandleRecorder(request, path);
                 }
                 else
                 {
@@ -453,7 +472,7 @@ namespace DeviceStandIn
                 {
                     tokens[token] = user;
                 }
-                return Reply.Object(new JsonObject { ["user"] = user, ["token"] = token, ["exp_min"] = "60" });
+                return Reply.Object(new JsonObject { ["user"] = user, ["token"] = token });
             }
 
             string authenticated = Authenticate(request);
@@ -484,7 +503,7 @@ namespace DeviceStandIn
                         }
                         return Reply.Object(Values(info));
                     case "GET /api/v1/system/user":
-                        return Reply.Object(new JsonObject { ["user"] = authenticated, ["role"] = "admin" });
+                        return Reply.Object(new JsonObject { ["user"] = authenticated });
                     case "POST /api/v1/system/branding":
                         return SetBranding(body);
                     default:
@@ -530,7 +549,7 @@ namespace DeviceStandIn
             switch (route)
             {
                 case "GET /api/updater/version":
-                    return Reply.Object(new JsonObject { ["currentVersion"] = settings.ServiceVersion, ["minimumSupportedVersion"] = 0 });
+                    return Reply.Object(new JsonObject { ["currentVersion"] = settings.ServiceVersion, ["minimumSupportedVersion"] = settings.MinimumSupportedVersion });
                 case "GET /api/updater/info":
                     lock (gate)
                     {
@@ -555,7 +574,7 @@ namespace DeviceStandIn
                 switch (route)
                 {
                     case "GET /api/users/user/access":
-                        return Reply.Object(new JsonObject { ["UserName"] = user, ["IsAdmin"] = true, ["IsDefaultAdmin"] = factoryUsers.TryGetValue(user, out string factoryPassword) && factoryPassword == settings.Users[user] });
+                        return Reply.Object(new JsonObject { ["UserName"] = user, ["IsAdmin"] = settings.Admins?.Contains(user) ?? true, ["IsDefaultAdmin"] = factoryUsers.TryGetValue(user, out string factoryPassword) && factoryPassword == settings.Users[user] });
                     case "POST /api/updater/lock":
                         string host = (string)Body(body)["hostAddress"];
                         if (updateRunning)
@@ -616,7 +635,7 @@ namespace DeviceStandIn
                     case "GET /api/updater/talmevel/configuration":
                         return talmevelConfiguration == null ? Reply.Status(404) : Reply.Json(JsonNode.Parse(talmevelConfiguration));
                     case "GET /api/updater/talmevel/state":
-                        return Reply.Object(new JsonObject { ["recording"] = recordingState == "Recording" });
+                        return Reply.Object(new JsonObject { ["recording"] = settings.RecordingState == "Recording" });
                     case "GET /api/updater/logs":
                         return DebugLogs();
                     case "DELETE /api/updater/logs":
@@ -685,7 +704,7 @@ namespace DeviceStandIn
             JsonObject ipv4 = new JsonObject { ["Method"] = settings.Method, ["Address"] = settings.Address, ["Netmask"] = settings.Netmask, ["Gateway"] = settings.Gateway };
             return new JsonObject
             {
-                ["Ethernet"] = new JsonObject { ["Method"] = "auto", ["Interface"] = settings.Interface, ["Address"] = settings.Mac, ["MTU"] = 1500 },
+                ["Ethernet"] = new JsonObject { ["Interface"] = settings.Interface, ["Address"] = settings.Mac },
                 ["IPv4"] = ipv4,
                 ["IPv4.Configuration"] = ipv4.DeepClone(),
                 ["Nameservers"] = new JsonArray(settings.Nameservers.Select(n => (JsonNode)n).ToArray()),
@@ -1013,7 +1032,7 @@ namespace DeviceStandIn
         /// <summary>
         /// The recorder REST routes (request types of MelvaDex.Net.MatroxRESTAPI.Types).
         /// </summary>
-        private Reply HandleRecorder(HttpRequest request, string path, byte[] body)
+        private Reply HandleRecorder(HttpRequest request, string path)
         {
             if (Authenticate(request) == null)
             {
@@ -1026,7 +1045,7 @@ namespace DeviceStandIn
                 switch (request.Method + " " + path.Substring("/api/recorder/v1".Length))
                 {
                     case "GET /information":
-                        return Reply.Object(new JsonObject { ["DeviceName"] = Name, ["FirmwareVersion"] = settings.Versions.Values.FirstOrDefault(), ["HardwareVersion"] = settings.PcbNumber, ["DeviceSerialNumber"] = settings.Serial, ["ApiVersion"] = "1.0.0" });
+                        return Reply.Object(new JsonObject { ["DeviceName"] = Name, ["FirmwareVersion"] = settings.Versions.Values.FirstOrDefault(), ["HardwareVersion"] = settings.PcbNumber, ["DeviceSerialNumber"] = settings.Serial });
                     case "GET /status":
                         return Reply.Object(Status(configuration));
                     case "GET /ssd/sessions":
@@ -1035,17 +1054,18 @@ namespace DeviceStandIn
                         int last = int.TryParse(request.Query["LastJournalEntryNumber"], out int number) ? number : 0;
                         return Reply.Object(new JsonObject
                         {
-                            ["UploadJournalEntries"] = new JsonArray(uploadJournal.Where(e => (int)e["EntryNumber"] > last).Select(e => e.DeepClone()).ToArray()),
-                            ["LastJournalEntryNumber"] = uploadJournal.Count,
+                            ["UploadJournalEntries"] = new JsonArray(settings.UploadJournal.Skip(last).Select((e, index) =>
+                            {
+                                JsonObject entry = (JsonObject)e.DeepClone();
+                                entry["EntryNumber"] = last + index + 1;
+                                return (JsonNode)entry;
+                            }).ToArray()),
+                            ["LastJournalEntryNumber"] = settings.UploadJournal.Count,
                         });
                     case "GET /inputs":
-                        return Reply.Object(Inputs());
+                        return Reply.Object(settings.Inputs);
                     case "GET /outputs":
-                        return Reply.Object(new JsonObject
-                        {
-                            ["DisplayPort"] = new JsonObject { ["IsActive"] = true, ["Resolution"] = Resolution(1920, 1080, 60), ["PreviewMode"] = recordingState == "Previewing" ? "Preview" : "Program" },
-                            ["Headphone"] = new JsonObject { ["IsConnected"] = false },
-                        });
+                        return Reply.Object(settings.Outputs);
                     case "GET /proxystreams":
                         JsonObject options = configuration?["ProxyStreamOptions"] as JsonObject;
                         JsonArray uris = new JsonArray();
@@ -1056,27 +1076,6 @@ namespace DeviceStandIn
                             uris.Add(new JsonObject { ["IsPrimary"] = false, ["Uri"] = $"rtsp://{Address}:{rtspPort}/secondary" });
                         }
                         return Reply.Object(new JsonObject { ["RtspStreams"] = new JsonObject { ["Uris"] = uris } });
-                    case "GET /login":
-                        return Reply.Object(new JsonObject { ["Hash"] = RestApiHash(configuration) });
-                    case "PATCH /currentrecording/state":
-                        JsonObject state = Body(body);
-                        if ((bool?)state["StartRecording"] == true)
-                        {
-                            recordingState = "Recording";
-                            recordingStart = DateTime.UtcNow;
-                        }
-                        if ((bool?)state["PauseRecording"] == true && recordingState == "Recording")
-                        {
-                            recordingState = "Paused";
-                        }
-                        if ((bool?)state["StartRecording"] == false || (bool?)state["ExtendRecording"] == false)
-                        {
-                            StopRecording();
-                        }
-                        return Reply.Object(new JsonObject());
-                    case "PUT /flush":
-                        Flush();
-                        return Reply.Object(new JsonObject());
                     default:
                         return Reply.Status(404);
                 }
@@ -1086,12 +1085,7 @@ namespace DeviceStandIn
         private JsonObject Status(JsonObject configuration)
         {
             long used = sessions.Sum(s => SessionSize(s));
-            JsonObject lastEntry = uploadJournal.LastOrDefault();
-            JsonArray recordings = new JsonArray();
-            if (recordingState != "Previewing")
-            {
-                recordings.Add(new JsonObject { ["Id"] = "current", ["Name"] = Name + " recording", ["StartTime"] = recordingStart, ["EndTime"] = recordingStart.AddHours(1), ["IsBroadcast"] = false });
-            }
+            JsonObject lastEntry = settings.UploadJournal.LastOrDefault();
             return new JsonObject
             {
                 ["PublicId"] = settings.Serial,
@@ -1100,13 +1094,13 @@ namespace DeviceStandIn
                 {
                     ["WebConnectionStatus"] = configuration == null ? "NotConfigured" : "Connected",
                     ["NTPStatus"] = configuration == null ? "TimeNotSynchronized" : "TimeSynchronized",
-                    ["CurrentUploadStatus"] = "Idle",
-                    ["LastUploadStatus"] = lastEntry == null ? "None" : (bool)lastEntry["HasSucceeded"] ? "Succeeded" : "Failed",
-                    ["CurrentRecordingState"] = recordingState,
+                    ["CurrentUploadStatus"] = settings.CurrentUploadStatus,
+                    ["LastUploadStatus"] = lastEntry == null ? "None" : (bool?)lastEntry["HasSucceeded"] == true ? "Succeeded" : "Failed",
+                    ["CurrentRecordingState"] = settings.RecordingState,
                     ["SSDUsage"] = used * 100 / settings.SsdCapacity,
-                    ["Temperature"] = 40.0 + sessions.Count + (recordingState == "Recording" ? 5 : 0),
+                    ["Temperature"] = settings.Temperature,
                 },
-                ["Recordings"] = recordings,
+                ["Recordings"] = new JsonArray(settings.Recordings.Select(r => r.DeepClone()).ToArray()),
             };
         }
 
@@ -1121,111 +1115,8 @@ namespace DeviceStandIn
             data["TotalSize"] = SessionSize(session);
             data["MediaFiles"] ??= new JsonArray();
             data["NbOfUnsuccessfulUploads"] ??= 0;
-            data["IsBeingUploaded"] = false;
+            data["IsBeingUploaded"] ??= false;
             return data;
-        }
-
-        /// <summary>
-        /// Stopping a recording leaves a session on the SSD.
-        /// </summary>
-        private void StopRecording()
-        {
-            if (recordingState != "Previewing")
-            {
-                long seconds = (long)(DateTime.UtcNow - recordingStart).TotalSeconds;
-                sessions.Add(new JsonObject
-                {
-                    ["Id"] = Guid.NewGuid().ToString(),
-                    ["Title"] = $"{Name} {recordingStart:s}",
-                    ["MediaFiles"] = new JsonArray(new JsonObject { ["FileName"] = "video.mp4", ["Size"] = 1 + seconds * 1000000 }),
-                });
-                recordingState = "Previewing";
-            }
-        }
-
-        /// <summary>
-        /// Flushing uploads every session on the SSD (when a Talmevel site is configured) and
-        /// records each upload in the journal.
-        /// </summary>
-        private void Flush()
-        {
-            bool configured = talmevelConfiguration != null;
-            foreach (JsonObject session in sessions.ToList())
-            {
-                DateTime start = DateTime.Now;
-                uploadJournal.Add(new JsonObject
-                {
-                    ["EntryNumber"] = uploadJournal.Count + 1,
-                    ["SessionId"] = (string)session["Id"],
-                    ["Title"] = (string)session["Title"],
-                    ["TotalSize"] = SessionSize(session),
-                    ["UploadStartTime"] = start,
-                    ["UploadEndTime"] = start.AddSeconds(1),
-                    ["UploadSpeed"] = SessionSize(session) * 8.0,
-                    ["HasSucceeded"] = configured,
-                    ["UploadType"] = null,
-                });
-                if (configured)
-                {
-                    sessions.Remove(session);
-                }
-                else
-                {
-                    session["NbOfUnsuccessfulUploads"] = ((int?)session["NbOfUnsuccessfulUploads"] ?? 0) + 1;
-                }
-            }
-        }
-
-        private JsonObject Inputs()
-        {
-            JsonObject Hdmi(string name, bool active)
-            {
-                JsonObject ladder = new JsonObject { ["VideoBitRate"] = 6000000, ["AudioBitRate"] = 128000, ["Resolution"] = Resolution(1920, 1080, 30) };
-                return new JsonObject
-                {
-                    ["Name"] = name,
-                    ["IsActive"] = active,
-                    ["IsPassThroughActive"] = active && recordingState == "Previewing",
-                    ["Resolution"] = active ? Resolution(1920, 1080, 60) : Resolution(0, 0, 0),
-                    ["IsAudio"] = active,
-                    ["CurrentQualityLadders"] = active ? new JsonArray(ladder) : new JsonArray(),
-                };
-            }
-            return new JsonObject
-            {
-                ["HDMIs"] = new JsonArray(Hdmi("HDMI1", true), Hdmi("HDMI2", false)),
-                ["AnalogAudios"] = new JsonArray(new[] { "LineIn1", "LineIn2", "Mic" }.Select(n => (JsonNode)new JsonObject { ["Name"] = n, ["IsConnected"] = n == "Mic" }).ToArray()),
-                ["PrimaryVideo"] = "HDMI1",
-                ["PrimaryAudio"] = "HDMI1",
-                ["AudioHistogram"] = new JsonObject { ["HistogramCount"] = 0, ["Histogram"] = new JsonArray() },
-            };
-        }
-
-        private static JsonObject Resolution(uint width, uint height, uint fps)
-        {
-            return new JsonObject { ["Width"] = width, ["Height"] = height, ["Fps_num"] = fps * 1000, ["Fps_denom"] = fps == 0 ? 1 : 1000 };
-        }
-
-        /// <summary>
-        /// The shared secret a configured recorder answers its login with: the SHA-256 of the
-        /// recorder key (the password of the Talmevel URI) folded into 8 bytes by XOR.
-        /// </summary>
-        private static string RestApiHash(JsonObject configuration)
-        {
-            string uri = (string)configuration?["TalmevelUri"];
-            if (uri == null)
-            {
-                return null;
-            }
-            string userInfo = Uri.UnescapeDataString(new Uri(uri).UserInfo);
-            string key = userInfo.Contains(':') ? userInfo.Substring(userInfo.IndexOf(':') + 1) : string.Empty;
-            byte[] digest = SHA256.HashData(Encoding.UTF8.GetBytes(key));
-            byte[] folded = new byte[8];
-            for (int index = 0; index < digest.Length; index++)
-            {
-                folded[index % 8] ^= digest[index];
-            }
-            return Convert.ToHexString(folded);
         }
 
         private string Description()

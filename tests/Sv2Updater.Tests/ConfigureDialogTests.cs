@@ -37,6 +37,7 @@ namespace Sv2Updater.Tests
                 new { Id = "s1", Title = "Lecture", MediaFiles = new[] { new { FileName = "a.mp4", Size = 1000 }, new { FileName = "a.txt", Size = 5 } } },
                 new { Id = "s2", Title = "Seminar" },
             };
+            recorder.Temperature = 38;
 
             using (DeviceStandIn.Start(recorder))
             using (FormAdvanced form = Open(recorder, true, out _))
@@ -44,7 +45,7 @@ namespace Sv2Updater.Tests
                 Assert.Contains(Find<TabPage>(form, "TabPageStatus"), Find<TabControl>(form, "TabControl").TabPages.Cast<TabPage>());
                 Assert.Equal(MatroxCommon.GetResourceString("WebConnectionNotConfigured"), Find<Label>(form, "labelWebConnectionValue").Text);
                 Assert.Equal(MatroxCommon.GetResourceString("CurrentRecordingStatePreviewing"), Find<Label>(form, "labelRecordingStateValue").Text);
-                Assert.Equal("42 °C", Find<Label>(form, "labelTemperatureValue").Text);
+                Assert.Equal("38 °C", Find<Label>(form, "labelTemperatureValue").Text);
                 Assert.Equal("S7002", Find<Label>(form, "LabelSerialNumValue").Text);
 
                 List<SessionPanel> sessions = Find<Control>(form, "PanelListSessions").Controls.OfType<SessionPanel>().ToList();

@@ -57,6 +57,8 @@ namespace Sv2Updater.Tests
             public double? StepSeconds { get; set; }
             /// <summary>Recorder sessions: objects with Id, Title, MediaFiles (FileName, Size).</summary>
             public List<object> Sessions { get; set; }
+            /// <summary>Recorder temperature in °C.</summary>
+            public double? Temperature { get; set; }
         }
 
         private readonly Process process;
@@ -106,8 +108,7 @@ namespace Sv2Updater.Tests
                     return standIn;
                 }
 
-                standIn.Dispose();
-                throw new InvalidOperationException("The device stand-in did not start in " + networkNamespace);
+                throw standIn.Failure("The device stand-in did not start in " + networkNamespace);
             }
 
             DateTime limit = DateTime.Now.AddSeconds(60);
@@ -117,8 +118,7 @@ namespace Sv2Updater.Tests
                 {
                     if (process.HasExited || DateTime.Now > limit)
                     {
-                        standIn.Dispose();
-                        throw new InvalidOperationException("The device stand-in did not start: " + process.StandardError.ReadToEnd());
+                        throw standIn.Failure("The device stand-in did not start");
                     }
 
                     Thread.Sleep(100);
@@ -144,6 +144,22 @@ namespace Sv2Updater.Tests
             {
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Stops a stand-in that did not start, and gives the error that says why, with what the
+        /// stand-in wrote to its error output (read before the process is disposed).
+        /// </summary>
+        private InvalidOperationException Failure(string message)
+        {
+            if (!process.HasExited)
+            {
+                process.Kill();
+            }
+
+            string error = process.StandardError.ReadToEnd();
+            Dispose();
+            return new InvalidOperationException(message + ": " + error);
         }
 
         public void Dispose()

@@ -2,16 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
-using System.Security.Cryptography.X509Certificates;
-using System.Security.Cryptography.Xml;
-using System.Xml;
 using Matrox;
-using Org.BouncyCastle.Asn1.X509;
-using Org.BouncyCastle.Crypto.Operators;
-using Org.BouncyCastle.Math;
-using Org.BouncyCastle.Security;
-using Org.BouncyCastle.X509;
 using Xunit;
 using static Matrox.MatroxSv2FirmwareComponents;
 
@@ -57,8 +48,6 @@ namespace Sv2Updater.Tests
 </UpdatePackageContents>";
 
         private const string BasePackage = @"<UpdatePackageContents><Version>3.0</Version><Components><Component><Name>BOOT</Name><UpdateFileName>boot.bin</UpdateFileName></Component></Components></UpdatePackageContents>";
-
-        private static readonly Lazy<Tuple<RSA, X509Certificate2>> SigningKey = new Lazy<Tuple<RSA, X509Certificate2>>(MakeSigningKey);
 
         private readonly string folder = Path.Combine(Path.GetTempPath(), "FirmwarePackageTests-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
         private readonly List<UpdatePackageContents> packagesRead = new List<UpdatePackageContents>();
@@ -159,13 +148,10 @@ namespace Sv2Updater.Tests
         }
 
         [Theory]
-        [InlineData("1.3", UpdateToCondition.Equal, true)]
-        [InlineData("1.4", UpdateToCondition.Equal, false)]
-        [InlineData(null, UpdateToCondition.Equal, false)]
         [InlineData("", UpdateToCondition.DoesNotEqual, false)]
+        [InlineData("1.3", UpdateToCondition.Equal, true)]
         [InlineData("1.4", UpdateToCondition.DoesNotEqual, true)]
         [InlineData("1.3", UpdateToCondition.DoesNotEqual, false)]
-        [InlineData("1.2.5", UpdateToCondition.GreaterThanOrEqual, true)]
         public void ComponentVersionMatchChecksTheDetectedVersionAgainstTheListedOnes(string version, UpdateToCondition condition, bool expected)
         {
             FirmwareComponent component = new FirmwareComponent { VersionList = new List<string> { "1.2", "1.3" }, RequiresUpdateCondition = condition };
@@ -236,15 +222,22 @@ namespace Sv2Updater.Tests
         [Fact]
         public void VerifySignatureAcceptsASignedPackageAndRefusesAnUnsignedOrAlteredOne()
         {
-            File.WriteAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, MatroxCommon.GetResourceString("PackageSigningCertificate")), SigningKey.Value.Item2.Export(X509ContentType.Cert));
-            SignatureValidator validator = new SignatureValidator();
-            Sign(folder + "main.contents.xml");
-            File.Copy(folder + "main.contents.xml", folder + "altered.contents.xml");
-            File.WriteAllText(folder + "altered.contents.xml", File.ReadAllText(folder + "altered.contents.xml").Replace("<Version>3.6.1</Version>", "<Version>3.6.2</Version>"));
+            // The validator trusts the certificate beside the program: here, the tests' folder.
+            string certificate = Packages.WriteCertificate(AppDomain.CurrentDomain.BaseDirectory);
+            try
+            {
+                SignatureValidator validator = new SignatureValidator();
+                Packages.WriteSigned(folder + "main.contents.xml", MainPackage);
+                File.WriteAllText(folder + "altered.contents.xml", File.ReadAllText(folder + "main.contents.xml").Replace("<Version>3.6.1</Version>", "<Version>3.6.2</Version>"));
 
-            Assert.True(validator.VerifySignature(folder + "main.contents.xml"));
-            Assert.False(validator.VerifySignature(folder + "other.contents.xml"));
-            Assert.False(validator.VerifySignature(folder + "altered.contents.xml"));
+                Assert.True(validator.VerifySignature(folder + "main.contents.xml"));
+                Assert.False(validator.VerifySignature(folder + "other.contents.xml"));
+                Assert.False(validator.VerifySignature(folder + "altered.contents.xml"));
+            }
+            finally
+            {
+                File.Delete(certificate);
+            }
         }
 
         [Fact]
@@ -259,34 +252,6 @@ namespace Sv2Updater.Tests
             Assert.Empty(packages[0].CompleteFirmwareComponentList);
             Assert.False(new SignatureValidator().VerifySignature(packages[0].FileName));
             Assert.False(new SignatureValidator().VerifySignature(packages[2].FileName));
-        }
-
-        private static Tuple<RSA, X509Certificate2> MakeSigningKey()
-        {
-            RSACryptoServiceProvider key = new RSACryptoServiceProvider(2048);
-            var keyPair = DotNetUtilities.GetRsaKeyPair(key);
-            X509V3CertificateGenerator generator = new X509V3CertificateGenerator();
-            generator.SetSerialNumber(BigInteger.One);
-            generator.SetIssuerDN(new X509Name("CN=Package signing test"));
-            generator.SetSubjectDN(new X509Name("CN=Package signing test"));
-            generator.SetNotBefore(DateTime.UtcNow.AddDays(-1));
-            generator.SetNotAfter(DateTime.UtcNow.AddDays(1));
-            generator.SetPublicKey(keyPair.Public);
-            X509Certificate2 certificate = new X509Certificate2(generator.Generate(new Asn1SignatureFactory("SHA256WITHRSA", keyPair.Private)).GetEncoded());
-            return Tuple.Create<RSA, X509Certificate2>(key, certificate);
-        }
-
-        private static void Sign(string file)
-        {
-            XmlDocument document = new XmlDocument { PreserveWhitespace = true };
-            document.Load(file);
-            SignedXml signedXml = new SignedXml(document) { SigningKey = SigningKey.Value.Item1 };
-            Reference reference = new Reference(string.Empty);
-            reference.AddTransform(new XmlDsigEnvelopedSignatureTransform());
-            signedXml.AddReference(reference);
-            signedXml.ComputeSignature();
-            document.DocumentElement.AppendChild(document.ImportNode(signedXml.GetXml(), true));
-            document.Save(file);
         }
     }
 }

@@ -4,19 +4,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
-using System.Security.Cryptography;
-using System.Security.Cryptography.X509Certificates;
-using System.Security.Cryptography.Xml;
-using System.Text;
-using System.Threading;
 using System.Windows.Forms;
-using System.Xml;
 using Matrox;
-using Org.BouncyCastle.Asn1.X509;
-using Org.BouncyCastle.Crypto.Operators;
-using Org.BouncyCastle.Math;
-using Org.BouncyCastle.Security;
-using Org.BouncyCastle.X509;
 using Xunit;
 
 namespace Sv2Updater.Tests
@@ -28,7 +17,7 @@ namespace Sv2Updater.Tests
     /// </summary>
     public class MainWindowTests : IClassFixture<MainWindowTests.ProgramCopy>
     {
-        private const string EncoderPackage = @"<?xml version=""1.0"" encoding=""utf-8""?>
+        internal const string EncoderPackage = @"<?xml version=""1.0"" encoding=""utf-8""?>
 <UpdatePackageContents>
   <Version>1.00.00.002</Version>
   <DevicePath>/dev/mmcblk0</DevicePath>
@@ -70,41 +59,40 @@ namespace Sv2Updater.Tests
         /// A copy of the program with the packages, signed by a key whose certificate lies beside it,
         /// and the stand-in devices.
         /// </summary>
-        public sealed class ProgramCopy : IDisposable
+        public class ProgramCopy : IDisposable
         {
             public readonly string Folder = Path.Combine(Path.GetTempPath(), "MainWindowTests-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
 
-            public readonly DeviceStandIn StandIn = DeviceStandIn.Start(
-                Device("127.0.6.2", "07043548-01", "2017", "Vendor"),
-                Device("127.0.6.3", "07043548-01", "2017", "Vendor"),
-                Device("127.0.6.4", "07043548-02", "2017", "Vendor"),
-                Device("127.0.6.5", "07043548-01", "2018", "Vendor"),
-                Device("127.0.6.6", "07043600", "2100", "Vendor"),
-                Device("127.0.6.7", "07043548-01", "2017", "Other"));
-
-            private readonly RSA key = new RSACryptoServiceProvider(2048);
+            public readonly DeviceStandIn StandIn;
 
             public ProgramCopy()
+                : this(
+                    Device("127.0.6.2", "07043548-01", "2017", "Vendor"),
+                    Device("127.0.6.3", "07043548-01", "2017", "Vendor"),
+                    Device("127.0.6.4", "07043548-02", "2017", "Vendor"),
+                    Device("127.0.6.5", "07043548-01", "2018", "Vendor"),
+                    Device("127.0.6.6", "07043600", "2100", "Vendor"),
+                    Device("127.0.6.7", "07043548-01", "2017", "Other"))
             {
+            }
+
+            /// <summary>
+            /// A copy with the stand-in devices given.
+            /// </summary>
+            protected ProgramCopy(params DeviceStandIn.Device[] devices)
+            {
+                StandIn = DeviceStandIn.Start(devices);
                 Directory.CreateDirectory(Folder);
-                string[] plugIns = { "Legacy.dll", "DevMode.dll", "BrandingExtension.dll" };
-                foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory).Where(file => !plugIns.Contains(Path.GetFileName(file))))
+                // The plug-ins change what the program does; the certificate is the tests' own.
+                string[] leftOut = { "Legacy.dll", "DevMode.dll", "BrandingExtension.dll", MatroxCommon.GetResourceString("PackageSigningCertificate") };
+                foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory).Where(file => !leftOut.Contains(Path.GetFileName(file))))
                 {
                     File.Copy(file, Folder + Path.GetFileName(file));
                 }
 
-                var keyPair = DotNetUtilities.GetRsaKeyPair(key);
-                X509V3CertificateGenerator generator = new X509V3CertificateGenerator();
-                generator.SetSerialNumber(BigInteger.One);
-                generator.SetIssuerDN(new X509Name("CN=Main window tests"));
-                generator.SetSubjectDN(new X509Name("CN=Main window tests"));
-                generator.SetNotBefore(DateTime.UtcNow.AddDays(-1));
-                generator.SetNotAfter(DateTime.UtcNow.AddDays(1));
-                generator.SetPublicKey(keyPair.Public);
-                File.WriteAllBytes(Folder + MatroxCommon.GetResourceString("PackageSigningCertificate"), generator.Generate(new Asn1SignatureFactory("SHA256WITHRSA", keyPair.Private)).GetEncoded());
-
-                WriteSigned(Folder + "encoder.contents.xml", EncoderPackage, key);
-                WriteSigned(Folder + "decoder.contents.xml", DecoderPackage, key);
+                Packages.WriteCertificate(Folder);
+                Packages.WriteSigned(Folder + "encoder.contents.xml", EncoderPackage);
+                Packages.WriteSigned(Folder + "decoder.contents.xml", DecoderPackage);
                 File.WriteAllBytes(Folder + "firmware.bin", new byte[100000]);
                 File.WriteAllBytes(Folder + "decoder.bin", new byte[1000]);
             }
@@ -116,19 +104,7 @@ namespace Sv2Updater.Tests
             /// <returns>Its exit code; null when it had to be stopped.</returns>
             public int? Run(string switches, int seconds, Func<bool> done = null, string networkNamespace = null)
             {
-                bool windows = Path.DirectorySeparatorChar == '\\';
-                ProcessStartInfo startInfo = new ProcessStartInfo(windows ? Folder + "Sv2Updater.exe" : "mono", (windows ? string.Empty : "\"" + Folder + "Sv2Updater.exe\" ") + switches)
-                {
-                    UseShellExecute = false,
-                    WorkingDirectory = Folder,
-                };
-                if (networkNamespace != null)
-                {
-                    startInfo.Arguments = "netns exec " + networkNamespace + " " + startInfo.FileName + " " + startInfo.Arguments;
-                    startInfo.FileName = "ip";
-                }
-
-                using (Process process = Process.Start(startInfo))
+                using (Process process = Start(switches, networkNamespace))
                 {
                     DateTime limit = DateTime.Now.AddSeconds(seconds);
                     while (!process.WaitForExit(500))
@@ -146,6 +122,26 @@ namespace Sv2Updater.Tests
             }
 
             /// <summary>
+            /// Starts the program with these switches, inside the network namespace given, if any.
+            /// </summary>
+            public Process Start(string switches, string networkNamespace = null)
+            {
+                bool windows = Path.DirectorySeparatorChar == '\\';
+                ProcessStartInfo startInfo = new ProcessStartInfo(windows ? Folder + "Sv2Updater.exe" : "mono", (windows ? string.Empty : "\"" + Folder + "Sv2Updater.exe\" ") + switches)
+                {
+                    UseShellExecute = false,
+                    WorkingDirectory = Folder,
+                };
+                if (networkNamespace != null)
+                {
+                    startInfo.Arguments = "netns exec " + networkNamespace + " " + startInfo.FileName + " " + startInfo.Arguments;
+                    startInfo.FileName = "ip";
+                }
+
+                return Process.Start(startInfo);
+            }
+
+            /// <summary>
             /// The lines that the program logged for a device (its serial number.log).
             /// </summary>
             public string Log(string serialNumber)
@@ -159,7 +155,7 @@ namespace Sv2Updater.Tests
             /// </summary>
             public void AddPackage(string fileName, string contents)
             {
-                WriteSigned(Folder + fileName, contents, key);
+                Packages.WriteSigned(Folder + fileName, contents);
             }
 
             public void Dispose()
@@ -182,22 +178,6 @@ namespace Sv2Updater.Tests
                     Users = new Dictionary<string, string> { ["admin"] = "admin" },
                     StepSeconds = 1,
                 };
-            }
-
-            private static void WriteSigned(string file, string contents, RSA key)
-            {
-                XmlDocument document = new XmlDocument { PreserveWhitespace = true };
-                document.LoadXml(contents);
-                SignedXml signedXml = new SignedXml(document) { SigningKey = key };
-                Reference reference = new Reference(string.Empty);
-                reference.AddTransform(new XmlDsigEnvelopedSignatureTransform());
-                signedXml.AddReference(reference);
-                signedXml.ComputeSignature();
-                document.DocumentElement.AppendChild(document.ImportNode(signedXml.GetXml(), true));
-                using (XmlWriter writer = XmlWriter.Create(file, new XmlWriterSettings { Encoding = new UTF8Encoding(false) }))
-                {
-                    document.Save(writer);
-                }
             }
         }
 

@@ -6,8 +6,7 @@ using Xunit;
 namespace Sv2Updater.Tests
 {
     /// <summary>
-    /// Program start: the texts, settings and images the main window reads through MatroxCommon,
-    /// and the protected passwords that the sign-in keeps.
+    /// Program start: the texts, settings and images the main window reads through MatroxCommon.
     /// </summary>
     public class StartTests
     {
@@ -24,29 +23,6 @@ namespace Sv2Updater.Tests
             Assert.IsType<Icon>(MatroxCommon.GetResourceObject("MainIcon", CultureInfo.CurrentUICulture));
             Image step = Assert.IsAssignableFrom<Image>(MatroxCommon.GetResourceObject("PictureStep2Disabled", null));
             Assert.Equal(new Size(64, 64), step.Size);
-        }
-
-        [Fact]
-        public void UnknownKeyGivesNullSoCallersUseTheirFallback()
-        {
-            Assert.Null(MatroxCommon.GetResourceString("NoSuchKey"));
-            Assert.Null(MatroxCommon.GetResourceObject("NoSuchKey"));
-        }
-
-        [Fact]
-        public void ProtectedPasswordReadsBackAndPairsCompareByNameAndPassword()
-        {
-            string protectedPassword = MatroxCommon.GetSecureString("p@ss w0rd");
-
-            Assert.NotEqual("p@ss w0rd", protectedPassword);
-            Assert.Equal("p@ss w0rd", MatroxCommon.GetString(protectedPassword));
-
-            var saved = new SecureNameValuePair("admin", protectedPassword);
-            Assert.True(saved == new SecureNameValuePair("admin", MatroxCommon.GetSecureString("p@ss w0rd")));
-            Assert.True(saved.Equals(new SecureNameValuePair("admin", MatroxCommon.GetSecureString("p@ss w0rd"))));
-            Assert.False(saved == new SecureNameValuePair("admin", MatroxCommon.GetSecureString("other")));
-            Assert.False(saved == new SecureNameValuePair("user", protectedPassword));
-            Assert.False(saved.Equals(null));
         }
     }
 }

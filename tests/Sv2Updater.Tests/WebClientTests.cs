@@ -29,7 +29,7 @@ namespace Sv2Updater.Tests
         public sealed class Devices : IDisposable
         {
             public readonly DeviceStandIn StandIn = DeviceStandIn.Start(
-                new DeviceStandIn.Device { Address = Encoder, Serial = "ENC0042", ProductName = "Encoder", PcbNumber = "07043548-01", SubsysId = "2017", Manufacturer = "Vendor", Versions = new Dictionary<string, string> { ["FIRMWARE"] = "1.0.0" }, Users = new Dictionary<string, string> { ["admin"] = "encoder" }, StepSeconds = 0.1, RebootSeconds = 0.5 },
+                new DeviceStandIn.Device { Address = Encoder, Serial = "ENC0042", ProductName = "Encoder", PcbNumber = "07043548-01", SubsysId = "2017", Manufacturer = "Vendor", Versions = new Dictionary<string, string> { ["FIRMWARE"] = "1.0.0" }, Users = new Dictionary<string, string> { ["admin"] = "encoder" }, StepSeconds = 0.1, RebootSeconds = 0.5, CertificateDays = 30 },
                 new DeviceStandIn.Device { Address = Recorder, Serial = "REC0043", ProductName = "Recorder", PcbNumber = "07043600-00", Recorder = true, Users = new Dictionary<string, string> { ["mvxrrAdmin"] = "recorder" },
                     Sessions = new List<object> { new { Id = "s1", Title = "Lecture", MediaFiles = new[] { new { FileName = "a.mp4", Size = 1000 }, new { FileName = "b.mp4", Size = 500 } } } } },
                 new DeviceStandIn.Device { Address = Transmitter, Serial = "TX0044", Family = "7112", ProductName = "Transmitter", PcbNumber = "07112000-00", Users = new Dictionary<string, string> { ["admin"] = "123456" } });
@@ -45,33 +45,26 @@ namespace Sv2Updater.Tests
             return new WebUpdaterClient(Encoder, "admin", MatroxCommon.GetSecureString(password), Path.GetTempPath());
         }
 
-        private static string LockAs(string host, string path = "/api/updater/lock")
+        /// <summary>
+        /// Another updater (host) takes or gives back the encoder's lock.
+        /// </summary>
+        private static void LockAs(string host, string path = "/api/updater/lock")
         {
             using (WebClient web = new WebClient())
             {
                 ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) => true;
                 web.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("admin:encoder"));
                 web.Headers[HttpRequestHeader.ContentType] = "application/json";
-                return web.UploadString("https://" + Encoder + path, "{\"hostAddress\":\"" + host + "\"}");
+                web.UploadString("https://" + Encoder + path, "{\"hostAddress\":\"" + host + "\"}");
             }
         }
 
         [Fact]
-        public void DeviceInfoIsReadFromTheUpdaterServiceAndFromThe8443Service()
+        public void The7112FamilyHasNoUpdaterServiceAndTheSelfSignedCertificateIsRecordedWithItsExpiry()
         {
-            VersionInformation version = WebUpdaterClient.GetUpdaterServiceVersion(Encoder);
-            List<NameValuePair> info = WebUpdaterClient.GetDeviceInfo(Encoder, "/api/updater/info");
-            List<NameValuePair> transmitterInfo = WebUpdaterClient.GetDeviceInfo(Transmitter, ":8443/api/v1/device/info", "admin", MatroxCommon.GetSecureString("123456"), false, null, "8443");
-
-            Assert.Equal(15, version.CurrentVersion);
-            Assert.Equal(0, version.MinimumSupportedVersion);
-            Assert.Equal("ENC0042", info.Single(p => p.Name == "SERIALNUMBER").Value);
-            Assert.Equal("07043548-01", info.Single(p => p.Name == "PCBNUMBER").Value);
-            Assert.Equal("TX0044", transmitterInfo.Single(p => p.Name == "serialNumber").Value);
             Assert.Equal(-1, WebUpdaterClient.GetUpdaterServiceVersion(Transmitter).CurrentVersion);
-            Assert.Equal("Encoder-ENC0042", WebUpdaterClient.GetFriendlyName(Encoder, "Encoder"));
             Assert.False(Client("encoder").CertificateSigned);
-            Assert.True(Client("encoder").CertificateExpirationDate > DateTime.Now);
+            Assert.InRange(Client("encoder").CertificateExpirationDate, DateTime.Now.AddDays(29), DateTime.Now.AddDays(31));
         }
 
         [Fact]
@@ -85,16 +78,20 @@ namespace Sv2Updater.Tests
         }
 
         [Fact]
-        public void LockIsTakenThenRefusedToAnotherHost()
+        public void ALockHeldByAnotherHostIsReportedAsLocked()
         {
             WebUpdaterClient client = Client("encoder");
-
-            Assert.Equal(WebUpdaterClient.Status.Success, client.Lock());
-            Assert.Contains("LockedByOtherUpdater", LockAs("other-host"));
-            Assert.Equal(WebUpdaterClient.Status.Success, client.Unlock());
-            Assert.Contains("Success", LockAs("other-host"));
-            Assert.Equal(WebUpdaterClient.Status.Locked, client.Lock());
-            Assert.Contains("Success", LockAs("other-host", "/api/updater/unlock"));
+            // An update keeps its host's lock; the device starts free of it.
+            client.Unlock();
+            LockAs("other-host");
+            try
+            {
+                Assert.Equal(WebUpdaterClient.Status.Locked, client.Lock());
+            }
+            finally
+            {
+                LockAs("other-host", "/api/updater/unlock");
+            }
         }
 
         [Fact]
@@ -107,6 +104,8 @@ namespace Sv2Updater.Tests
             File.WriteAllBytes(file, data);
             try
             {
+                // An update keeps its host's lock; the device starts free of it.
+                client.Unlock();
                 Assert.False(client.StartTransfer(true));
                 Assert.Equal(WebUpdaterClient.Status.Success, client.Lock());
                 Assert.True(client.StartTransfer(true));

@@ -1,3 +1,4 @@
+using BrandingExtension;
 using log4net;
 using Renci.SshNet;
 using Renci.SshNet.Common;

@@ -89,7 +89,7 @@ namespace Sv2Updater.talmevel
             }
 
             string authorization = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(userName + ":" + password));
-            string answer = WebUpdaterClient.Exchange(verb, url, authorization, body, "application/json", null, null).Text;
+            string answer = WebUpdaterClient.Exchange(verb, url, authorization, body, "application/json", null).Text;
             return JsonConvert.DeserializeObject<TResponse>(answer);
         }
     }
