@@ -600,7 +600,7 @@ namespace Matrox
         public bool StartUpdateProcess(int flags, bool includeAllComponentFiles, bool useHttps)
         {
             bool started = false;
-            MatroxSv2FirmwareComponents.UpdatePackageContents package = ReadPackages().FirstOrDefault(IsPackageForDevice);
+            MatroxSv2FirmwareComponents.UpdatePackageContents package = FindPackage(GetDeviceInfo(Address, "/api/updater/info"));
 
             if (package != null && useHttps && Lock() == Status.Success && StartTransfer(true))
             {
@@ -634,7 +634,7 @@ namespace Matrox
         private Status CheckVersions()
         {
             List<NameValuePair> versions = GetDeviceInfo(Address, "/api/updater/info");
-            MatroxSv2FirmwareComponents.UpdatePackageContents package = ReadPackages().FirstOrDefault(IsPackageForDevice);
+            MatroxSv2FirmwareComponents.UpdatePackageContents package = FindPackage(versions);
             if (package == null || versions.Count == 0)
             {
                 return Status.Failed;
@@ -672,18 +672,17 @@ namespace Matrox
         }
 
         /// <summary>
-        /// A package is for the device when one of its product identifiers ("pcb" or
-        /// "pcb:subsysid") matches the device's PCB number (and subsystem ID).
+        /// The package of the source folder for the device whose info is given: one of its product
+        /// identifiers ("pcb" or "pcb:subsysid") matches the device's PCB number (and subsystem ID).
         /// </summary>
-        private bool IsPackageForDevice(MatroxSv2FirmwareComponents.UpdatePackageContents package)
+        private MatroxSv2FirmwareComponents.UpdatePackageContents FindPackage(List<NameValuePair> info)
         {
-            List<NameValuePair> info = GetDeviceInfo(Address, "/api/updater/info");
             ProductInformation product = new ProductInformation
             {
                 PcbNumber = info.Where(p => p.Name == "PCBNUMBER").Select(p => p.Value).FirstOrDefault(),
                 SubsysID = info.Where(p => p.Name == "SUBSYSID").Select(p => p.Value).FirstOrDefault() ?? string.Empty
             };
-            return package.ProductIdentifierList.Any(identifier => MatroxSv2FirmwareComponents.ProductMatches(identifier, product));
+            return ReadPackages().FirstOrDefault(package => package.ProductIdentifierList.Any(identifier => MatroxSv2FirmwareComponents.ProductMatches(identifier, product)));
         }
 
         private Status LockRequest(string path)

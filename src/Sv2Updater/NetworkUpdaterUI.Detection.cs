@@ -127,21 +127,7 @@ namespace Sv2Updater
                 IPAddress deviceAddress;
                 if (IPAddress.TryParse(new Uri(location).Host, out deviceAddress))
                 {
-                    DeviceLocater.Device device = new DeviceLocater.Device();
-                    if (deviceAddress.AddressFamily == AddressFamily.InterNetworkV6)
-                    {
-                        device.Location = DeviceLocater.Location.Network_IPv6;
-                        device.Address = "[" + deviceAddress + "]";
-                    }
-                    else
-                    {
-                        device.Location = DeviceLocater.Location.Network_IPv4;
-                        device.Address = deviceAddress.ToString();
-                    }
-
-                    device.SerialNumber = serialNumber;
-                    device.Type = DeviceLocater.DeviceType.UpnpDevice;
-                    device.cancelTokenSource = new CancellationTokenSource();
+                    DeviceLocater.Device device = UpnpMonitor.CreateDevice(deviceAddress, serialNumber, DeviceLocater.DeviceType.UpnpDevice);
                     new Thread(() => DeviceLocated(device, false)).Start();
                     break;
                 }

@@ -46,10 +46,6 @@ namespace Sv2Updater
             }
 
             UpdateInProgress = false;
-            this.Invoke(new MethodInvoker(() =>
-            {
-                SetControlVisible(progressBar, false);
-            }));
             UpdateControls();
         }
 
@@ -100,23 +96,17 @@ namespace Sv2Updater
             while (running)
             {
                 int count = GetDeviceControls(control => control.IsSelected).Count;
-
-                selectedDeviceCountLocker.EnterWriteLock();
-                bool changed = selectedDeviceCount != count || shownCount == -1;
-                selectedDeviceCount = count;
-                selectedDeviceCountLocker.ExitWriteLock();
-
                 if (count != shownCount)
                 {
                     shownCount = count;
+                    selectedDeviceCountLocker.EnterWriteLock();
+                    selectedDeviceCount = count;
+                    selectedDeviceCountLocker.ExitWriteLock();
+
                     this.Invoke(new MethodInvoker(() =>
                     {
                         SetLabelText(labelStatus, MatroxCommon.GetResourceString("LabelSelected") + ColonSpace + count);
                     }));
-                }
-
-                if (changed)
-                {
                     UpdateControls();
                 }
 

@@ -202,26 +202,7 @@ namespace Sv2Updater
                         {
                             Log.InfoFormat("[Discovery] Device found via UPnP: SN<{0}> at {1}.", deviceSerialNumber, deviceAddress);
 
-                            deviceInformation = new DeviceLocater.Device();
-                            string deviceAddressAsString = string.Empty;
-                            switch (deviceAddress.AddressFamily)
-                            {
-                                case System.Net.Sockets.AddressFamily.InterNetwork:
-                                    deviceInformation.Location = DeviceLocater.Location.Network_IPv4;
-                                    deviceAddressAsString = deviceAddress.ToString();
-                                    break;
-                                case System.Net.Sockets.AddressFamily.InterNetworkV6:
-                                    deviceInformation.Location = DeviceLocater.Location.Network_IPv6;
-                                    // The Replace wraps the whole text in brackets, so "fe80::1"
-                                    // becomes "[fe80::1]", the form needed when the host goes into
-                                    // a URI.
-                                    deviceAddressAsString = deviceAddress.ToString().Replace(deviceAddress.ToString(), "[" + deviceAddress.ToString() + "]");
-                                    break;
-                            }
-                            deviceInformation.SerialNumber = deviceSerialNumber;
-                            deviceInformation.Address = deviceAddressAsString;
-                            deviceInformation.Type = deviceType;
-                            deviceInformation.cancelTokenSource = new System.Threading.CancellationTokenSource();
+                            deviceInformation = CreateDevice(deviceAddress, deviceSerialNumber, deviceType);
                             // The callback runs on a new thread so the UPnP callback thread does
                             // not block.
                             Thread t = new Thread(delegate () { deviceFoundDelegate.Invoke(deviceInformation, false); });
@@ -238,6 +219,35 @@ namespace Sv2Updater
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// The device found at deviceAddress as detection takes it: an IPv6 address in brackets,
+        /// and a token source of its own to cancel its detection.
+        /// </summary>
+        internal static DeviceLocater.Device CreateDevice(System.Net.IPAddress deviceAddress, string deviceSerialNumber, DeviceLocater.DeviceType deviceType)
+        {
+            DeviceLocater.Device deviceInformation = new DeviceLocater.Device();
+            string deviceAddressAsString = string.Empty;
+            switch (deviceAddress.AddressFamily)
+            {
+                case System.Net.Sockets.AddressFamily.InterNetwork:
+                    deviceInformation.Location = DeviceLocater.Location.Network_IPv4;
+                    deviceAddressAsString = deviceAddress.ToString();
+                    break;
+                case System.Net.Sockets.AddressFamily.InterNetworkV6:
+                    deviceInformation.Location = DeviceLocater.Location.Network_IPv6;
+                    // The Replace wraps the whole text in brackets, so "fe80::1"
+                    // becomes "[fe80::1]", the form needed when the host goes into
+                    // a URI.
+                    deviceAddressAsString = deviceAddress.ToString().Replace(deviceAddress.ToString(), "[" + deviceAddress.ToString() + "]");
+                    break;
+            }
+            deviceInformation.SerialNumber = deviceSerialNumber;
+            deviceInformation.Address = deviceAddressAsString;
+            deviceInformation.Type = deviceType;
+            deviceInformation.cancelTokenSource = new System.Threading.CancellationTokenSource();
+            return deviceInformation;
         }
 
         public void DeviceRemoved(int searchID, string uniqueDeviceName)

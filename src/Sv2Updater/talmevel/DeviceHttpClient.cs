@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using Matrox;
@@ -72,8 +71,7 @@ namespace Sv2Updater.talmevel
         {
             RouteAttribute route = request.GetType().GetCustomAttribute<RouteAttribute>();
             string verb = route.Verbs.Split(',')[0].Trim();
-            string host = address.AddressFamily == AddressFamily.InterNetworkV6 ? "[" + address + "]" : address.ToString();
-            string url = "https://" + host + route.Path;
+            string url = "https://" + MatroxSv2NetworkDevice.FixIPv6Address(address.ToString()) + route.Path;
             byte[] body = null;
 
             if (verb == "GET")
