@@ -53,7 +53,7 @@ namespace Sv2Updater
             Dictionary<string, string> settings = new Dictionary<string, string>(brandConfiguration);
             string token;
             settings.TryGetValue("token", out token);
-            foreach (string connectionKey in new[] { "address", "username", "password", "token" })
+            foreach (string connectionKey in new[] { "address", "serialnumber", "username", "password", "token" })
             {
                 settings.Remove(connectionKey);
             }

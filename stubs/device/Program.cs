@@ -472,7 +472,7 @@ namespace DeviceStandIn
                 {
                     tokens[token] = user;
                 }
-                return Reply.Object(new JsonObject { ["user"] = user, ["token"] = token });
+                return Reply.Json(new JsonObject { ["user"] = user, ["token"] = token });
             }
 
             string authenticated = Authenticate(request);
@@ -501,9 +501,9 @@ namespace DeviceStandIn
                         {
                             info[item.Key] = item.Value;
                         }
-                        return Reply.Object(Values(info));
+                        return Reply.Json(Values(info));
                     case "GET /api/v1/system/user":
-                        return Reply.Object(new JsonObject { ["user"] = authenticated });
+                        return Reply.Json(new JsonObject { ["user"] = authenticated });
                     case "POST /api/v1/system/branding":
                         return SetBranding(body);
                     default:
@@ -519,13 +519,11 @@ namespace DeviceStandIn
 
         private Reply SetBranding(byte[] body)
         {
-            // The connection keys of the branding dictionary (address, credentials) are not kept.
-            string[] connectionKeys = { "address", "serialnumber", "username", "password", "token" };
-            foreach (KeyValuePair<string, JsonNode> item in Body(body).Where(i => !connectionKeys.Contains(i.Key.ToLowerInvariant())))
+            foreach (KeyValuePair<string, JsonNode> item in Body(body))
             {
                 branding[item.Key.ToLowerInvariant()] = item.Value?.ToString();
             }
-            return Reply.Object(new JsonObject { ["status"] = "Success" });
+            return Reply.Success();
         }
 
         /// <summary>
@@ -549,11 +547,11 @@ namespace DeviceStandIn
             switch (route)
             {
                 case "GET /api/updater/version":
-                    return Reply.Object(new JsonObject { ["currentVersion"] = settings.ServiceVersion, ["minimumSupportedVersion"] = settings.MinimumSupportedVersion });
+                    return Reply.Json(new JsonObject { ["currentVersion"] = settings.ServiceVersion, ["minimumSupportedVersion"] = settings.MinimumSupportedVersion });
                 case "GET /api/updater/info":
                     lock (gate)
                     {
-                        return Reply.Object(Values(Info()));
+                        return Reply.Json(Values(Info()));
                     }
                 case "GET /api/updater/network/interfaces":
                     lock (gate)
@@ -574,48 +572,48 @@ namespace DeviceStandIn
                 switch (route)
                 {
                     case "GET /api/users/user/access":
-                        return Reply.Object(new JsonObject { ["UserName"] = user, ["IsAdmin"] = settings.Admins?.Contains(user) ?? true, ["IsDefaultAdmin"] = factoryUsers.TryGetValue(user, out string factoryPassword) && factoryPassword == settings.Users[user] });
+                        return Reply.Json(new JsonObject { ["UserName"] = user, ["IsAdmin"] = settings.Admins?.Contains(user) ?? true, ["IsDefaultAdmin"] = factoryUsers.TryGetValue(user, out string factoryPassword) && factoryPassword == settings.Users[user] });
                     case "POST /api/updater/lock":
                         string host = (string)Body(body)["hostAddress"];
                         if (updateRunning)
                         {
-                            return Reply.Object(new JsonObject { ["status"] = "UpdateInProgress" });
+                            return Reply.Json(new JsonObject { ["status"] = "UpdateInProgress" });
                         }
                         if (lockOwner != null && lockOwner != host)
                         {
-                            return Reply.Object(new JsonObject { ["status"] = "LockedByOtherUpdater", ["owner"] = lockOwner });
+                            return Reply.Json(new JsonObject { ["status"] = "LockedByOtherUpdater", ["owner"] = lockOwner });
                         }
                         lockOwner = host;
                         lockRemote = remote;
-                        return Reply.Object(new JsonObject { ["status"] = "Success" });
+                        return Reply.Success();
                     case "POST /api/updater/unlock":
                         if (lockOwner != null && lockOwner != (string)Body(body)["hostAddress"])
                         {
-                            return Reply.Object(new JsonObject { ["status"] = "LockedByOtherUpdater", ["owner"] = lockOwner });
+                            return Reply.Json(new JsonObject { ["status"] = "LockedByOtherUpdater", ["owner"] = lockOwner });
                         }
                         lockOwner = null;
                         lockRemote = null;
-                        return Reply.Object(new JsonObject { ["status"] = "Success" });
+                        return Reply.Success();
                     case "POST /api/updater/transfer":
                         if (lockRemote != remote || updateRunning)
                         {
                             return Reply.Status(409, "The device is not locked by this host, or an update is running.");
                         }
                         transferOpen = true;
-                        return Reply.Object(new JsonObject { ["status"] = "Success", ["https"] = (bool?)Body(body)["https"] ?? true });
+                        return Reply.Json(new JsonObject { ["status"] = "Success", ["https"] = (bool?)Body(body)["https"] ?? true });
                     case "POST /api/updater/files":
                         return ReceiveFile(name, long.Parse(request.Query["offset"].ToString() is string o && o.Length > 0 ? o : "0"), body, remote);
                     case "GET /api/updater/files/md5":
-                        return Reply.Object(new JsonObject { ["name"] = name, ["md5"] = files.TryGetValue(name ?? string.Empty, out MemoryStream file) ? Convert.ToHexString(MD5.HashData(file.ToArray())).ToLowerInvariant() : string.Empty });
+                        return Reply.Json(new JsonObject { ["name"] = name, ["md5"] = files.TryGetValue(name ?? string.Empty, out MemoryStream file) ? Convert.ToHexString(MD5.HashData(file.ToArray())).ToLowerInvariant() : string.Empty });
                     case "GET /api/updater/files/size":
-                        return Reply.Object(new JsonObject { ["name"] = name, ["size"] = copied.TryGetValue(name ?? string.Empty, out long size) ? size : 0 });
+                        return Reply.Json(new JsonObject { ["name"] = name, ["size"] = copied.TryGetValue(name ?? string.Empty, out long size) ? size : 0 });
                     case "POST /api/updater/update":
                         return StartUpdate((int?)Body(body)["flags"] ?? 0, remote);
                     case "GET /api/updater/update":
-                        return Reply.Object(new JsonObject { ["running"] = updateRunning, ["result"] = updateResult });
+                        return Reply.Json(new JsonObject { ["running"] = updateRunning, ["result"] = updateResult });
                     case "GET /api/updater/log":
                         IEnumerable<string> lines = request.Query["full"] == "true" ? systemLog.Concat(updateLog) : updateLog;
-                        return Reply.Object(new JsonObject { ["lines"] = new JsonArray(lines.Select(l => (JsonNode)l).ToArray()) });
+                        return Reply.Json(new JsonObject { ["lines"] = new JsonArray(lines.Select(l => (JsonNode)l).ToArray()) });
                     case "POST /api/updater/reboot":
                         JsonObject reboot = Body(body);
                         if (updateRunning && !((bool?)reboot["force"] ?? false))
@@ -624,43 +622,43 @@ namespace DeviceStandIn
                         }
                         return Reboot((bool?)reboot["maintenance"] ?? false);
                     case "GET /api/updater/bootpath":
-                        return Reply.Object(new JsonObject { ["bootPath"] = settings.DevicePath + (maintenanceMode ? "p2" : "p3") });
+                        return Reply.Json(new JsonObject { ["bootPath"] = settings.DevicePath + (maintenanceMode ? "p2" : "p3") });
                     case "POST /api/updater/reset":
                         ResetConfiguration();
                         return Reboot(false);
                     case "GET /api/updater/network/mode":
-                        return Reply.Object(new JsonObject { ["bonding"] = settings.Bonding, ["operationalMode"] = settings.OperationalMode });
+                        return Reply.Json(new JsonObject { ["bonding"] = settings.Bonding, ["operationalMode"] = settings.OperationalMode });
                     case "POST /api/updater/network/ipv4":
                         return SetNetwork(Body(body));
                     case "GET /api/updater/talmevel/configuration":
                         return talmevelConfiguration == null ? Reply.Status(404) : Reply.Json(JsonNode.Parse(talmevelConfiguration));
                     case "GET /api/updater/talmevel/state":
-                        return Reply.Object(new JsonObject { ["recording"] = settings.RecordingState == "Recording" });
+                        return Reply.Json(new JsonObject { ["recording"] = settings.RecordingState == "Recording" });
                     case "GET /api/updater/logs":
                         return DebugLogs();
                     case "DELETE /api/updater/logs":
                         systemLog.Clear();
                         updateLog.Clear();
-                        return Reply.Object(new JsonObject { ["status"] = "Success" });
+                        return Reply.Success();
                     case "POST /api/updater/ssd/format":
                         if (!settings.Recorder)
                         {
                             return Reply.Status(404);
                         }
                         sessions.Clear();
-                        return Reply.Object(new JsonObject { ["status"] = "Success" });
+                        return Reply.Success();
                     case "POST /api/updater/request":
                         if (body.Length == 0)
                         {
                             return Reply.Status(400, "Empty request.");
                         }
                         remoteDebuggingRequest = Convert.ToHexString(MD5.HashData(body)).ToLowerInvariant();
-                        return Reply.Object(new JsonObject { ["status"] = "Success", ["request"] = remoteDebuggingRequest });
+                        return Reply.Json(new JsonObject { ["status"] = "Success", ["request"] = remoteDebuggingRequest });
                     case "POST /api/updater/branding":
                         return SetBranding(body);
                     case "POST /api/updater/power":
                         power = Body(body);
-                        return Reply.Object(new JsonObject { ["status"] = "Success" });
+                        return Reply.Success();
                     default:
                         return Reply.Status(404);
                 }
@@ -730,7 +728,7 @@ namespace DeviceStandIn
                 return Reply.Status(409, "The offset does not follow the bytes received.");
             }
             file.Write(body);
-            return Reply.Object(new JsonObject { ["name"] = name, ["size"] = file.Length });
+            return Reply.Json(new JsonObject { ["name"] = name, ["size"] = file.Length });
         }
 
         /// <summary>
@@ -812,7 +810,7 @@ namespace DeviceStandIn
             transferOpen = false;
             Dictionary<string, byte[]> received = files.ToDictionary(f => f.Key, f => f.Value.ToArray());
             _ = Task.Run(() => RunUpdate(flags, package, received));
-            return Reply.Object(new JsonObject { ["status"] = "Success" });
+            return Reply.Success();
         }
 
         private void RunUpdate(int flags, List<PackageComponent> package, Dictionary<string, byte[]> received)
@@ -936,7 +934,7 @@ namespace DeviceStandIn
 
         private Reply Reboot(bool maintenance)
         {
-            return Reply.Object(new JsonObject { ["status"] = "Success" }, () => RebootAsync(maintenance));
+            return Reply.Success(() => RebootAsync(maintenance));
         }
 
         /// <summary>
@@ -974,7 +972,7 @@ namespace DeviceStandIn
             {
                 networkInterface.Method = "dhcp";
                 networkInterface.Gateway = string.Empty;
-                return Reply.Object(new JsonObject { ["status"] = "Success" });
+                return Reply.Success();
             }
 
             string[] servers = ((string)change["nameservers"] ?? string.Empty).Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -1000,7 +998,7 @@ namespace DeviceStandIn
             {
                 apply();
             }
-            return Reply.Object(new JsonObject { ["status"] = "Success" }, !move ? null : async () =>
+            return Reply.Json(new JsonObject { ["status"] = "Success" }, !move ? null : async () =>
             {
                 await StopAsync();
                 lock (gate)
@@ -1045,14 +1043,14 @@ namespace DeviceStandIn
                 switch (request.Method + " " + path.Substring("/api/recorder/v1".Length))
                 {
                     case "GET /information":
-                        return Reply.Object(new JsonObject { ["DeviceName"] = Name, ["FirmwareVersion"] = settings.Versions.Values.FirstOrDefault(), ["HardwareVersion"] = settings.PcbNumber, ["DeviceSerialNumber"] = settings.Serial });
+                        return Reply.Json(new JsonObject { ["DeviceName"] = Name, ["FirmwareVersion"] = settings.Versions.Values.FirstOrDefault(), ["HardwareVersion"] = settings.PcbNumber, ["DeviceSerialNumber"] = settings.Serial });
                     case "GET /status":
-                        return Reply.Object(Status(configuration));
+                        return Reply.Json(Status(configuration));
                     case "GET /ssd/sessions":
-                        return Reply.Object(new JsonObject { ["Sessions"] = new JsonArray(sessions.Select(Session).ToArray()) });
+                        return Reply.Json(new JsonObject { ["Sessions"] = new JsonArray(sessions.Select(Session).ToArray()) });
                     case "GET /uploadjournal":
                         int last = int.TryParse(request.Query["LastJournalEntryNumber"], out int number) ? number : 0;
-                        return Reply.Object(new JsonObject
+                        return Reply.Json(new JsonObject
                         {
                             ["UploadJournalEntries"] = new JsonArray(settings.UploadJournal.Skip(last).Select((e, index) =>
                             {
@@ -1063,9 +1061,9 @@ namespace DeviceStandIn
                             ["LastJournalEntryNumber"] = settings.UploadJournal.Count,
                         });
                     case "GET /inputs":
-                        return Reply.Object(settings.Inputs);
+                        return Reply.Json(settings.Inputs);
                     case "GET /outputs":
-                        return Reply.Object(settings.Outputs);
+                        return Reply.Json(settings.Outputs);
                     case "GET /proxystreams":
                         JsonObject options = configuration?["ProxyStreamOptions"] as JsonObject;
                         JsonArray uris = new JsonArray();
@@ -1075,7 +1073,7 @@ namespace DeviceStandIn
                             uris.Add(new JsonObject { ["IsPrimary"] = true, ["Uri"] = $"rtsp://{Address}:{rtspPort}/primary" });
                             uris.Add(new JsonObject { ["IsPrimary"] = false, ["Uri"] = $"rtsp://{Address}:{rtspPort}/secondary" });
                         }
-                        return Reply.Object(new JsonObject { ["RtspStreams"] = new JsonObject { ["Uris"] = uris } });
+                        return Reply.Json(new JsonObject { ["RtspStreams"] = new JsonObject { ["Uris"] = uris } });
                     default:
                         return Reply.Status(404);
                 }
@@ -1154,14 +1152,14 @@ namespace DeviceStandIn
             return new Reply { Code = code, Body = Encoding.UTF8.GetBytes(new JsonObject { ["error"] = message ?? ((HttpStatusCode)code).ToString() }.ToJsonString()) };
         }
 
-        public static Reply Object(JsonObject value, Func<Task> after = null)
+        public static Reply Json(JsonNode value, Func<Task> after = null)
         {
             return new Reply { Body = Encoding.UTF8.GetBytes(value.ToJsonString()), After = after };
         }
 
-        public static Reply Json(JsonNode value)
+        public static Reply Success(Func<Task> after = null)
         {
-            return new Reply { Body = Encoding.UTF8.GetBytes(value.ToJsonString()) };
+            return Json(new JsonObject { ["status"] = "Success" }, after);
         }
 
         public static Reply Xml(string value)

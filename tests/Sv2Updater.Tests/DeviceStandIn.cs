@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.Sockets;
-using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 
@@ -69,7 +67,7 @@ namespace Sv2Updater.Tests
         }
 
         /// <summary>
-        /// Starts the devices and waits (up to 60 s) until each answers on port 443 or 8443.
+        /// Starts the devices and waits until the stand-in says they are ready.
         /// </summary>
         public static DeviceStandIn Start(params Device[] devices)
         {
@@ -78,8 +76,8 @@ namespace Sv2Updater.Tests
 
         /// <summary>
         /// Starts the devices inside a network namespace (ip netns exec), where automatic search may
-        /// multicast, or on this machine's loopback when networkNamespace is null; in a namespace it
-        /// waits until the stand-in says it is ready.
+        /// multicast, or on this machine's loopback when networkNamespace is null, and waits until
+        /// the stand-in says they are ready.
         /// </summary>
         public static DeviceStandIn StartIn(string networkNamespace, params Device[] devices)
         {
@@ -101,49 +99,12 @@ namespace Sv2Updater.Tests
             process.StandardInput.Close();
             DeviceStandIn standIn = new DeviceStandIn(process);
 
-            if (networkNamespace != null)
+            if (process.StandardOutput.ReadLine() == "ready")
             {
-                if (process.StandardOutput.ReadLine() == "ready")
-                {
-                    return standIn;
-                }
-
-                throw standIn.Failure("The device stand-in did not start in " + networkNamespace);
+                return standIn;
             }
 
-            DateTime limit = DateTime.Now.AddSeconds(60);
-            foreach (Device device in devices)
-            {
-                while (!Answers(device.Address, device.Family == "7112" ? 8443 : 443))
-                {
-                    if (process.HasExited || DateTime.Now > limit)
-                    {
-                        throw standIn.Failure("The device stand-in did not start");
-                    }
-
-                    Thread.Sleep(100);
-                }
-            }
-
-            return standIn;
-        }
-
-        /// <summary>
-        /// True when something listens at address:port.
-        /// </summary>
-        public static bool Answers(string address, int port)
-        {
-            try
-            {
-                using (TcpClient client = new TcpClient())
-                {
-                    return client.ConnectAsync(address, port).Wait(1000) && client.Connected;
-                }
-            }
-            catch (Exception)
-            {
-                return false;
-            }
+            throw standIn.Failure("The device stand-in did not start" + (networkNamespace == null ? string.Empty : " in " + networkNamespace));
         }
 
         /// <summary>
@@ -180,17 +141,10 @@ namespace Sv2Updater.Tests
         }
 
         /// <summary>
-        /// Device.dll beside the tests (built there through the test project's reference), or in
-        /// stubs/device's own output.
+        /// Device.dll in stubs/device's own output, which the test project's reference builds.
         /// </summary>
         private static string FindStandIn()
         {
-            string beside = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Device.dll");
-            if (File.Exists(beside) && File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Device.runtimeconfig.json")))
-            {
-                return beside;
-            }
-
             for (DirectoryInfo folder = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); folder != null; folder = folder.Parent)
             {
                 string output = Path.Combine(folder.FullName, "stubs", "device", "bin");

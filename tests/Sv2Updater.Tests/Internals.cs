@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
+using System.Runtime.Serialization;
 
 namespace Sv2Updater.Tests
 {
@@ -25,6 +26,22 @@ namespace Sv2Updater.Tests
                 ExceptionDispatchInfo.Capture(e.InnerException).Throw();
                 throw;
             }
+        }
+
+        public static void SetField(object target, string name, object value)
+        {
+            target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+        }
+
+        /// <summary>
+        /// A main window made without running its constructor, which needs the program's own exe
+        /// (Assembly.GetEntryAssembly), and never finalized.
+        /// </summary>
+        public static NetworkUpdaterUI Window()
+        {
+            NetworkUpdaterUI window = (NetworkUpdaterUI)FormatterServices.GetUninitializedObject(typeof(NetworkUpdaterUI));
+            GC.SuppressFinalize(window);
+            return window;
         }
     }
 }

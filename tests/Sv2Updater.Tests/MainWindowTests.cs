@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Runtime.Serialization;
 using System.Windows.Forms;
 using Matrox;
 using Xunit;
@@ -318,12 +317,11 @@ namespace Sv2Updater.Tests
         [Fact]
         public void AnUnsignedPackageIsRejectedAsCorrupted()
         {
-            NetworkUpdaterUI window = (NetworkUpdaterUI)FormatterServices.GetUninitializedObject(typeof(NetworkUpdaterUI));
-            GC.SuppressFinalize(window);
+            NetworkUpdaterUI window = Internals.Window();
             string folder = Path.Combine(Path.GetTempPath(), "MainWindowTests-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(folder);
             File.WriteAllText(folder + "unsigned.contents.xml", EncoderPackage);
-            SetField(window, "componentReader", new MatroxSv2FirmwareComponents());
+            Internals.SetField(window, "componentReader", new MatroxSv2FirmwareComponents());
             window.SourceFolder = folder;
 
             try
@@ -344,12 +342,11 @@ namespace Sv2Updater.Tests
         [Fact]
         public void ProgressReportLogsToTheKeysFileWithTheDevicesTime()
         {
-            NetworkUpdaterUI window = (NetworkUpdaterUI)FormatterServices.GetUninitializedObject(typeof(NetworkUpdaterUI));
-            GC.SuppressFinalize(window);
+            NetworkUpdaterUI window = Internals.Window();
             ListBox log = new ListBox();
             IntPtr handle = log.Handle;
-            SetField(window, "listBoxLog", log);
-            SetField(window, "progressTracker", new ProgressTracker(new ProgressBar(), new FlowLayoutPanel(), null, window));
+            Internals.SetField(window, "listBoxLog", log);
+            Internals.SetField(window, "progressTracker", new ProgressTracker(new ProgressBar(), new FlowLayoutPanel(), null, window));
             string key = "MainWindowTests-" + Guid.NewGuid().ToString("N");
             string missingDeviceLog = MatroxCommon.GetResourceString("DeviceNotDetected");
 
@@ -412,11 +409,6 @@ namespace Sv2Updater.Tests
             {
                 ip.WaitForExit();
             }
-        }
-
-        private static void SetField(object target, string name, object value)
-        {
-            target.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
         }
     }
 }

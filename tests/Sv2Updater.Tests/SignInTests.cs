@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.Serialization;
 using Matrox;
 using Xunit;
 
@@ -33,15 +32,12 @@ namespace Sv2Updater.Tests
             public readonly DeviceStandIn StandIn = DeviceStandIn.Start(Device("127.0.5.2", null), Device("127.0.5.3", null), Device("127.0.5.4", null), Device("127.0.5.5", "7112"));
 
             /// <summary>
-            /// The parent window hands the authenticators its host address and package folder only. Its
-            /// constructor needs the program's own exe (Assembly.GetEntryAssembly), which a test host is not,
-            /// so it is made without running the constructor, and never finalized.
+            /// The parent window hands the authenticators its host address and package folder only.
             /// </summary>
-            public readonly NetworkUpdaterUI Window = (NetworkUpdaterUI)FormatterServices.GetUninitializedObject(typeof(NetworkUpdaterUI));
+            public readonly NetworkUpdaterUI Window = Internals.Window();
 
             public Devices()
             {
-                GC.SuppressFinalize(Window);
                 Window.SourceFolder = AppDomain.CurrentDomain.BaseDirectory;
             }
 

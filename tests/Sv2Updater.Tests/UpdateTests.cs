@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.Serialization;
 using System.Windows.Forms;
 using Matrox;
 using Xunit;
@@ -22,9 +21,9 @@ namespace Sv2Updater.Tests
         [Fact]
         public void DowngradeIsFoundOnlyForASelectedDeviceNewerThanItsPackage()
         {
-            NetworkUpdaterUI window = Window();
+            NetworkUpdaterUI window = Internals.Window();
             FlowLayoutPanel list = new FlowLayoutPanel();
-            SetField(window, "flowLayoutPanelDeviceList", list);
+            Internals.SetField(window, "flowLayoutPanelDeviceList", list);
             Func<bool> downgrade = () => (bool)Internals.Call(window, "VerifySelectedDevicesDowngrade");
 
             list.Controls.Add(Row("SN1", true, "1.00.00.001"));
@@ -45,13 +44,13 @@ namespace Sv2Updater.Tests
         public void BrandingSendsTheOemSettingsAndThePowerOptionsToTheDevice()
         {
             const string address = "127.0.23.2";
-            NetworkUpdaterUI window = Window();
+            NetworkUpdaterUI window = Internals.Window();
             typeof(NetworkUpdaterUI).GetProperty("Resources").SetValue(window, MatroxCommon.ResourceManager);
-            SetField(window, "CheckBoxResetConfiguration", new CheckBox());
-            SetField(window, "progressTracker", new ProgressTracker(new ProgressBar(), new FlowLayoutPanel(), null, window));
-            SetField(window, "setPowerWol", true);
-            SetField(window, "setPowerPbde", false);
-            SetField(window, "setPowerOnBehavior", Enum.Parse(typeof(NetworkUpdaterUI).GetField("setPowerOnBehavior", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).FieldType, "LastState"));
+            Internals.SetField(window, "CheckBoxResetConfiguration", new CheckBox());
+            Internals.SetField(window, "progressTracker", new ProgressTracker(new ProgressBar(), new FlowLayoutPanel(), null, window));
+            Internals.SetField(window, "setPowerWol", true);
+            Internals.SetField(window, "setPowerPbde", false);
+            Internals.SetField(window, "setPowerOnBehavior", Enum.Parse(typeof(NetworkUpdaterUI).GetField("setPowerOnBehavior", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).FieldType, "LastState"));
 
             MatroxSv2FirmwareComponents.UpdatePackageContents package = new MatroxSv2FirmwareComponents.UpdatePackageContents
             {
@@ -83,13 +82,6 @@ namespace Sv2Updater.Tests
             }
         }
 
-        private static NetworkUpdaterUI Window()
-        {
-            NetworkUpdaterUI window = (NetworkUpdaterUI)FormatterServices.GetUninitializedObject(typeof(NetworkUpdaterUI));
-            GC.SuppressFinalize(window);
-            return window;
-        }
-
         /// <summary>
         /// A device row for the package version 1.00.00.002.
         /// </summary>
@@ -100,11 +92,6 @@ namespace Sv2Updater.Tests
                 Version = version,
                 FileContents = new MatroxSv2FirmwareComponents.UpdatePackageContents { Version = "1.00.00.002" },
             };
-        }
-
-        private static void SetField(object target, string name, object value)
-        {
-            target.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
         }
     }
 }

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
-using System.Text;
 using System.Threading;
 using Matrox;
 using MelvaDex.Net.MatroxRESTAPI.Types;
@@ -50,13 +49,7 @@ namespace Sv2Updater.Tests
         /// </summary>
         private static void LockAs(string host, string path = "/api/updater/lock")
         {
-            using (WebClient web = new WebClient())
-            {
-                ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) => true;
-                web.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("admin:encoder"));
-                web.Headers[HttpRequestHeader.ContentType] = "application/json";
-                web.UploadString("https://" + Encoder + path, "{\"hostAddress\":\"" + host + "\"}");
-            }
+            global::BrandingExtension.DeviceRequest.Post("https://" + Encoder + path, "{\"hostAddress\":\"" + host + "\"}", "admin", "encoder", null);
         }
 
         [Fact]
