@@ -17,6 +17,7 @@ cat > "$out/encoder.template.xml" <<'XML'
 <?xml version="1.0" encoding="utf-8"?>
 <UpdatePackageContents>
   <Version>1.00.00.002</Version>
+  <DevicePath>/dev/mmcblk0</DevicePath>
   <PasswordProtected>Full</PasswordProtected>
   <UpnpIdentifier>Sv2UpnpDevice:1</UpnpIdentifier>
   <ProductIdentifierList><string>07043548:2017</string></ProductIdentifierList>

@@ -510,6 +510,14 @@ namespace Matrox
         }
 
         /// <summary>
+        /// Gives the device the recorder configuration that GetTalmevelConfiguration reads.
+        /// </summary>
+        public Status SetTalmevelConfiguration(TalmevelConfiguration configuration)
+        {
+            return Send("POST", "/api/updater/talmevel/configuration", Encoding.UTF8.GetBytes(configuration.Serialize()));
+        }
+
+        /// <summary>
         /// True while the recorder is recording.
         /// </summary>
         public bool GetTalmevelState()

@@ -376,7 +376,6 @@ namespace Sv2Updater
             // 
             this.ButtonOK.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
             this.ButtonOK.BackColor = System.Drawing.SystemColors.ControlLight;
-            this.ButtonOK.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.ButtonOK.Font = new System.Drawing.Font("Segoe UI", 10F);
             this.ButtonOK.Location = new System.Drawing.Point(946, 689);
             this.ButtonOK.Name = "ButtonOK";

@@ -817,11 +817,12 @@ namespace Sv2Updater
             if (ValidateForm())
             {
                 UpdateConfigurationWithForm();
+                DialogResult = DialogResult.OK;
             }
             else
             {
-                // ButtonOK carries DialogResult.OK from the designer. Resetting to None keeps the
-                // dialog open after a failed check.
+                // ButtonOK carries no DialogResult (Mono closes a modal form as soon as the button
+                // sets one), so the dialog stays open after a failed check.
                 DialogResult = DialogResult.None;
             }
         }

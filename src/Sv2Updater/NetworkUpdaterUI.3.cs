@@ -283,7 +283,7 @@ namespace Sv2Updater
                     allTaskComplete = true;
                     foreach (Tuple<Task,CancellationTokenSource> taskTuple in taskList)
                     {
-                        if (taskTuple.Item1.Status == TaskStatus.Running)
+                        if (!taskTuple.Item1.IsCompleted)
                         {
                             if (!deviceDetectionRunning)
                             {

@@ -909,7 +909,7 @@ namespace Sv2Updater
 													} // end if
 													else
 													{
-														if (updaterControlsAccounts || dockerFile != null)
+														if (updaterControlsAccounts || !string.IsNullOrEmpty(dockerFile))
 														{
 															DeviceProgressIndicatorControl selectedItem = progressTracker.GetItemByAddress(networkDevice.NetworkAddress);
 															selected = SelectForConfigure(selectedItem, true);

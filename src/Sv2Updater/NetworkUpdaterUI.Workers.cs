@@ -40,6 +40,12 @@ namespace Sv2Updater
             updateThreads.ForEach(thread => thread.Start());
             updateThreads.ForEach(thread => thread.Join());
 
+            // The configuration has been applied once every device has it (OnFormClosing).
+            if (selectedControls.All(control => !control.UpdateError))
+            {
+                talmevelConfigurationChanged = false;
+            }
+
             if (launchUpnpDuringUpdate)
             {
                 StopUpnpDetection();
@@ -52,23 +58,32 @@ namespace Sv2Updater
         /// <summary>
         /// Updates one device. With Deploy locally checked, a device with the updater web service
         /// runs the update itself from the transferred package (DeployLocalFirmwareUpdate);
-        /// otherwise the update is driven from here (PerformUpdate). With DevMode.dll beside the
-        /// program, the developer-mode configuration follows a successful update.
+        /// otherwise the update is driven from here (PerformUpdate). A device that requires only
+        /// its configuration gets no package. In account mode, the configuration of the options
+        /// (ConfigurationUI) follows; with DevMode.dll beside the program, the developer-mode
+        /// configuration follows a successful update.
         /// </summary>
         private void UpdateDevice(DeviceProgressIndicatorControl control)
         {
+            bool configurationOnly = control.Status == DeviceProgressIndicatorControl.UpdateStatus.RequiresConfiguration;
             control.Status = DeviceProgressIndicatorControl.UpdateStatus.Updating;
             control.UpdateError = false;
             try
             {
-                if (deployLocally && control.Device.Authenticator?.UpdaterClient != null)
+                if (!configurationOnly && deployLocally && control.Device.Authenticator?.UpdaterClient != null)
                 {
                     DeployLocalFirmwareUpdate(control);
                 }
-                else
+                else if (!configurationOnly)
                 {
                     UpdateReturnState state = control.Device.PerformUpdate(control.FileContents, updateParameters);
                     control.UpdateError = state == UpdateReturnState.AbortedComponentUpdateFailed || state == UpdateReturnState.ErrorCommunicationFailed;
+                }
+
+                if (!control.UpdateError && updaterControlsAccounts)
+                {
+                    control.UpdateError = control.Device.Authenticator.UpdaterClient.SetTalmevelConfiguration(configurationUI.CurrentConfiguration) != WebUpdaterClient.Status.Success;
+                    ProgressReport(control.UpdateError ? -100 : 100, control.Identifier + ColonSpace + (control.UpdateError ? UpdateFailed : MatroxCommon.GetResourceString("MessageConfigurationUpdated")));
                 }
 
                 if (!control.UpdateError && File.Exists("DevMode.dll") && !(control.Device is MatroxGarvevikLegacyDevice) && !(control.Device is Matrox7112Device))
@@ -116,9 +131,11 @@ namespace Sv2Updater
 
         /// <summary>
         /// Carries out the add= switch: searches as the Search button does (the addresses given,
-        /// or automatic search for add=upnp). With g or silent it then updates the selected devices
-        /// as the Update button does and ends the program: 0 when all went well, else
-        /// ExitCodeUpdateFailed. A device not found has already ended it with 19 (DeviceLocatedEx).
+        /// or automatic search for add=upnp; with search, it ends the program with 0 once every
+        /// device listed was detected, as the address search does). With g or silent it then updates
+        /// the selected devices as the Update button does and ends the program: 0 when all went
+        /// well, else ExitCodeUpdateFailed (a device not updated, not signed in or locked). A device
+        /// not found has already ended it with 19 (DeviceLocatedEx).
         /// </summary>
         private void backgroundWorkerAutomaticallyStart_DoWork(object sender, DoWorkEventArgs e)
         {
@@ -132,6 +149,10 @@ namespace Sv2Updater
                 Thread.Sleep(AutomaticSearchTime);
                 WaitWhile(() => currentThreadUsage > 0);
                 StopUpnpDetection();
+                if (performSearchOnly && detectedDeviceCount == flowLayoutPanelDeviceList.Controls.Count)
+                {
+                    Environment.Exit(0);
+                }
             }
             else
             {
@@ -153,7 +174,7 @@ namespace Sv2Updater
                 WaitWhile(() => backgroundWorkerUpdateFirmware.IsBusy);
             }
 
-            bool failed = errorContactingDevice || selectedControls.Any(control => control.UpdateError);
+            bool failed = errorContactingDevice || GetDeviceControls(control => control.UpdateError || control.Status == DeviceProgressIndicatorControl.UpdateStatus.Unauthorized || control.Status == DeviceProgressIndicatorControl.UpdateStatus.Locked).Count > 0;
             Environment.Exit(failed ? ExitCodeUpdateFailed : 0);
         }
 

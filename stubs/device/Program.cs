@@ -632,6 +632,9 @@ namespace DeviceStandIn
                         return SetNetwork(Body(body));
                     case "GET /api/updater/talmevel/configuration":
                         return talmevelConfiguration == null ? Reply.Status(404) : Reply.Json(JsonNode.Parse(talmevelConfiguration));
+                    case "POST /api/updater/talmevel/configuration":
+                        talmevelConfiguration = Body(body).ToJsonString();
+                        return Reply.Success();
                     case "GET /api/updater/talmevel/state":
                         return Reply.Json(new JsonObject { ["recording"] = settings.RecordingState == "Recording" });
                     case "GET /api/updater/logs":
@@ -881,24 +884,6 @@ namespace DeviceStandIn
                     }
                     int seconds = (int)Math.Ceiling((DateTime.Now - start).TotalSeconds);
                     Log($"{component.FriendlyName} took {seconds} seconds to complete ({20 + 80 * (index + 1) / toUpdate.Count}%)");
-                }
-            }
-
-            foreach (KeyValuePair<string, byte[]> file in received.Where(f => f.Key.EndsWith(".json")))
-            {
-                try
-                {
-                    if (JsonNode.Parse(file.Value) is JsonObject configuration && configuration.ContainsKey("TalmevelUri"))
-                    {
-                        lock (gate)
-                        {
-                            talmevelConfiguration = configuration.ToJsonString();
-                        }
-                        Log("Configuration " + file.Key + " applied");
-                    }
-                }
-                catch (JsonException)
-                {
                 }
             }
 

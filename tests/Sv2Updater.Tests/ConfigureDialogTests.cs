@@ -151,24 +151,36 @@ namespace Sv2Updater.Tests
             TalmevelConfiguration configuration = new TalmevelConfiguration();
             TalmevelConfiguration.Initialization(ref configuration);
             TalmevelConfiguration unchanged = configuration.Copy();
+            bool openAfterOK = false;
 
             using (AdvancedSettingsUI advanced = new AdvancedSettingsUI(MatroxCommon.ResourceManager))
             {
                 advanced.FillFormWithConfiguration(configuration);
-                advanced.Show();
-                Find<CheckBox>(advanced, "checkBoxProxy").Checked = true;
-                Find<TextBox>(advanced, "TextBoxProxyServer").Text = "proxy.example";
-                Find<TextBox>(advanced, "TextBoxProxyPort").Text = "port";
-                Find<CheckBox>(advanced, "checkBoxEnableCopyToUSB").Checked = true;
-                using (new DialogResponder())
+                using (new DialogResponder(form =>
                 {
-                    Find<Button>(advanced, "ButtonOK").PerformClick();
+                    Find<CheckBox>(form, "checkBoxNoManual").Checked = true;
+                    Find<CheckBox>(form, "checkBoxDeviceCommands").Checked = true;
+                    Find<CheckBox>(form, "checkBoxEnableCopyToUSB").Checked = true;
+                    // OK is clicked outside the responder's tick, which must answer the message
+                    // box; once OK is done, the dialog is seen and cancelled.
+                    form.BeginInvoke(new MethodInvoker(() =>
+                    {
+                        Find<Button>(form, "ButtonOK").PerformClick();
+                        form.BeginInvoke(new MethodInvoker(() =>
+                        {
+                            openAfterOK = form.Visible;
+                            Find<Button>(form, "ButtonCancel").PerformClick();
+                        }));
+                    }));
+                }))
+                {
+                    // Shown as ConfigurationUI shows it.
+                    advanced.ShowDialog();
                 }
-
-                Assert.True(advanced.Visible);
-                Assert.Equal(DialogResult.None, advanced.DialogResult);
-                Assert.Equal(unchanged, configuration);
             }
+
+            Assert.True(openAfterOK);
+            Assert.Equal(unchanged, configuration);
         }
 
         private static DeviceStandIn.Device Recorder(string address, string serial)

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Matrox;
@@ -52,6 +53,8 @@ namespace Sv2Updater.Tests
             string configuration = "^" + Text("ConfigurationTitle") + "$";
             string setPassword = "^" + Text("ButtonSetDevicePassword") + "$";
             string configure = "^" + Text("btnConfigureDevices") + "$";
+            string proxy = "^" + Text("AdvancedSettingsCheckBoxSetProxy") + "$";
+            string invalid = "^" + Text("AdvancedSettingsErrorCaption") + "$";
 
             try
             {
@@ -74,6 +77,17 @@ namespace Sv2Updater.Tests
                     screen.WaitFor(() => !screen.Shown(passwordDialog), "the password dialog to close");
                     screen.Click(configure);
                     screen.WaitFor(() => screen.Shown(configuration), "the account options");
+
+                    // A failed check of the advanced settings (a proxy with no server) leaves them open.
+                    screen.Click(@"^Advanced settings\.\.\.$");
+                    screen.WaitFor(() => screen.Shown(proxy), "the advanced settings");
+                    screen.Click(proxy);
+                    screen.Click("^" + Text("ButtonOK") + "$");
+                    screen.WaitFor(() => screen.Shown(invalid), "the proxy error");
+                    screen.Key("Return");
+                    screen.WaitFor(() => !screen.Shown(invalid), "the proxy error to close");
+                    Thread.Sleep(1000);
+                    Assert.True(screen.Shown(proxy));
                 });
             }
             finally
@@ -201,17 +215,17 @@ namespace Sv2Updater.Tests
             }
 
             /// <summary>
-            /// The first shown window whose text matches the pattern.
+            /// The newest shown window whose text matches the pattern.
             /// </summary>
             public string Find(string pattern)
             {
                 string windows = Xdotool("search --onlyvisible --name \"" + pattern + "\"");
                 Assert.True(windows.Length > 0, "No window matches " + pattern);
-                return windows.Split('\n')[0];
+                return windows.Split('\n').Last();
             }
 
             /// <summary>
-            /// Clicks in the first shown window whose text matches the pattern.
+            /// Clicks in the newest shown window whose text matches the pattern.
             /// </summary>
             public void Click(string pattern)
             {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Matrox;
 using Xunit;
@@ -203,7 +204,8 @@ namespace Sv2Updater.Tests
 
         /// <summary>
         /// Automatic search (add=upnp) finds over SSDP the devices of the packages' UPnP type and
-        /// detects them; it runs, with its device, in a network namespace of its own.
+        /// detects them, then ends the search-only run with 0; it runs, with its device, in a network
+        /// namespace of its own.
         /// </summary>
         [Fact]
         public void AutomaticSearchFindsTheDeviceOfThePackagesUpnpTypeAndDetectsIt()
@@ -218,7 +220,7 @@ namespace Sv2Updater.Tests
                 Ip("netns exec " + space + " ip route add 239.0.0.0/8 dev lo");
                 using (DeviceStandIn.StartIn(space, ProgramCopy.Device("127.0.6.8", "07043548-01", "2017", "Vendor")))
                 {
-                    program.Run("-add=upnp -ap=admin:admin -search", 60, () => program.Log("SN68").Contains(identified), space);
+                    Assert.Equal(0, program.Run("-add=upnp -ap=admin:admin -search", 90, null, space));
                 }
             }
             finally
@@ -230,14 +232,61 @@ namespace Sv2Updater.Tests
             Assert.Contains(identified, program.Log("SN68"));
         }
 
+        /// <summary>
+        /// Run again, the device now up to date gets nothing; a device not signed in (wrong
+        /// password, the remaining unknown units skipped) makes the run fail.
+        /// </summary>
         [Fact]
         public void UpdateFromTheCommandLineSendsThePackageWithoutAClickAndEndsWithZero()
         {
+            string complete = MatroxCommon.GetResourceString("UpdateCompleteTime").Split('%')[0];
             int? exitCode = program.Run("-add=127.0.6.3 -ap=admin:admin -g", 400);
 
             Assert.Equal(0, exitCode);
             Assert.Contains(WebUpdaterClient.GetDeviceInfo("127.0.6.3", "/api/updater/info"), pair => pair.Name.ToUpperInvariant() == "FIRMWARE" && pair.Value == "1.00.00.002");
-            Assert.Contains(MatroxCommon.GetResourceString("UpdateCompleteTime").Split('%')[0], program.Log("SN63"));
+            Assert.Contains(complete, program.Log("SN63"));
+
+            Assert.Equal(0, program.Run("-add=127.0.6.3 -ap=admin:admin -g", 120));
+            Assert.Single(Regex.Matches(program.Log("SN63"), Regex.Escape(complete)));
+            Assert.Equal(1, program.Run("-add=127.0.6.3 -ap=admin:wrong -su -g", 120));
+        }
+
+        /// <summary>
+        /// In account mode, the update gives every device the configuration of the options (here
+        /// the pan switches): the device updated after its package, the one up to date alone.
+        /// </summary>
+        [Fact]
+        public void AnAccountModeUpdateGivesEachDeviceTheConfiguration()
+        {
+            program.AddPackage("account.contents.xml", EncoderPackage.Replace(">Full<", ">Control<").Replace("07043548:2017", "07043700:2200").Replace("2017::Encoder", "2200::Recorder"));
+            DeviceStandIn.Device[] devices = { ProgramCopy.Device("127.0.6.9", "07043700-00", "2200", "Vendor"), ProgramCopy.Device("127.0.6.10", "07043700-00", "2200", "Vendor") };
+            devices[1].Versions["FIRMWARE"] = "1.00.00.002";
+            foreach (DeviceStandIn.Device device in devices)
+            {
+                device.ProductName = "Recorder";
+                device.Recorder = true;
+                device.Users[NetworkUpdaterUI.TalmevelUser] = "recorder";
+            }
+
+            try
+            {
+                using (DeviceStandIn.Start(devices))
+                {
+                    Assert.Equal(0, program.Run("-add=127.0.6.9 -add=127.0.6.10 -ap=" + NetworkUpdaterUI.TalmevelUser + ":recorder -panuri=https://key-6@site.example/ -g", 400));
+
+                    foreach (DeviceStandIn.Device device in devices)
+                    {
+                        new WebUpdaterClient(device.Address, NetworkUpdaterUI.TalmevelUser, MatroxCommon.GetSecureString("recorder"), string.Empty).GetTalmevelConfiguration(out MelvaDex.Configure.TalmevelConfiguration configuration);
+                        Assert.Equal("site.example", configuration.TalmevelUri.Host);
+                    }
+                    Assert.Contains(MatroxCommon.GetResourceString("UpdateCompleteTime").Split('%')[0], program.Log("SN69"));
+                    Assert.DoesNotContain(MatroxCommon.GetResourceString("FileTransferCompleteSeconds").Split('%')[0], program.Log("SN610"));
+                }
+            }
+            finally
+            {
+                File.Delete(program.Folder + "account.contents.xml");
+            }
         }
 
         /// <summary>

@@ -218,8 +218,6 @@ namespace Matrox.Ssh
             SshClient s = null;
             bool connectSuccessful = false;
 
-            IntPtr pString = IntPtr.Zero;
-
             try
             {
                 //The following 2 lines of code can take time in the field with some network appliances
@@ -239,10 +237,6 @@ namespace Matrox.Ssh
                 {
                     returnVal = SshConnectionResult.NoConnection;
                 }
-            }
-            finally
-            {
-                Marshal.ZeroFreeGlobalAllocUnicode(pString);
             }
 
             if (connectSuccessful)
