@@ -158,8 +158,9 @@ namespace Sv2Updater.Tests
                 advanced.FillFormWithConfiguration(configuration);
                 using (new DialogResponder(form =>
                 {
-                    Find<CheckBox>(form, "checkBoxNoManual").Checked = true;
-                    Find<CheckBox>(form, "checkBoxDeviceCommands").Checked = true;
+                    Find<CheckBox>(form, "checkBoxProxy").Checked = true;
+                    Find<TextBox>(form, "TextBoxProxyServer").Text = "proxy.example";
+                    Find<TextBox>(form, "TextBoxProxyPort").Text = "port";
                     Find<CheckBox>(form, "checkBoxEnableCopyToUSB").Checked = true;
                     // OK is clicked outside the responder's tick, which must answer the message
                     // box; once OK is done, the dialog is seen and cancelled.
