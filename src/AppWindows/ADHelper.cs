@@ -104,8 +104,13 @@ namespace AppWindows
             var searchRequest = new SearchRequest(ADUtils.ToDistinguishedName(ADUtils.DomainNameFragment(groupName)), $"(&(objectClass=Group)(member=*)(sAMAccountName={ADUtils.EscapeLdapSearchFilter(ADUtils.UserNameFragment(groupName))}))", SearchScope.Subtree, new string[] { });
             var searchResponse = ldapConnection?.SendRequest(searchRequest) as SearchResponse;
 
-            // Entries is dereferenced even when the response is null, so a missing connection
-            // throws here. Only the first entry is used.
+            // Without a bound connection there is no response, and no group. Only the first
+            // entry is used.
+            if (searchResponse == null)
+            {
+                return null;
+            }
+
             foreach (SearchResultEntry entry in searchResponse?.Entries)
             {
                 var members = entry?.Attributes["member"]?.GetValues(typeof(string)) as string[];
@@ -119,13 +124,17 @@ namespace AppWindows
 
         public IEnumerable<DomainUser> GetGroupMembers(string dn)
         {
-            // The search base starts at the first "DC" found in the DN, compared
+            // The search base starts at the first "DC=" found in the DN, compared
             // case-insensitively.
-            if (dn.ToUpperInvariant().Contains("DC"))
+            if (dn.ToUpperInvariant().Contains("DC="))
             {
-                var searchRequest = new SearchRequest(dn.Substring(dn.ToUpperInvariant().IndexOf("DC")), $"(&(|(objectClass=user)(objectClass=group))(memberof={ADUtils.EscapeLdapSearchFilter(dn)}))", SearchScope.Subtree, new string[] { "displayName", "sAMAccountName", "distinguishedName" });
+                var searchRequest = new SearchRequest(dn.Substring(dn.ToUpperInvariant().IndexOf("DC=")), $"(&(|(objectClass=user)(objectClass=group))(memberof={ADUtils.EscapeLdapSearchFilter(dn)}))", SearchScope.Subtree, new string[] { "displayName", "sAMAccountName", "distinguishedName" });
                 var searchResponse = ldapConnection?.SendRequest(searchRequest) as SearchResponse;
-                
+                if (searchResponse == null)
+                {
+                    yield break;
+                }
+
                 foreach (SearchResultEntry entry in searchResponse?.Entries)
                 {
                     // Falls back to sAMAccountName when displayName is absent; entries with

@@ -50,6 +50,12 @@ namespace Sv2Updater.Tests
         }
 
         [Fact]
+        public void ADownLevelNameOfASingleLabelDomainKeepsItsUserInTheDownLevelLogonName()
+        {
+            Assert.Equal(@"CORP\jdoe", Name("ToDownLevelLogonName", @"CORP\jdoe"));
+        }
+
+        [Fact]
         public void LdapFilterSpecialCharactersAreEscaped()
         {
             Assert.Equal(@"j\2a\28d\29\5cx\2fy\00", Name("EscapeLdapSearchFilter", "j*(d)\\x/y\0"));

@@ -47,7 +47,7 @@ namespace Utilities.Internal.Shared
         static public string ToDownLevelLogonName(string name)
         {
             var domain= DomainNameFragment(name);
-            if (domain?.Contains(".") == true)
+            if (!string.IsNullOrEmpty(domain))
             {
                 var dotTokens = domain.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
 
