@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using MelvaDex.Configure;
 using MelvaDex.Configure.Extensions;
@@ -24,6 +26,24 @@ namespace Sv2Updater.Tests
             Assert.Equal(configuration, copy);
             Assert.Equal("key:1", copy.TalmevelUri.GetUserInfos().Item2);
             copy.Validate();
+        }
+
+        /// <summary>
+        /// The running hash keeps little of what comes before a step where it is negative, so one
+        /// configuration and its copy may hash alike by chance; a hundred of them do not.
+        /// </summary>
+        [Fact]
+        public void CopiesWithGainsInDictionariesOfTheirOwnAreFoundInAHashSetHoldingTheOriginals()
+        {
+            var configurations = Enumerable.Range(0, 100).Select(gain => new TalmevelConfiguration
+            {
+                TalmevelUri = UriExtensions.Create("https", "talmevel.example", null, "key"),
+                HDMIAudioGains = new Dictionary<int, double> { { 0, -gain }, { 1, 3 } },
+                AudioLineInGains = new Dictionary<int, double> { { 0, gain / 10.0 } },
+            }).ToList();
+            var set = new HashSet<TalmevelConfiguration>(configurations);
+
+            Assert.All(configurations, configuration => Assert.Contains(configuration.Copy(), set));
         }
 
         [Theory]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using MelvaDex.Net.MatroxRESTAPI.Types;
 using MelvaDex.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
@@ -33,6 +34,20 @@ namespace Sv2Updater.Tests
             var back = JsonConvert.DeserializeObject<Timing>("{\"Duration\":\"P1DT2H\",\"Delay\":null}", ProgramSettings());
             Assert.Equal(new TimeSpan(1, 2, 0, 0), back.Duration);
             Assert.Null(back.Delay);
+        }
+
+        [Fact]
+        public void InputsReadFromTwoEqualAnswersAreFoundInAHashSetHoldingTheFirst()
+        {
+            const string answer = "{\"HDMIs\":[{\"Name\":\"HDMI1\",\"IsActive\":true,\"Resolution\":{\"Width\":1920,\"Height\":1080,\"Fps_num\":60000,\"Fps_denom\":1000},"
+                + "\"CurrentQualityLadders\":[{\"VideoBitRate\":6000000,\"AudioBitRate\":128000,\"Resolution\":{\"Width\":1920,\"Height\":1080,\"Fps_num\":30000,\"Fps_denom\":1000}}]}],"
+                + "\"AudioHistogram\":{\"HistogramCount\":4,\"Histogram\":[0,3,9,1]}}";
+
+            var first = JsonConvert.DeserializeObject<InputsResponse>(answer, ProgramSettings());
+            var second = JsonConvert.DeserializeObject<InputsResponse>(answer, ProgramSettings());
+
+            Assert.Contains(second.HDMIs[0], new HashSet<InputsResponse.HDMIData>(first.HDMIs));
+            Assert.Contains(second.AudioHistogram, new HashSet<InputsResponse.AudioHistogramInfo> { first.AudioHistogram });
         }
 
         [Fact]

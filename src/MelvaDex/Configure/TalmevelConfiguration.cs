@@ -160,9 +160,9 @@ namespace MelvaDex.Configure
                 NtpAddress = NtpAddress == null ? null : new NtpAddress(NtpAddress.ToString()),
                 TalmevelManualControlType = TalmevelManualControlType,
                 SerialPort = SerialPort?.Copy(),
-                ErrorLight = HasLightColor(ErrorLight) ? ErrorLight : DefaultErrorColor,
-                RecordLight = HasLightColor(RecordLight) ? RecordLight : DefaultRecordingColor,
-                PausedLight = HasLightColor(PausedLight) ? PausedLight : DefaultPausedColor,
+                ErrorLight = HasLightColor(ErrorLight) ? ErrorLight?.Copy() : DefaultErrorColor,
+                RecordLight = HasLightColor(RecordLight) ? RecordLight?.Copy() : DefaultRecordingColor,
+                PausedLight = HasLightColor(PausedLight) ? PausedLight?.Copy() : DefaultPausedColor,
                 Brightness = Brightness == 0 ? DefaultBrightness : Brightness,
                 TalmevelUserName = TalmevelUserName,
                 TalmevelPassword = TalmevelPassword,
@@ -172,7 +172,8 @@ namespace MelvaDex.Configure
                 AudioLineInGains = AudioLineInGains != null ? new Dictionary<int, double>(AudioLineInGains) : null,
                 MicrophoneGain = MicrophoneGain,
                 HeadphoneGain = HeadphoneGain,
-                ProxyStreamOptions = ProxyStreamOptions?.Copy()
+                ProxyStreamOptions = ProxyStreamOptions?.Copy(),
+                UCSRestAdapterFailure = UCSRestAdapterFailure?.ToArray()
             };
         }
 
@@ -215,8 +216,8 @@ namespace MelvaDex.Configure
         }
 
         /// <summary>
-        /// The gain dictionaries are hashed by reference. Two configurations that Equals treats as
-        /// equal can therefore hash differently.
+        /// The gain dictionaries are hashed by their entries in any order, a null one as an empty
+        /// one, as Equals compares them.
         /// </summary>
         public override int GetHashCode()
         {
@@ -233,8 +234,8 @@ namespace MelvaDex.Configure
             hash = (hash << 2 | hash >> 30) + (TalmevelPassword?.GetHashCode() ?? 0);
             hash = (hash << 2 | hash >> 30) + (EnableUSBCopy).GetHashCode();
             hash = (hash << 2 | hash >> 30) + (DisablePowerButton).GetHashCode();
-            hash = (hash << 2 | hash >> 30) + (HDMIAudioGains?.GetHashCode() ?? 0);
-            hash = (hash << 2 | hash >> 30) + (AudioLineInGains?.GetHashCode() ?? 0);
+            hash = (hash << 2 | hash >> 30) + (HDMIAudioGains?.Aggregate(0, (gains, p) => gains ^ p.Key.GetHashCode() ^ p.Value.GetHashCode()) ?? 0);
+            hash = (hash << 2 | hash >> 30) + (AudioLineInGains?.Aggregate(0, (gains, p) => gains ^ p.Key.GetHashCode() ^ p.Value.GetHashCode()) ?? 0);
             hash = (hash << 2 | hash >> 30) + (MicrophoneGain).GetHashCode();
             hash = (hash << 2 | hash >> 30) + (HeadphoneGain).GetHashCode();
             hash = (hash << 2 | hash >> 30) + (ProxyStreamOptions?.GetHashCode() ?? 0);

@@ -82,7 +82,7 @@ namespace MelvaDex.Net.MatroxRESTAPI.Types
                 hashcode = (hashcode << 2 | hashcode >> 30) + this.IsActive.GetHashCode();
                 hashcode = (hashcode << 2 | hashcode >> 30) + this.IsAudio.GetHashCode();
                 hashcode = (hashcode << 2 | hashcode >> 30) + this.IsPassThroughActive.GetHashCode();
-                hashcode = (hashcode << 2 | hashcode >> 30) + this.CurrentQualityLadders.GetHashCode();
+                hashcode = (hashcode << 2 | hashcode >> 30) + this.CurrentQualityLadders.Aggregate(0, (hash, level) => (hash << 2 | hash >> 30) + level.GetHashCode());
                 return hashcode;
             }
 
@@ -188,7 +188,7 @@ namespace MelvaDex.Net.MatroxRESTAPI.Types
             public override int GetHashCode()
             {
                 int hashcode = this.HistogramCount.GetHashCode();
-                hashcode = (hashcode << 2 | hashcode >> 30) + this.Histogram.GetHashCode();
+                hashcode = (hashcode << 2 | hashcode >> 30) + this.Histogram.Aggregate(0, (hash, value) => (hash << 2 | hash >> 30) + value.GetHashCode());
                 return hashcode;
             }
         }
