@@ -452,7 +452,7 @@ namespace Sv2Updater.Tests
             tracker.SetStatus(serialNumber, status);
         }
 
-        private static void Ip(string arguments)
+        internal static void Ip(string arguments)
         {
             using (Process ip = Process.Start(new ProcessStartInfo("ip", arguments) { UseShellExecute = false }))
             {

@@ -1,9 +1,18 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using PELVELIN.SSDP;
 using Xunit;
@@ -33,6 +42,97 @@ namespace Sv2Updater.Tests
                 Internals.Call(caster, "RunDeviceTracking");
             }
             return updated;
+        }
+
+        [DllImport("libc", SetLastError = true)]
+        static extern int setns(int fd, int nstype);
+
+        /// <summary>
+        /// Runs the action on a thread of its own that has joined a network namespace made for the
+        /// run (its loopback only, with the multicast route of the README), so that the sockets it
+        /// makes, and their multicast, stay in there.
+        /// </summary>
+        static void InNetworkNamespace(Action action)
+        {
+            string space = "sv2ssdp-" + Process.GetCurrentProcess().Id;
+            Exception failure = null;
+            MainWindowTests.Ip("netns add " + space);
+            try
+            {
+                MainWindowTests.Ip("netns exec " + space + " ip link set lo up");
+                MainWindowTests.Ip("netns exec " + space + " ip link set lo multicast on");
+                MainWindowTests.Ip("netns exec " + space + " ip route add 239.0.0.0/8 dev lo");
+                var thread = new Thread(() =>
+                {
+                    try
+                    {
+                        using (var handle = File.OpenRead("/var/run/netns/" + space))
+                        {
+                            // 0x40000000 is CLONE_NEWNET.
+                            if (setns(handle.SafeFileHandle.DangerousGetHandle().ToInt32(), 0x40000000) != 0)
+                                throw new Win32Exception();
+                        }
+                        action();
+                    }
+                    catch (Exception e)
+                    {
+                        failure = e;
+                    }
+                });
+                thread.Start();
+                thread.Join();
+            }
+            finally
+            {
+                MainWindowTests.Ip("netns delete " + space);
+            }
+            if (failure != null)
+                ExceptionDispatchInfo.Capture(failure).Throw();
+        }
+
+        /// <summary>
+        /// The caster leaves loopback interfaces out, and the namespace has nothing else, so the
+        /// client of its loopback is put in its list here, as PopulateClients makes one for a NIC.
+        /// </summary>
+        [Fact]
+        public void TheCastersSearchGoesOutThroughItsSocketsAndTheReplyComesBackAsADevice()
+        {
+            InNetworkNamespace(() =>
+            {
+                var casterType = Internals.Type("PELVELIN.SSDP.SSDPCasterLite");
+                var clientType = Internals.Type("PELVELIN.SSDP.SSDPCasterLite+Client");
+                var updated = new List<Device>();
+                using (var device = new UdpClient(new IPEndPoint(IPAddress.Any, 1900)))
+                using (var caster = (IDisposable)Activator.CreateInstance(casterType, new[] { Urn }, new[] { AddressFamily.InterNetwork }, 1900, (short)2, true, "FirmwareUpdater"))
+                {
+                    device.JoinMulticastGroup(IPAddress.Parse("239.255.255.250"), IPAddress.Loopback);
+                    var client = Activator.CreateInstance(clientType, true);
+                    clientType.GetProperty("AddressFamily").SetValue(client, AddressFamily.InterNetwork);
+                    clientType.GetProperty("Nic").SetValue(client, NetworkInterface.GetAllNetworkInterfaces().Single(n => n.NetworkInterfaceType == NetworkInterfaceType.Loopback));
+                    clientType.GetProperty("NicLocalAddress").SetValue(client, IPAddress.Loopback);
+                    clientType.GetProperty("Address").SetValue(client, "239.255.255.250");
+                    clientType.GetProperty("IPAddress").SetValue(client, IPAddress.Parse("239.255.255.250"));
+                    clientType.GetProperty("BaseRemoteEP").SetValue(client, new IPEndPoint(IPAddress.Any, 1900));
+                    clientType.GetProperty("TimeToLive").SetValue(client, (short)2);
+                    ((IList)casterType.GetField("clients", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(caster)).Add(client);
+                    var updatedEvent = casterType.GetEvent("OnDeviceUpdatedEvent");
+                    updatedEvent.AddEventHandler(caster, Delegate.CreateDelegate(updatedEvent.EventHandlerType, updated, typeof(List<Device>).GetMethod("Add")));
+
+                    Internals.Call(caster, "Run");
+                    device.Client.ReceiveTimeout = 5000;
+                    IPEndPoint searcher = null;
+                    Assert.StartsWith("M-SEARCH * HTTP/1.1", Encoding.UTF8.GetString(device.Receive(ref searcher)));
+                    var reply = Encoding.UTF8.GetBytes("HTTP/1.1 200 OK\r\nLOCATION: " + Location + "\r\nUSN: uuid:abc-1::" + Urn + "\r\n\r\n");
+                    device.Send(reply, reply.Length, searcher);
+                    for (int pass = 0; pass < 50 && !updated.Any(); pass++)
+                    {
+                        Thread.Sleep(100);
+                        Internals.Call(caster, "Run");
+                    }
+
+                    Assert.Equal("abc-1", Assert.Single(updated).Uuid);
+                }
+            });
         }
 
         [Theory]

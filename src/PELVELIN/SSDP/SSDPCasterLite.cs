@@ -171,6 +171,7 @@ namespace PELVELIN.SSDP{
 				var multicastAddress = GetMulticastAddress(fam);
 
 				var send = new UdpClient(fam);
+				client.SendClient = send; //held by the client from here, so a failed connect's Disconnect disposes it
 				send.MulticastLoopback = false; //don't want to receive our own requests / not needed for Publisher
 
 				var ipaddr = IPAddress.Parse(multicastAddress);
@@ -196,18 +197,20 @@ namespace PELVELIN.SSDP{
 				send.ExclusiveAddressUse = false;
 				try{
 					send.AllowNatTraversal(true); //this USUALLY fails giving PlatformNotSupported messages - sometimes works if supported
-				} catch (PlatformNotSupportedException){ }
+				} catch (PlatformNotSupportedException){ } catch (SocketException){ } //Mono: protocol option not supported
 
 				send.EnableBroadcast = true;
 
 				// The connect binds the send socket to an ephemeral port, and the receive socket
-				// below is bound to that same endpoint, so responses sent back to the search's
-				// source port arrive on recv.
+				// below is bound to that same endpoint with address reuse, so responses sent back to
+				// the search's source port arrive on recv.
 				send.Connect(multicastAddress, port);
 				localEP = (IPEndPoint)send.Client.LocalEndPoint;
 
 				recv = new UdpClient(localEP.AddressFamily);
+				client.ReceiveClient = recv;
 				recv.ExclusiveAddressUse = false;
+				recv.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true); //the send socket holds this endpoint already
 				recv.Client.Bind(localEP);
 				if (fam == AddressFamily.InterNetwork){
 					send.DontFragment = true;
@@ -220,8 +223,6 @@ namespace PELVELIN.SSDP{
 				}
 
 
-				client.ReceiveClient = recv;
-				client.SendClient = send;
 				recv.BeginReceive(ReceiveAsyncCb, client);
 			} catch (Exception){ //may need differet UdpClient based on involved IP, not just family (can have v6 on enet without linklocal, which requires v4)
 				Disconnect(client);
