@@ -52,7 +52,7 @@ namespace Matrox
 			List<string> commands = new List<string>();
 			// Skips the first 8 bytes of the identity EEPROM and dumps 256. hexdump prints 16-bit
 			// little-endian words after an offset column, so column 0 is skipped.
-			commands.Add("hexdump -s 8 -n 256 /sys/devices/platform/omap/omap_i2c.1/i2c-1/1-0050/eeprom");
+			commands.Add("hexdump -v -s 8 -n 256 /sys/devices/platform/omap/omap_i2c.1/i2c-1/1-0050/eeprom");
 			commands.Add("echo $?");
 			List<string> response = null;
 			Firmware.RunCommands(commands, out response);

@@ -149,6 +149,13 @@ namespace Matrox
 			{
 				var mountPath = MountPartition(StandardFileSystemLabel, false);
 
+				// rwfs is refilled from the standard partition, so nothing is erased when it cannot
+				// be mounted.
+				if (string.IsNullOrEmpty(mountPath))
+				{
+					return;
+				}
+
 				List<string> response;
 				List<string> commands = new List<string>();
 				// The lock and boot-mark files are saved to /tmp before the erase and put back
@@ -373,13 +380,13 @@ namespace Matrox
 			var isPassThroughEnabled = IsPassThroughEnabled();
 			if (isPassThroughEnabled)
 			{
-				commands.Add("hexdump -n 256 /rw/Saved-EDID-EEPROM.bin");
+				commands.Add("hexdump -v -n 256 /rw/Saved-EDID-EEPROM.bin");
 				commands.Add("echo $?");
 			}
 			else
 			{
 				AccessEdidEeprom(true);
-				commands.Add("hexdump -n 256 /sys/devices/platform/omap/omap_i2c.1/i2c-1/1-0051/eeprom");
+				commands.Add("hexdump -v -n 256 /sys/devices/platform/omap/omap_i2c.1/i2c-1/1-0051/eeprom");
 				commands.Add("echo $?");
 			}
 

@@ -44,9 +44,8 @@ namespace Matrox
                         Entries.Add(entry);
 
                         offset = offset + size + 2 + 1;
-                        // Stops when fewer than a tag and size byte remain, so a short trailing
-                        // entry is dropped.
-                        if (offset + 1 + 1 + 1 >= dataBytes.Length)    // Don't try to read beyond the limit.
+                        // Stops when fewer than a tag and size byte remain.
+                        if (offset + 1 + 1 + 1 > dataBytes.Length)    // Don't try to read beyond the limit.
                         {
                             done = true;
                         }

@@ -1036,15 +1036,15 @@ namespace Matrox
 									else
 									{
 										RunCommand("du -sm " + mountPoint + "/ 2> /dev/null | cut -f1 -d'/'", out response);
-										long currentSize = 0;
-										if (response != null && response.Count > 0)
-										{
-											currentSize = Convert.ToInt64(response[0].Trim());
-										}
-										if (currentSize < (imageComponent.ExtractedSize * 0.9))
-										{
-											issueCommand = false;
-										}
+									}
+									long currentSize = 0;
+									if (response != null && response.Count > 0)
+									{
+										currentSize = Convert.ToInt64(response[0].Trim());
+									}
+									if (currentSize < (imageComponent.ExtractedSize * 0.9))
+									{
+										issueCommand = false;
 									}
 								}
 
@@ -1296,7 +1296,7 @@ namespace Matrox
 			string partitionDevice2Path = null;
 			if (localUpdaterProcess)
 			{
-				partitionDevice2Path = MountPartition(fileContents.DevicePath + (fileContents.DevicePath.StartsWith(@"/deviceLocker/sd") ? "2" : "p2"), true);
+				partitionDevice2Path = MountPartition(fileContents.DevicePath + (fileContents.DevicePath.StartsWith(@"/dev/sd") ? "2" : "p2"), true);
 			}
 
 			if (totalComponentCount == 0)
@@ -1407,7 +1407,7 @@ namespace Matrox
 							}
 							if (this.localUpdaterProcess && !string.IsNullOrWhiteSpace(partitionDevice2Path))
 							{
-								RunCommand("echo \"" + totalWeight.ToString() + "\" " + partitionDevice2Path + "/firmware/cw");
+								RunCommand("echo \"" + totalWeight.ToString() + "\" > " + partitionDevice2Path + "/firmware/cw");
 							}
 						}
 						for (int i = 0; i < fileContents.FirmwareComponentList.Count; i++)
@@ -1977,7 +1977,7 @@ namespace Matrox
 		/// <param name="restartUpdater">true if the updater should continue once the device restarts</param>
 		public virtual void SetNextBoot(bool maintenance, bool restartUpdater, MatroxSv2FirmwareComponents.UpdatePackageContents fileContents)
 		{
-			string devicePath = MountPartition(fileContents.DevicePath + (fileContents.DevicePath.StartsWith(@"/deviceLocker/sd") ? "2" : "p2"), true);
+			string devicePath = MountPartition(fileContents.DevicePath + (fileContents.DevicePath.StartsWith(@"/dev/sd") ? "2" : "p2"), true);
 			bool writeFolderFiles = true;
 			if ((updateParameters & UpdateParameters.CloudUpdate) == UpdateParameters.CloudUpdate)
 			{
@@ -2874,6 +2874,7 @@ namespace Matrox
 								if (string.IsNullOrWhiteSpace(partitionMountPath))
 								{
 									ProgressReport(-1, GetResource("ErrorMountFailed").Replace("%path%", devicePath + component.Path) + GetResource("ErrorUpdateCannotProceed"));
+									componentInstallFailed = true;
 									return;
 								}
 							}

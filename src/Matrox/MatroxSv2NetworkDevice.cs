@@ -428,15 +428,22 @@ namespace Matrox
                 // "-*" outside the quotes still expands as a wildcard.
                 this.Firmware.RunCommand("ls -1 /tmp/firmwareupdate/" + QuoteShellArgument(this.Firmware.ProductInformation.SerialNumber) + "-*", out results);
 
-                // The last listing line is skipped, so with backups "S-1", "S-2" and "S-3" only
-                // the first two are fetched. The RemoteSourceFolder prefix is removed to give the
-                // FTP path and the local file name.
+                // The last line is the exit status that RunCommand appends, so every listed backup
+                // is fetched. The RemoteSourceFolder prefix is removed to give the FTP path and the
+                // local file name; without FTP the backup is fetched over SCP.
                 if (results.Count > 1)
                 {
                     for (int index = 0; index < results.Count - 1; index++)
                     {
                         string fileToGet = results[index].Substring(RemoteSourceFolder.Length);
-                        this.FtpCommunication.ReceiveFile("ftp://" + this.NetworkAddress + "/" + fileToGet, fileToGet);
+                        if (this.FtpCommunication != null)
+                        {
+                            this.FtpCommunication.ReceiveFile("ftp://" + this.NetworkAddress + "/" + fileToGet, fileToGet);
+                        }
+                        else
+                        {
+                            this.SshCommunication.CopyFile(results[index], fileToGet);
+                        }
                     }
                 }
 
@@ -761,12 +768,12 @@ namespace Matrox
 
                     // For an IPv6 address, the line before the one holding the address is expected
                     // to be the interface header, and the part between its first and second ':' is
-                    // used as the new address. A match on the first line would index before the
-                    // start of the list.
+                    // used as the new address. A match on the first line has no line before it, so
+                    // the search starts at the second line.
                     if (this.NetworkAddress.Contains(':'))
                     {
                         // if it's ipv6, we have to figure out the scoped id $%interface
-                        for (int index = 0; index < commandOutput.Count; index++)
+                        for (int index = 1; index < commandOutput.Count; index++)
                         {
                             if (commandOutput[index].Contains(this.NetworkAddress))
                             {
@@ -929,9 +936,13 @@ namespace Matrox
                 {
                     this.FtpCommunication = new FtpCommunication(this.UserName, this.Password);
 
-                    // A failed connection test returns false, but the FtpCommunication object
-                    // created here is kept, so later calls do not test the connection again.
+                    // After a failed connection test the FtpCommunication object is dropped, so
+                    // copies do not choose FTP and later calls test the connection again.
                     ftpRunning = this.FtpCommunication.CheckFtpConnection("ftp://" + this.NetworkAddress + "/");
+                    if (!ftpRunning)
+                    {
+                        this.FtpCommunication = null;
+                    }
                 }
             }
 

@@ -31,6 +31,9 @@ namespace Matrox
 				}
 			}
 
+			// Error output goes to the same pipe as the output, so it is kept in order and never fills a pipe nobody reads.
+			process.StandardInput.WriteLine("exec 2>&1");
+
 			foreach (var command in commands)
             {
                 process.StandardInput.WriteLine(command);
@@ -53,6 +56,9 @@ namespace Matrox
 					response.Add(line);
 				}
 			}
+
+			process.WaitForExit();
+			process.Dispose();
 
 			// Always returns 0; callers must check the echoed "$?" line in the response.
 			return 0;

@@ -69,7 +69,7 @@ namespace Matrox
                 commandResults = GetInfoCommand("mount | grep /dev/mmcblk0p3 | cut -d ' ' -f3");
                 if (commandResults.Count > 0)
                 {
-                    var fstabLoc = GetInfoCommand("ls - lrt " + commandResults[0] + "/etc/fstab");
+                    var fstabLoc = GetInfoCommand("ls -lrt " + commandResults[0] + "/etc/fstab");
                     PartitionOpenWrite = fstabLoc[0].Contains("/etc/fstab.rw");
                 }
                 else
@@ -78,7 +78,7 @@ namespace Matrox
                     // read, then unmounted and removed.
                     commandResults = GetInfoCommand("mkdir /tmp/mmcblk0p3 ; mount /dev/mmcblk0p3 /tmp/mmcblk0p3 ; ls -lrt /tmp/mmcblk0p3/etc/fstab ");
                     PartitionOpenWrite = commandResults[0].Contains("/etc/fstab.rw");
-                    GetInfoCommand("umount /tmp/mmcblk0p3/ ; rm - rf /tmp/mmcblk0p3/ ");
+                    GetInfoCommand("umount /tmp/mmcblk0p3/ ; rm -rf /tmp/mmcblk0p3/ ");
                 }
             }
 

@@ -100,14 +100,16 @@ namespace Matrox.Ssh
             // We retry the copy of the SCP because the Low level SCP file transfer as used by the .NET OSS http://sshdotnet.codeplex.com/ project
             // has a file size limit, so even though the copy may/should be successful to begin with, as the file gets transferred, the .NET OSS
             // will hand if the file is close to 500MB, so on that particular transfer we need to loop and keep retrying until the file gets transferred
-            // completely. Since Matrox code can updated in the field, we have included it in the future if certain conditions need the standard .NET
+            // completely, up to TimeOutRetries tries. Since Matrox code can updated in the field, we have included it in the future if certain conditions need the standard .NET
             // scp method to be used.
+            int triesLeft = TimeOutRetries;
             while (!copySuccessful)
             {
                 Log.Debug("CopyFile starting \"while (!copySuccessful)\" loop");
+                Renci.SshNet.ScpClient s = null;
                 try
                 {
-                    Renci.SshNet.ScpClient s = new ScpClient(WebUpdaterClient.GetIPAddressFromUnknownAddress(HostAddress), userName, password);
+                    s = new ScpClient(WebUpdaterClient.GetIPAddressFromUnknownAddress(HostAddress), userName, password);
 
                     s.Connect();
                     if (uploadToRemote)
@@ -136,6 +138,10 @@ namespace Matrox.Ssh
                 {
                     Log.Error("Exception occurred in CopyFile method during SSHConnection.ExecuteSCP()", e);
                     returnVal = SshConnectionResult.ConnectionLost;
+                    if (s != null)
+                    {
+                        s.Dispose();
+                    }
                 }
 
                 if (returnVal == SshConnectionResult.Success)
@@ -147,8 +153,12 @@ namespace Matrox.Ssh
                     {
                         copySuccessful = true;
                     }
+                    else
+                    {
+                        returnVal = SshConnectionResult.FileNotCopied;
+                    }
                 }
-                if (Retry == false)
+                if (Retry == false || --triesLeft == 0)
                 {
                     copySuccessful = true;
                 }
