@@ -33,7 +33,7 @@ namespace Sv2Updater
         public static List<SecureNameValuePair> PasswordList { get; set; } = new List<SecureNameValuePair>();
 
         /// <summary>
-        /// The factory credentials of the device family last loaded.
+        /// The factory credentials of the updater service devices (the 7112 family keeps its own).
         /// </summary>
         public static SecureNameValuePair DefaultCredentials { get; set; }
 

@@ -332,7 +332,8 @@ namespace Sv2Updater
           string authInfo = username + ":" + password;
           authInfo = Convert.ToBase64String(Encoding.ASCII.GetBytes(authInfo));
           request.Headers["Authorization"] = string.Format("Basic {0}", authInfo);
-          ServicePointManager.ServerCertificateValidationCallback +=
+          // The device's self-signed certificate is accepted for this request only.
+          request.ServerCertificateValidationCallback =
               (sender, certificate, chain, sslPolicyErrors) => true;
 
           using (WebResponse response = request.GetResponse())
@@ -386,11 +387,11 @@ namespace Sv2Updater
       {
         try
         {
-          WebRequest request = WebRequest.Create(baseUri);
+          HttpWebRequest request = (HttpWebRequest)WebRequest.Create(baseUri);
           request.Proxy = null;
           request.Credentials = new NetworkCredential(UserNameGarvevik1, password);
-          ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(delegate { return true; });
-          ((HttpWebResponse)request.GetResponse()).GetResponseStream();
+          request.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(delegate { return true; });
+          ((HttpWebResponse)request.GetResponse()).Close();
 
           // no exception thrown, authentication is okay.
           returnState = ReturnState.Success;

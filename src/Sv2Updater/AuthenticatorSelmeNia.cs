@@ -337,7 +337,8 @@ namespace Sv2Updater
  
             TokenInfo token = new TokenInfo();
 
-            System.Net.WebRequest req = System.Net.WebRequest.Create("https://192.168.130.121:8443/api/v1/system/ldap/login");
+            System.Net.HttpWebRequest req = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(String.Format("https://{0}:8443/api/v1/system/ldap/login", Address));
+            req.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => true;
             req.ContentType = "application/json";
             req.Method = "GET";
 
@@ -349,7 +350,7 @@ namespace Sv2Updater
 
             using (var streamWriter = new StreamWriter(req.GetRequestStream()))
             {
-                streamWriter.Write(JsonConvert.SerializeObject(new Dictionary<string, string> { { "user", user }, { "password", password } }));
+                streamWriter.Write(JsonConvert.SerializeObject(new Dictionary<string, string> { { "user", user }, { "password", MatroxCommon.GetString(password) } }));
             }
 
             using (var httpResponse = (HttpWebResponse)req.GetResponse())

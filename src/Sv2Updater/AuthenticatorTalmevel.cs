@@ -263,6 +263,7 @@ namespace Sv2Updater
 
       try
       {
+        passwordListLockerGarvevik2.EnterReadLock();
         SecureNameValuePair credentials = PasswordList.Where(p => p.Name.Equals(username)).First();
         string password = MatroxCommon.GetString(credentials.Value);
         userPass = Tuple.Create(credentials.Name, password);
@@ -270,6 +271,10 @@ namespace Sv2Updater
       catch
       {
           userPass = Tuple.Create(string.Empty, string.Empty);
+      }
+      finally
+      {
+        passwordListLockerGarvevik2.ExitReadLock();
       }
 
       return userPass;

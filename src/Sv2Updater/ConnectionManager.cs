@@ -421,7 +421,8 @@ namespace Sv2Updater
                     string authInfo = Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(userNamePassword.Name + ":" + MatroxCommon.GetString(userNamePassword.Value)));
                     request.Headers[HttpRequestHeader.Authorization] = string.Format("Basic {0}", authInfo);
 
-                    ServicePointManager.ServerCertificateValidationCallback += new System.Net.Security.RemoteCertificateValidationCallback(
+                    // The device's self-signed certificate is accepted for this request only.
+                    request.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(
                         (sender, certificate, chain, sslPolicyErrors) => { return true; }
                     );
 
@@ -530,9 +531,15 @@ namespace Sv2Updater
         public Authenticator7112(NetworkUpdaterUI parentWindow, System.Resources.ResourceManager resources, bool includeUserName)
             : base(parentWindow, resources, includeUserName) { }
 
+        /// <summary>
+        /// The factory credentials of this family; the shared Authenticator.DefaultCredentials stay
+        /// those of the updater service devices.
+        /// </summary>
+        internal static SecureNameValuePair defaultCredentials7112;
+
         static Authenticator7112()
         {
-            Authenticator.DefaultCredentials = new SecureNameValuePair("admin", MatroxCommon.GetSecureString("123456"));
+            defaultCredentials7112 = new SecureNameValuePair("admin", MatroxCommon.GetSecureString("123456"));
         }
 
         public bool IsDomain(string userName)
@@ -599,7 +606,7 @@ namespace Sv2Updater
                         passwordListLockerGarvevik2.EnterReadLock();
                         foreach (SecureNameValuePair item in PasswordList)
                         {
-                            if (item.Equals(Authenticator.DefaultCredentials))
+                            if (item.Equals(defaultCredentials7112))
                             {
                                 containsDefaultCredential = true;
                                 break;
@@ -608,7 +615,7 @@ namespace Sv2Updater
                         passwordListLockerGarvevik2.ExitReadLock();
                         if (tryDefaultPasswordGarvevik2 || !containsDefaultCredential)
                         {
-                            State = CheckPassword7112(Authenticator.DefaultCredentials);
+                            State = CheckPassword7112(defaultCredentials7112);
                             if (State == ReturnState.BadPassword)
                             {
                                 State = CheckPassword7112(pass_pair);
@@ -653,7 +660,7 @@ namespace Sv2Updater
                                         if (confirm)
                                         {
                                             passwordListLockerGarvevik2.EnterWriteLock();
-                                            PasswordList.Add(DefaultCredentials);
+                                            PasswordList.Add(authenticatedUserNamePassword);
                                             passwordListLockerGarvevik2.ExitWriteLock();
                                         }
                                     }
@@ -759,7 +766,7 @@ namespace Sv2Updater
                 }
             }// while loop unauthenticated
 
-            if (authenticated && authenticatedUserNamePassword.Equals(Authenticator.DefaultCredentials))
+            if (authenticated && authenticatedUserNamePassword.Equals(defaultCredentials7112))
             {
                 State = ReturnState.SuccessDefaultAdmin;
             }
@@ -847,7 +854,8 @@ namespace Sv2Updater
         {
             TokenInfo info = new TokenInfo();
             info.token = "";
-            WebRequest tokenRequest = WebRequest.Create(String.Format("https://{0}:8443/api/v1/system/ldap/login", Address));
+            HttpWebRequest tokenRequest = (HttpWebRequest)WebRequest.Create(String.Format("https://{0}:8443/api/v1/system/ldap/login", Address));
+            tokenRequest.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => true;
             tokenRequest.ContentType = "application/json";
             tokenRequest.Method = "POST";
 

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Reflection;
 using Matrox;
 using Xunit;
 
@@ -27,9 +29,10 @@ namespace Sv2Updater.Tests
         public sealed class Devices : IDisposable
         {
             /// <summary>
-            /// Three devices of the updater service, and one of the 7112 family with a domain user.
+            /// Three devices of the updater service, one of the 7112 family with a domain user, and
+            /// two of the 7112 family that keep the family's other default password (admin).
             /// </summary>
-            public readonly DeviceStandIn StandIn = DeviceStandIn.Start(Device("127.0.5.2", null), Device("127.0.5.3", null), Device("127.0.5.4", null), Device("127.0.5.5", "7112"));
+            public readonly DeviceStandIn StandIn = DeviceStandIn.Start(Device("127.0.5.2", null), Device("127.0.5.3", null), Device("127.0.5.4", null), Device("127.0.5.5", "7112"), Device("127.0.5.6", "7112", "admin"), Device("127.0.5.7", "7112", "admin"));
 
             /// <summary>
             /// The parent window hands the authenticators its host address and package folder only.
@@ -41,14 +44,14 @@ namespace Sv2Updater.Tests
                 Window.SourceFolder = AppDomain.CurrentDomain.BaseDirectory;
             }
 
-            private static DeviceStandIn.Device Device(string address, string family)
+            private static DeviceStandIn.Device Device(string address, string family, string password = Password)
             {
                 return new DeviceStandIn.Device
                 {
                     Address = address,
                     Serial = "SIGN" + address.Substring(8),
                     Family = family,
-                    Users = new Dictionary<string, string> { ["admin"] = Password },
+                    Users = new Dictionary<string, string> { ["admin"] = password },
                     DomainUsers = new Dictionary<string, string> { ["jane"] = Password },
                 };
             }
@@ -71,6 +74,8 @@ namespace Sv2Updater.Tests
         public void Dispose()
         {
             Internals.Type("Sv2Updater.AuthenticatorSv2").GetField("SkipRemainingUnknown6100").SetValue(null, false);
+            Internals.Type("Sv2Updater.AuthenticatorSv2").GetField("tryDefaultPasswordGarvevik2", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+            Internals.Type("Sv2Updater.Authenticator7112").GetField("SkipRemainingUnknown7100").SetValue(null, false);
         }
 
         /// <summary>
@@ -82,6 +87,14 @@ namespace Sv2Updater.Tests
             var authenticator = (Authenticator)Activator.CreateInstance(Internals.Type("Sv2Updater.AuthenticatorSv2"), window, MatroxCommon.ResourceManager, true);
             authenticator.DeviceSupportsWebUpdate = true;
             return authenticator;
+        }
+
+        /// <summary>
+        /// An authenticator as NetworkUpdaterUI.Devices.cs makes it for a device of the 7112 family.
+        /// </summary>
+        private Authenticator Authenticator7112()
+        {
+            return (Authenticator)Activator.CreateInstance(Internals.Type("Sv2Updater.Authenticator7112"), window, MatroxCommon.ResourceManager, false);
         }
 
         private static SecureNameValuePair Admin(string password)
@@ -101,6 +114,21 @@ namespace Sv2Updater.Tests
             Assert.Equal(Authenticator.ReturnState.Success, authenticator.State);
             Assert.Equal(Admin(Password), authenticator.authenticatedUserNamePassword);
             Assert.Equal("127.0.5.2", authenticator.UpdaterClient.Address);
+        }
+
+        /// <summary>
+        /// The device's self-signed certificate is accepted for the sign-in's own request only; a
+        /// request made afterwards in the process still has its certificate checked.
+        /// </summary>
+        [Fact]
+        public void ASignInAcceptsTheDevicesCertificateForItsOwnRequestOnly()
+        {
+            Authenticator.PasswordList.Add(Admin(Password));
+            Assert.True(UpdaterAuthenticator().Authenticate("127.0.5.2", "SIGN2"));
+
+            HttpWebRequest request = WebRequest.CreateHttp("https://127.0.5.3/api/updater/info");
+            request.ConnectionGroupName = Guid.NewGuid().ToString();
+            Assert.Throws<WebException>(() => request.GetResponse().Close());
         }
 
         [Fact]
@@ -141,6 +169,25 @@ namespace Sv2Updater.Tests
 
             Assert.Equal(Authenticator.ReturnState.Success, authenticator.State);
             Assert.NotEmpty(authenticator.authenticatedToken);
+        }
+
+        /// <summary>
+        /// A unit of the 7112 family that signs in with the family's other default password, the
+        /// default passwords being allowed for all units, has that pair remembered: the next unit
+        /// with it signs in without asking (the remaining unknown units are skipped).
+        /// </summary>
+        [Fact]
+        public void TheDefaultPairThatSignedInIsTheOneRememberedForTheNextUnits()
+        {
+            Authenticator first = Authenticator7112();
+            first.AlwaysAllowDefaultPassword = true;
+            Assert.True(first.Authenticate("127.0.5.6", "SIGN6"));
+            Internals.Type("Sv2Updater.Authenticator7112").GetField("SkipRemainingUnknown7100").SetValue(null, true);
+            Authenticator next = Authenticator7112();
+
+            Assert.True(next.Authenticate("127.0.5.7", "SIGN7"));
+
+            Assert.Equal(Admin("admin"), next.authenticatedUserNamePassword);
         }
 
         /// <summary>
