@@ -112,7 +112,9 @@ namespace Sv2Updater
                     {
                         firewallRule.Action = NET_FW_ACTION_.NET_FW_ACTION_ALLOW;
                         firewallRule.Grouping = networkUpdaterTitle;
-                        firewallRule.Name = networkUpdaterTitle + " (SSDP-in)";
+                        // A name of its own: the application's SSDP-in rule above would otherwise
+                        // make this one count as present.
+                        firewallRule.Name = networkUpdaterTitle + " (SSDP-service-in)";
                         firewallRule.Description = string.Format(CultureInfo.InvariantCulture, ssdpDescription, networkUpdaterTitle);
                         firewallRule.ApplicationName = "%systemroot%\\system32\\svchost.exe";
                         firewallRule.serviceName = "ssdpsrv";
@@ -222,6 +224,9 @@ namespace Sv2Updater
                     // indication of which rules were actually removed.
                     firewallPolicy2.Rules.Remove(networkUpdaterTitle + " (SSDP-in)");
                     firewallPolicy2.Rules.Remove(networkUpdaterTitle + " (SSDP-out)");
+                    firewallPolicy2.Rules.Remove(networkUpdaterTitle + " (SSDP-service-in)");
+                    firewallPolicy2.Rules.Remove(networkUpdaterTitle + " (7112-out)");
+                    firewallPolicy2.Rules.Remove(networkUpdaterTitle + " (7112-in)");
                     firewallPolicy2.Rules.Remove(networkUpdaterTitle + " (HTTPS-out)");
                 }
             }
@@ -255,15 +260,28 @@ namespace Sv2Updater
                         // with the same title but another port adds nothing.
                         firewallRule.Name = title;
                         firewallRule.Description = description;
-                        // No protocol is set, so the rule keeps the firewall's default protocol
-                        // for the given local port. No direction, program or profile is set
-                        // either, so those also stay at the rule object's defaults.
+                        // A port can be set only on a TCP or a UDP rule: this rule opens the TCP
+                        // port, the one below the UDP port. No direction, program or profile is
+                        // set, so those stay at the rule object's defaults.
+                        firewallRule.Protocol = 6; // TCP
                         firewallRule.LocalPorts = portNumber.ToString(CultureInfo.InvariantCulture);
                         firewallRule.Enabled = true;
                         firewallRule.InterfaceTypes = "All";
 
                         if (!IsRuleAlreadyPresent(firewallPolicy2, firewallRule))
                             firewallPolicy2.Rules.Add(firewallRule);
+
+                        INetFwRule udpRule = (INetFwRule)Activator.CreateInstance(Type.GetTypeFromProgID(FirewallRuleProgId));
+                        udpRule.Action = NET_FW_ACTION_.NET_FW_ACTION_ALLOW;
+                        udpRule.Name = title + " (UDP)";
+                        udpRule.Description = description;
+                        udpRule.Protocol = 17; // UDP
+                        udpRule.LocalPorts = firewallRule.LocalPorts;
+                        udpRule.Enabled = true;
+                        udpRule.InterfaceTypes = "All";
+
+                        if (!IsRuleAlreadyPresent(firewallPolicy2, udpRule))
+                            firewallPolicy2.Rules.Add(udpRule);
                         // True is also returned when a rule with this title already existed and
                         // nothing was added.
                         return true;
