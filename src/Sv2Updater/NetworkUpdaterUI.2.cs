@@ -444,6 +444,7 @@ namespace Sv2Updater
                                 radioAutomatic.Checked = savedAutomaticState;
                                 radioManual.Checked = !savedAutomaticState;
                             }
+                            currentUserKey.Close();
                         }
                     }
                     catch { }
@@ -722,7 +723,7 @@ namespace Sv2Updater
                             extraLogging = true;
                             updateParameters |= UpdateParameters.ExtraLogging;
                         }
-                        else if (argument.StartsWith("su") || argument.StartsWith("/skipunknown"))
+                        else if (argument.StartsWith("su") || argument.StartsWith("skipunknown"))
                         {
                             AuthenticatorGarvevik1.SkipRemainingUnknown5100 = true;
                             AuthenticatorSv2.SkipRemainingUnknown6100 = true;
@@ -951,6 +952,7 @@ namespace Sv2Updater
                 else
                 {
                     Application.Exit();
+                    return;
                 }
             }
 

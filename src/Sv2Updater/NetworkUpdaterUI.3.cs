@@ -388,6 +388,14 @@ namespace Sv2Updater
                         taskTuple.Item2.Cancel();
                     }
                 }
+
+                // The automatic search that rebranding started above stops as it does at the end
+                // of a search, and the other steps are given back.
+                if (MatroxSv2Firmware.Rebrand)
+                {
+                    StopUpnpDetection();
+                    UpdateInProgress = false;
+                }
             }
             deviceDetectionRunning = false; //device discovery ends, allow this task to be cancel during the update.
             this.Invoke((MethodInvoker)(() =>
@@ -625,10 +633,8 @@ namespace Sv2Updater
                     }
                 }
             }            
-            // Normal update
-            PushUpdateToDevice(control, control.FileContents, isTvMemoryPackage);
-
-            if (control.FileContents.PostRequisiteUpdatePackage != null)
+            // Normal update; its post-requisite package follows only when it succeeded.
+            if (PushUpdateToDevice(control, control.FileContents, isTvMemoryPackage) && control.FileContents.PostRequisiteUpdatePackage != null)
             {
                 MatroxSv2NetworkDevice networkDevice = control.Device;
                 while (!networkDevice.Authenticator.UpdaterClient.GetBootPath().EndsWith("p3")) // must be on P3 before flashing NAR

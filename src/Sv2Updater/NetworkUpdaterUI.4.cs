@@ -44,7 +44,9 @@ namespace Sv2Updater
             {
                 foreach (UpdatePackageContents up in fileContentsList)
                 {
-                    List<string> lst = control.Device.Firmware.GetRequiredFilesList(up, true, out totalSize);
+                    long packageSize;
+                    List<string> lst = control.Device.Firmware.GetRequiredFilesList(up, true, out packageSize);
+                    totalSize += packageSize;
                     foreach (string item in lst)
                     {
                         if (! requiredFilesListTemp.Contains(item))

@@ -194,7 +194,7 @@ namespace Sv2Updater
 			this.CheckBoxDeployLocally.CheckState = System.Windows.Forms.CheckState.Checked;
 			this.CheckBoxDeployLocally.Font = new System.Drawing.Font("Segoe UI", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
 			this.CheckBoxDeployLocally.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(70)))), ((int)(((byte)(70)))), ((int)(((byte)(70)))));
-			this.CheckBoxDeployLocally.Location = new System.Drawing.Point(76, 116);
+			this.CheckBoxDeployLocally.Location = new System.Drawing.Point(76, 93);
 			this.CheckBoxDeployLocally.Name = "CheckBoxDeployLocally";
 			this.CheckBoxDeployLocally.Size = new System.Drawing.Size(226, 25);
 			this.CheckBoxDeployLocally.TabIndex = 72;

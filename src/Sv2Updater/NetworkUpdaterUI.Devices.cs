@@ -47,8 +47,8 @@ namespace Sv2Updater
 				else if (!UpdateInProgress || device.ContactedByIpAddress || redoDetection)
 				{
 					// Every probe raises bandwidth usage here and the finally block lowers it
-					// again by 1 for legacy devices and 10 otherwise, so the two calls must stay
-					// paired.
+					// again by 1 for web-updatable legacy devices (already lowered by 9 when
+					// found) and 10 otherwise, so the calls must stay paired.
 					AdjustBandwidthUsage(true, 10);
 				
 					/* Declare information */
@@ -59,6 +59,8 @@ namespace Sv2Updater
 					updaterServiceVersion.CurrentVersion = -1;
 
 					bool legacy = false;
+					// Stays set when legacy is later cleared for the SSH path.
+					bool bandwidthLowered = false;
 
 					try
 					{
@@ -148,6 +150,7 @@ namespace Sv2Updater
 									 *  - 5404
 									 */
 									AdjustBandwidthUsage(false, 9);
+									bandwidthLowered = true;
 									legacy = true;
 
 									/* Store the output information from the device */
@@ -340,7 +343,8 @@ namespace Sv2Updater
 											// its serial is read from the hostname over the
 											// existing connection, and productInformation is
 											// always null here, so the friendly name is not looked
-											// up.
+											// up, and the unit is not identified further.
+											deviceContacted = false;
 											List<string> result;
 											networkDevice.Firmware.RunCommand("cat /etc/hostname", out result);
 											device.SerialNumber = result[0];
@@ -1016,7 +1020,7 @@ namespace Sv2Updater
 					}
 					finally
 					{
-						AdjustBandwidthUsage(false, legacy ? 1 : 10);
+						AdjustBandwidthUsage(false, bandwidthLowered ? 1 : 10);
 					}
 				} 
 			} 

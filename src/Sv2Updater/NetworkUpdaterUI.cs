@@ -430,6 +430,15 @@ namespace Sv2Updater
                 UpdateControls();
                 SetDeviceAbortButton(true);
             }
+            else
+            {
+                // Cancelled at the branding prompt: once the click that disabled the button and
+                // captioned it Stop is handled, UpdateControls gives it back as Start.
+                this.BeginInvoke(new MethodInvoker(() =>
+                {
+                    UpdateControls();
+                }));
+            }
         }
 
         /// <summary>
@@ -531,14 +540,14 @@ namespace Sv2Updater
         }
 
         /// <summary>
-        /// A Font is never equal to a string, so this branch always runs. It swaps in a fixed
-        /// family while keeping size, style, unit and charset; the fontFamily value is not applied.
+        /// A Font is never equal to a string, so this branch always runs. It swaps in the given
+        /// family while keeping size, style, unit and charset.
         /// </summary>
         private void SetFamilyFont(Control control, string fontFamily)
         {
             if (!control.Font.Equals(fontFamily))
             {
-                var newFont = new Font("Segoe UI", control.Font.Size, control.Font.Style, control.Font.Unit, control.Font.GdiCharSet);
+                var newFont = new Font(fontFamily, control.Font.Size, control.Font.Style, control.Font.Unit, control.Font.GdiCharSet);
                 control.Font = newFont;
             }
         }
@@ -796,8 +805,11 @@ namespace Sv2Updater
                                 {
                                     updater.SetValue(IsRadioAutomaticChecked, this.radioAutomatic.Checked);
                                 }
+                                updater.Close();
                             }
+                            company.Close();
                         }
+                        software.Close();
                     }
                 }
                 catch (Exception)
@@ -814,9 +826,9 @@ namespace Sv2Updater
 
         /// <summary>
         /// The message must look like "key: text". A missing colon throws here. The text may start
-        /// with "[yyyy-MM-dd H:mm:ss]", which replaces the local timestamp. If parsing fails,
-        /// TryParseExact leaves timeStamp at DateTime.MinValue, not now. Example: "dev1:
-        /// [2020-01-02 3:04:05] ok" logs "ok" to dev1.log with that time.
+        /// with "[yyyy-MM-dd H:mm:ss]", which replaces the local timestamp. If parsing fails, the
+        /// local timestamp stays. Example: "dev1: [2020-01-02 3:04:05] ok" logs "ok" to dev1.log
+        /// with that time.
         /// </summary>
         private void ProgressReport(int percentComplete, string message)
         {
@@ -830,7 +842,10 @@ namespace Sv2Updater
                 // becomes -2, which throws.
                 var closeBracketIndex = messageWithTimeStampPrefix.IndexOf(']');
                 var parseableTime = messageWithTimeStampPrefix.Substring(1, closeBracketIndex - 1);
-                DateTime.TryParseExact(parseableTime, "yyyy-MM-dd H:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out timeStamp);
+                if (!DateTime.TryParseExact(parseableTime, "yyyy-MM-dd H:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out timeStamp))
+                {
+                    timeStamp = DateTime.Now;
+                }
 
                 if (messageWithTimeStampPrefix.Length > closeBracketIndex + 1)
                 {
@@ -877,17 +892,19 @@ namespace Sv2Updater
 
                     // Each report opens, appends to and closes the file, so logs are written even
                     // if the process stops abruptly. IO errors are ignored.
-                    var file = key.Equals(MISSINGDEVICELOG) ? System.IO.File.AppendText(MISSINGDEVICELOG) : System.IO.File.AppendText(key + ".log");
-                    if (messageWithTimeStampPrefix.Equals(EMPTYLINE))
+                    using (var file = key.Equals(MISSINGDEVICELOG) ? System.IO.File.AppendText(MISSINGDEVICELOG) : System.IO.File.AppendText(key + ".log"))
                     {
-                        file.WriteLine();
-                    }
-                    else
-                    {
-                        file.WriteLine(timeStamp + ColonSpace + messageWithTimeStampPrefix);
-                    }
+                        if (messageWithTimeStampPrefix.Equals(EMPTYLINE))
+                        {
+                            file.WriteLine();
+                        }
+                        else
+                        {
+                            file.WriteLine(timeStamp + ColonSpace + messageWithTimeStampPrefix);
+                        }
 
-                    file.Close();
+                        file.Close();
+                    }
                 }
                 catch
                 {
@@ -1001,8 +1018,8 @@ namespace Sv2Updater
                 }
 
                 // The caption is set to Stop even if StartUpnpDetection was cancelled at the
-                // branding prompt. In that case UpdateControls resets it because detection is not
-                // running.
+                // branding prompt. In that case the UpdateControls that StartUpnpDetection queued
+                // resets it because detection is not running.
                 this.Invoke(new MethodInvoker(() =>
                 {
                     SetControlText(buttonStartuPnPDetection, this.stopUpnpDetection);

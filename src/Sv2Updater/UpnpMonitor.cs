@@ -76,8 +76,8 @@ namespace Sv2Updater
             {
                 try
                 {
-                    // If creating a finder fails, the exception is swallowed and both fields may
-                    // stay null. Start then only records the request, and nothing ever fulfils it.
+                    // If creating a finder fails, the error is logged and both fields may stay
+                    // null. Start then only records the request, and nothing ever fulfils it.
                     this.upnpDeviceFinderIPv4 = (UPNPLib.UPnPDeviceFinder)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("E2085F28-FEB7-404A-B8E7-E659BDEAAA02")));
                     var addressFamilyControl = this.upnpDeviceFinderIPv4 as IUPnPAddressFamilyControl;
                     if (addressFamilyControl != null)
@@ -92,8 +92,9 @@ namespace Sv2Updater
                         addressFamilyControlIPv6.SetAddressFamily(0x02); // UPNP_ADDRESSFAMILY_IPV6
                     }
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    Log.Error("The UPnP device finders could not be made. Device discovery impossible.", e);
                 }
             }
             else

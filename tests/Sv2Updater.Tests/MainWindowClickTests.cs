@@ -123,6 +123,42 @@ namespace Sv2Updater.Tests
         }
 
         /// <summary>
+        /// With a package that rebrands, the automatic search first asks whether to go on;
+        /// cancelled, the search button is Start search again and can be clicked again (no search
+        /// runs: it would multicast on this machine's network).
+        /// </summary>
+        [Fact]
+        public void CancellingTheRebrandingWarningGivesTheSearchButtonBack()
+        {
+            program.AddPackage("rebrand.contents.xml", MainWindowTests.EncoderPackage.Replace("</PasswordProtected>", "</PasswordProtected><UnbrandedProductIdentifier>07043548:2099</UnbrandedProductIdentifier>"));
+            string start = "^" + Text("StartUpnpDetection") + "$";
+            // The warning's text is drawn, not a window of its own: its Cancel button shows it.
+            string warning = "^Cancel$";
+
+            try
+            {
+                Click(program.Start(string.Empty), screen =>
+                {
+                    screen.Click(start);
+                    screen.WaitFor(() => screen.Shown(warning), "the rebranding warning");
+                    screen.Click(warning);
+                    screen.WaitFor(() => !screen.Shown(warning), "the rebranding warning to close");
+                    Thread.Sleep(1000);
+
+                    screen.WaitFor(() => screen.Shown(start), "the search button to be Start search again");
+                    screen.Click(start);
+                    screen.WaitFor(() => screen.Shown(warning), "the rebranding warning again");
+                    screen.Click(warning);
+                    screen.WaitFor(() => !screen.Shown(warning), "the rebranding warning to close again");
+                });
+            }
+            finally
+            {
+                File.Delete(program.Folder + "rebrand.contents.xml");
+            }
+        }
+
+        /// <summary>
         /// The arrow right of the status line shows the log below the window (the window grows by
         /// ExpandedHeight - CollapsedHeight) and hides it again.
         /// </summary>
