@@ -132,24 +132,16 @@ namespace Sv2Updater.Tests
         {
             program.AddPackage("rebrand.contents.xml", MainWindowTests.EncoderPackage.Replace("</PasswordProtected>", "</PasswordProtected><UnbrandedProductIdentifier>07043548:2099</UnbrandedProductIdentifier>"));
             string start = "^" + Text("StartUpnpDetection") + "$";
-            // The warning's text is drawn, not a window of its own: its Cancel button shows it.
-            string warning = "^Cancel$";
 
             try
             {
                 Click(program.Start(string.Empty), screen =>
                 {
-                    screen.Click(start);
-                    screen.WaitFor(() => screen.Shown(warning), "the rebranding warning");
-                    screen.Click(warning);
-                    screen.WaitFor(() => !screen.Shown(warning), "the rebranding warning to close");
+                    CancelWarning(screen, () => screen.Click(start), "the rebranding warning");
                     Thread.Sleep(1000);
 
                     screen.WaitFor(() => screen.Shown(start), "the search button to be Start search again");
-                    screen.Click(start);
-                    screen.WaitFor(() => screen.Shown(warning), "the rebranding warning again");
-                    screen.Click(warning);
-                    screen.WaitFor(() => !screen.Shown(warning), "the rebranding warning to close again");
+                    CancelWarning(screen, () => screen.Click(start), "the rebranding warning again");
                 });
             }
             finally
@@ -179,6 +171,21 @@ namespace Sv2Updater.Tests
                 screen.Click(status, statusSize[0] + 20, statusSize[1] / 2);
                 screen.WaitFor(() => screen.Size(window)[1] == height, "the log to hide");
             });
+        }
+
+        /// <summary>
+        /// Does what shows a warning, waits for it and presses its Cancel button. Its text is
+        /// drawn, not a window of its own, so its Cancel button (a window not shown before) tells
+        /// that it shows.
+        /// </summary>
+        private static void CancelWarning(Screen screen, Action show, string what)
+        {
+            string[] shown = screen.All("^Cancel$");
+            show();
+            string cancel = null;
+            screen.WaitFor(() => (cancel = screen.All("^Cancel$").Except(shown).FirstOrDefault()) != null, what);
+            screen.Click(cancel, 5, 5);
+            screen.WaitFor(() => !screen.All("^Cancel$").Contains(cancel), what + " to close");
         }
 
         private static string Text(string key)
@@ -248,6 +255,14 @@ namespace Sv2Updater.Tests
             public bool Shown(string pattern)
             {
                 return Xdotool("search --onlyvisible --name \"" + pattern + "\"").Length > 0;
+            }
+
+            /// <summary>
+            /// The shown windows whose text matches the pattern.
+            /// </summary>
+            public string[] All(string pattern)
+            {
+                return Xdotool("search --onlyvisible --name \"" + pattern + "\"").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
             }
 
             /// <summary>
