@@ -123,6 +123,34 @@ namespace Sv2Updater.Tests
         }
 
         /// <summary>
+        /// With a package that rebrands, the automatic search first asks whether to go on;
+        /// cancelled, the search button is Start search again and can be clicked again (no search
+        /// runs: it would multicast on this machine's network).
+        /// </summary>
+        [Fact]
+        public void CancellingTheRebrandingWarningGivesTheSearchButtonBack()
+        {
+            program.AddPackage("rebrand.contents.xml", MainWindowTests.EncoderPackage.Replace("</PasswordProtected>", "</PasswordProtected><UnbrandedProductIdentifier>07043548:2099</UnbrandedProductIdentifier>"));
+            string start = "^" + Text("StartUpnpDetection") + "$";
+
+            try
+            {
+                Click(program.Start(string.Empty), screen =>
+                {
+                    CancelWarning(screen, () => screen.Click(start), "the rebranding warning");
+                    Thread.Sleep(1000);
+
+                    screen.WaitFor(() => screen.Shown(start), "the search button to be Start search again");
+                    CancelWarning(screen, () => screen.Click(start), "the rebranding warning again");
+                });
+            }
+            finally
+            {
+                File.Delete(program.Folder + "rebrand.contents.xml");
+            }
+        }
+
+        /// <summary>
         /// The arrow right of the status line shows the log below the window (the window grows by
         /// ExpandedHeight - CollapsedHeight) and hides it again.
         /// </summary>
@@ -143,6 +171,21 @@ namespace Sv2Updater.Tests
                 screen.Click(status, statusSize[0] + 20, statusSize[1] / 2);
                 screen.WaitFor(() => screen.Size(window)[1] == height, "the log to hide");
             });
+        }
+
+        /// <summary>
+        /// Does what shows a warning, waits for it and presses its Cancel button. Its text is
+        /// drawn, not a window of its own, so its Cancel button (a window not shown before) tells
+        /// that it shows.
+        /// </summary>
+        private static void CancelWarning(Screen screen, Action show, string what)
+        {
+            string[] shown = screen.All("^Cancel$");
+            show();
+            string cancel = null;
+            screen.WaitFor(() => (cancel = screen.All("^Cancel$").Except(shown).FirstOrDefault()) != null, what);
+            screen.Click(cancel, 5, 5);
+            screen.WaitFor(() => !screen.All("^Cancel$").Contains(cancel), what + " to close");
         }
 
         private static string Text(string key)
@@ -212,6 +255,14 @@ namespace Sv2Updater.Tests
             public bool Shown(string pattern)
             {
                 return Xdotool("search --onlyvisible --name \"" + pattern + "\"").Length > 0;
+            }
+
+            /// <summary>
+            /// The shown windows whose text matches the pattern.
+            /// </summary>
+            public string[] All(string pattern)
+            {
+                return Xdotool("search --onlyvisible --name \"" + pattern + "\"").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
             }
 
             /// <summary>
