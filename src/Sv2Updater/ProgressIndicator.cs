@@ -21,7 +21,7 @@ namespace Sv2Updater
         const uint CLR_DEFAULT = 0xFF000000;
 
         // Windows API constants
-        const Int32 PBM_SETBARCOLOR = 0x401;
+        const Int32 PBM_SETBARCOLOR = 0x409;
         const Int32 PBM_SETSTATE = 0x410;
 
         // Progress Bar
@@ -115,15 +115,16 @@ namespace Sv2Updater
             
             try
             {
-                progressBar.BeginInvoke(new MethodInvoker(() => GetColor(ref colorTemp)));
+                progressBar.Invoke(new MethodInvoker(() => GetColor(ref colorTemp)));
             }
             catch(Exception exc)
             {
 	            Log.Debug("Invoking GetColor threw an exception:", exc);
             }
             
-            // Reads ForeColor on the calling thread.
-            return progressBar.ForeColor;
+            // Read on the UI thread after any colour set posted before, or Transparent (the normal
+            // colour) when the bar has no window handle.
+            return colorTemp;
         }
 
         private void SetProgressBarValue(int value)
@@ -135,9 +136,9 @@ namespace Sv2Updater
         private void SetColor(Color newColor)
         {
             // ForeColor records the colour so GetColor can report it. The message changes the
-            // drawn bar.
+            // drawn bar; the colour goes through int so that CLR_DEFAULT fits a 32-bit IntPtr.
             progressBar.ForeColor = newColor;
-            NativeMethods.SendMessage(progressBar.Handle, PBM_SETBARCOLOR, IntPtr.Zero, (IntPtr)(DotNetColorToProgressBarColor(newColor)));
+            NativeMethods.SendMessage(progressBar.Handle, PBM_SETBARCOLOR, IntPtr.Zero, (IntPtr)unchecked((int)DotNetColorToProgressBarColor(newColor)));
         }
 
         private void GetColor(ref Color color)

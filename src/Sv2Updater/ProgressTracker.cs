@@ -275,8 +275,8 @@ namespace Sv2Updater
         }
 
         /// <summary>
-        /// Holds the write lock while Invoke waits for the UI thread. If the UI thread is itself
-        /// waiting on this lock, the two block each other.
+        /// Clears the list under the write lock and posts the panel's clear to the UI thread with
+        /// BeginInvoke, so the lock is never held while waiting for that thread.
         /// </summary>
         public void Clear()
         {
@@ -284,7 +284,7 @@ namespace Sv2Updater
             this.deviceProgressIndicatorControlList.Clear();
             try
             {
-                progressListContainer.Invoke((MethodInvoker)delegate ()
+                progressListContainer.BeginInvoke((MethodInvoker)delegate ()
                 {
                     this.progressListContainer.Controls.Clear();
                 });
@@ -302,8 +302,9 @@ namespace Sv2Updater
         /// </summary>
         public void SortItems(SortByCriteria criteria)
         {
-            // Reads the list and builds the new order without a lock. Only the final swap is
-            // protected.
+            // The write lock covers the whole sort, which reads the list and, by update need,
+            // removes controls from it.
+            deviceProgressIndicatorControlListLocker.EnterWriteLock();
             if (this.deviceProgressIndicatorControlList.Count > 1)
             {
                 List<DeviceProgressIndicatorControl> sortedControlList = new List<DeviceProgressIndicatorControl>();
@@ -356,9 +357,9 @@ namespace Sv2Updater
                             sortableValues.Sort();
                             foreach (string value in sortableValues)
                             {
-                                // Takes the first control that matches each value. If two controls
-                                // share an address or identifier, the first one is added twice and
-                                // the second is dropped.
+                                // Takes the first control that matches each value and is not
+                                // placed yet, so controls sharing an address or identifier each
+                                // get their own place.
                                 foreach (DeviceProgressIndicatorControl control in this.deviceProgressIndicatorControlList)
                                 {
                                     bool match = false;
@@ -377,7 +378,7 @@ namespace Sv2Updater
                                         }
                                     }
 
-                                    if (match)
+                                    if (match && !sortedControlList.Contains(control))
                                     {
                                         sortedControlList.Add(control);
                                         break;
@@ -439,7 +440,6 @@ namespace Sv2Updater
                         break;
                 }
 
-                deviceProgressIndicatorControlListLocker.EnterWriteLock();
                 // Clears the panel directly, not through Invoke, so SortItems must be called on
                 // the UI thread.
                 this.progressListContainer.Controls.Clear();
@@ -449,8 +449,8 @@ namespace Sv2Updater
                     this.deviceProgressIndicatorControlList.Add(control);
                     this.progressListContainer.Controls.Add(control);
                 }
-                deviceProgressIndicatorControlListLocker.ExitWriteLock();
             }
+            deviceProgressIndicatorControlListLocker.ExitWriteLock();
         }
 
         /// <summary>
@@ -586,8 +586,9 @@ namespace Sv2Updater
 
         /// <summary>
         /// Takes the write lock even when it is already held, which works because of recursion. It
-        /// adds the control to the panel on the UI thread through a blocking Invoke. If Invoke
-        /// fails, the control stays in the list but is not shown.
+        /// posts the control's addition to the panel to the UI thread with BeginInvoke, so the
+        /// locks are never held while waiting for that thread. If BeginInvoke fails, the control
+        /// stays in the list but is not shown.
         /// </summary>
         private void AddControlToContainer(string identifier, string friendlyName, MatroxSv2NetworkDevice device, Device locatedDevice)
         {
@@ -598,7 +599,7 @@ namespace Sv2Updater
             this.deviceProgressIndicatorControlList.Add(newControl);
             try
             {
-                this.progressListContainer.Invoke((MethodInvoker)delegate ()
+                this.progressListContainer.BeginInvoke((MethodInvoker)delegate ()
                 {
                     this.progressListContainer.Controls.Add(newControl);
                 });

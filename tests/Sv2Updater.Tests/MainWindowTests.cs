@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Windows.Forms;
 using Matrox;
 using Xunit;
@@ -441,6 +443,59 @@ namespace Sv2Updater.Tests
             Assert.Equal(new[] { "SN1", "SN3", "SN2" }, order());
             tracker.SortItems(ProgressTracker.SortByCriteria.RequiresUpdate);
             Assert.Equal(new[] { "SN2", "SN3", "SN1" }, order());
+        }
+
+        [Fact]
+        public void SortingByAddressKeepsEveryDeviceWhenTwoShareAnAddress()
+        {
+            FlowLayoutPanel list = new FlowLayoutPanel();
+            IntPtr handle = list.Handle;
+            ProgressTracker tracker = new ProgressTracker(new ProgressBar(), list, null, null);
+            AddRow(tracker, "SN2", "Decoder", "Unknown", DeviceProgressIndicatorControl.UpdateStatus.UpToDate);
+            AddRow(tracker, "SN1", "Encoder", "127.0.0.10", DeviceProgressIndicatorControl.UpdateStatus.UpToDate);
+            AddRow(tracker, "SN3", "Decoder", "Unknown", DeviceProgressIndicatorControl.UpdateStatus.UpToDate);
+
+            tracker.SortItems(ProgressTracker.SortByCriteria.Address);
+
+            Assert.Equal(new[] { "SN1", "SN2", "SN3" }, list.Controls.Cast<DeviceProgressIndicatorControl>().Select(row => row.Identifier).ToArray());
+        }
+
+        /// <summary>
+        /// The window's thread, here waiting for the list's lock as it does to sort the list, runs
+        /// no messages meanwhile; a worker adding and clearing rows must not hold the lock until it
+        /// does.
+        /// </summary>
+        [Fact]
+        public void TheWindowGetsTheDeviceListWhileAWorkerAddsAndClearsRows()
+        {
+            FlowLayoutPanel list = new FlowLayoutPanel();
+            IntPtr handle = list.Handle;
+            ProgressTracker tracker = new ProgressTracker(new ProgressBar(), list, null, null);
+            ReaderWriterLockSlim listLock = (ReaderWriterLockSlim)typeof(ProgressTracker).GetField("deviceProgressIndicatorControlListLocker", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Thread worker = new Thread(() =>
+            {
+                AddRow(tracker, "SN1", "Encoder", "127.0.0.10", DeviceProgressIndicatorControl.UpdateStatus.UpToDate);
+                tracker.Clear();
+                AddRow(tracker, "SN2", "Decoder", "127.0.0.9", DeviceProgressIndicatorControl.UpdateStatus.UpToDate);
+            }) { IsBackground = true };
+
+            worker.Start();
+            try
+            {
+                worker.Join(1000);
+                Assert.True(listLock.TryEnterWriteLock(TimeSpan.FromSeconds(5)));
+                listLock.ExitWriteLock();
+            }
+            finally
+            {
+                while (!worker.Join(50))
+                {
+                    Application.DoEvents();
+                }
+            }
+
+            Application.DoEvents();
+            Assert.Equal(new[] { "SN2" }, list.Controls.Cast<DeviceProgressIndicatorControl>().Select(row => row.Identifier).ToArray());
         }
 
         private static void AddRow(ProgressTracker tracker, string serialNumber, string model, string address, DeviceProgressIndicatorControl.UpdateStatus status)
