@@ -363,6 +363,7 @@ namespace Sv2Updater
             // 
             this.ButtonCancel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
             this.ButtonCancel.BackColor = System.Drawing.SystemColors.ControlLight;
+            this.ButtonCancel.CausesValidation = false;
             this.ButtonCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             this.ButtonCancel.Font = new System.Drawing.Font("Segoe UI", 10F);
             this.ButtonCancel.Location = new System.Drawing.Point(1027, 689);

@@ -897,11 +897,13 @@ namespace Sv2Updater
             if (comboBoxPSScheme.SelectedIndex == (int)ProxyStreamOptions.ProxyScheme.Multicast)
             {
                 // Multicast accepts 0 for an automatic base port, or 1026–65526. Other schemes
-                // accept only 0.
+                // accept only 0. A rejected port keeps the focus in its box, so OK is not clicked
+                // with it; Cancel does not validate, so it still closes the dialog.
                 if (numericUpDownPSBasePort.Value != 0 && (numericUpDownPSBasePort.Value < 1026 || numericUpDownPSBasePort.Value > 65526))
                 {
                     MessageBox.Show(GetResource("AdvancedSettingsErrorInvalidPSBasePort", "For multicast schemes, you can enter a base port between 1026 and 65526. If you enter 0 while in multicast, the base port is chosen automatically."), GetResource("AdvancedSettingsErrorCaption", "Invalid configuration"), MessageBoxButtons.OK, MessageBoxIcon.Error);
                     OpenMenu(MenuType.StreamProxyOptions);
+                    e.Cancel = true;
                     return;
                 }
             }

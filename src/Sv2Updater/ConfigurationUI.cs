@@ -185,10 +185,11 @@ namespace Sv2Updater
 
 		/// <summary>
 		/// UriBuilder accepts a bare host or a full URL. Only the host is kept, the scheme is
-		/// forced to https, and the key is stored as user info. If an exception occurs, fields
-		/// already assigned stay changed and the rest keep their old values.
+		/// forced to https, and the key is stored as user info. Returns false when a field does not
+		/// parse (an empty or malformed host); fields already assigned stay changed and the rest
+		/// keep their old values.
 		/// </summary>
-		void UpdateConfiguration()
+		bool UpdateConfiguration()
 		{
 			try
 			{
@@ -197,7 +198,11 @@ namespace Sv2Updater
 				currentConfiguration.NtpAddress = new NtpAddress(TextBoxNtpServer.Text.Trim());
 			}
 			catch
-			{ }
+			{
+				return false;
+			}
+
+			return true;
 		}
 
 		/// <summary>
@@ -246,7 +251,15 @@ namespace Sv2Updater
 
 		private void ButtonApply_Click(object sender, EventArgs e)
 		{
-			UpdateConfiguration();
+			// ButtonOK carries no DialogResult (Mono closes a modal form as soon as the button sets
+			// one), so the dialog stays open, with a message, when a field does not parse.
+			if (!UpdateConfiguration())
+			{
+				MessageBox.Show(MatroxCommon.GetResourceString("ConfigurationErrorBadHost"),
+					MatroxCommon.GetResourceString("MessageBoxErrorCaption"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return;
+			}
+			DialogResult = DialogResult.OK;
 			// A failed write only shows a message. The marker files are still updated and the
 			// dialog still closes.
 			if (saveFile && !WriteConfiguration(PathToConfiguration, currentConfiguration))
@@ -295,9 +308,11 @@ namespace Sv2Updater
 		private void ButtonAdvanced_Click(object sender, EventArgs e)
 		{
 			// The advanced dialog receives the same object held here, not a copy.
-			AdvancedSettingsUI formAdvancedSettings = new AdvancedSettingsUI(resources);
-			formAdvancedSettings.FillFormWithConfiguration(currentConfiguration);
-			formAdvancedSettings.ShowDialog();
+			using (AdvancedSettingsUI formAdvancedSettings = new AdvancedSettingsUI(resources))
+			{
+				formAdvancedSettings.FillFormWithConfiguration(currentConfiguration);
+				formAdvancedSettings.ShowDialog();
+			}
 		}
 
 		/// <summary>
@@ -383,7 +398,6 @@ namespace Sv2Updater
 			// 
 			this.ButtonOK.Anchor = ((AnchorStyles)((AnchorStyles.Bottom | AnchorStyles.Right)));
 			this.ButtonOK.BackColor = SystemColors.ControlLight;
-			this.ButtonOK.DialogResult = DialogResult.OK;
 			this.ButtonOK.Font = new Font("Segoe UI", 10F, FontStyle.Regular, GraphicsUnit.Point, ((Byte)(0)));
 			this.ButtonOK.Location = new Point(329, 225);
 			this.ButtonOK.Name = "ButtonOK";

@@ -237,7 +237,7 @@ namespace Sv2Updater
                     // relies on this to poll one port while the other is reconfigured.
                     int connectedInterfaceIndex = interfaceList[0].IPV4.Address == initialAddress ? 1 : 0;
                     var interconnectionList = WebUpdaterClient.GetNetworkInterfaces(interfaceList[connectedInterfaceIndex].IPV4.Address);
-                    canConnectThroughEitherInterface = interconnectionList.Count > 0;
+                    canConnectThroughEitherInterface = interconnectionList != null && interconnectionList.Count > 0;
                 }
             }
             else
@@ -759,6 +759,14 @@ namespace Sv2Updater
                 }
                 else
                 {
+                    // The device kept its settings: it is locked again and the user can retry.
+                    groupBoxSecondaryNetworkDevice.Enabled = true;
+
+                    if (previouslyUnlocked)
+                    {
+                        deviceProgressIndicatorControl.Device.Lock();
+                    }
+
                     MessageBox.Show(failureMessage);
                 }
             }
@@ -809,6 +817,14 @@ namespace Sv2Updater
                 }
                 else
                 {
+                    // The device kept its settings: it is locked again and the user can retry.
+                    groupBoxPrimaryNetworkDevice.Enabled = true;
+
+                    if (previouslyUnlocked)
+                    {
+                        deviceProgressIndicatorControl.Device.Lock();
+                    }
+
                     MessageBox.Show(failureMessage);
                 }
             }
@@ -907,10 +923,12 @@ namespace Sv2Updater
                 // This check fails on Linux, so for now we only perform it on Windows.
                 if (Path.DirectorySeparatorChar == '\\')
                 {
-                    Ping ping = new Ping();
-                    // The 10 ms ping timeout is a quick reachability probe before the heavier
-                    // interface query.
-                    bCanConnect = ping.Send(deviceAddress, 10).Status == IPStatus.Success;
+                    using (Ping ping = new Ping())
+                    {
+                        // The 10 ms ping timeout is a quick reachability probe before the heavier
+                        // interface query.
+                        bCanConnect = ping.Send(deviceAddress, 10).Status == IPStatus.Success;
+                    }
                 }
                 else
                 {
@@ -1177,10 +1195,11 @@ namespace Sv2Updater
                     TabControlRecording.TabPages.Clear();
                     TabControlRecording.Controls.Add(TabCurrentScheduleRecording);
                     TabControlRecording.Controls.Add(TabNextScheduleRecording);
-                    // With no recordings the method returns early, leaving lastScheduleRecordings
-                    // unchanged.
+                    // With no recordings the tabs are hidden and the method returns early.
                     if (statusResult.Recordings.Length == 0)
                     {
+                        TabControlRecording.Visible = false;
+                        lastScheduleRecordings = statusResult.Recordings;
                         return true;
                     }
                     if (statusResult.Recordings.Length == 1)
@@ -1759,7 +1778,7 @@ namespace Sv2Updater
             this.buttonGetLogs.Location = labelXML.Location;
             // Erasing logs is offered only when the web service version is 13 or higher. Otherwise
             // Format takes Erase's slot.
-            if (this.deviceProgressIndicatorControl.Device.Authenticator.UpdaterClient.WebServiceVersion.CurrentVersion >= 13)
+            if (this.deviceProgressIndicatorControl.Device.Authenticator?.UpdaterClient?.WebServiceVersion.CurrentVersion >= 13)
             {
                 this.buttonEraseLogs.Location = buttonGetLogs.Location + new Size(0, 55);
                 this.buttonFormatSSD.Location = buttonEraseLogs.Location + new Size(0, 55);
@@ -1822,8 +1841,9 @@ namespace Sv2Updater
                     {
                         MessageBox.Show(MatroxCommon.GetResourceString("RebootMessageFailure"));
                     }
-                    TabControl.Enabled = true;
                 });
+                // Back on the UI thread after the await.
+                TabControl.Enabled = true;
             }
         }
 

@@ -48,6 +48,8 @@ namespace DeviceStandIn
     {
         public string Address { get; set; }
         public string SecondAddress { get; set; }
+        /// <summary>The second interface is listed but answers nothing, as a port without its cable.</summary>
+        public bool SecondPortUnplugged { get; set; }
         public string Serial { get; set; }
         public string Family { get; set; } = "updater";
         public string ProductName { get; set; }
@@ -313,7 +315,7 @@ namespace DeviceStandIn
             builder.Logging.ClearProviders();
             builder.WebHost.ConfigureKestrel(kestrel =>
             {
-                foreach (NetworkSettings networkInterface in interfaces)
+                foreach (NetworkSettings networkInterface in interfaces.Where(i => !(settings.SecondPortUnplugged && i.Interface == "eth1")))
                 {
                     IPAddress ip = IPAddress.Parse(networkInterface.Address);
                     kestrel.Listen(ip, 443, o => o.UseHttps(certificate));

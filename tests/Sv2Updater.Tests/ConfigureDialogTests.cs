@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Matrox;
 using MelvaDex.Configure;
@@ -108,6 +110,149 @@ namespace Sv2Updater.Tests
         }
 
         [Fact]
+        public void FormAdvancedOpensForATwoPortDeviceWhoseOtherPortDoesNotAnswer()
+        {
+            DeviceStandIn.Device device = Recorder("127.0.7.5", "S7005");
+            device.SecondAddress = "127.0.7.6";
+            device.SecondPortUnplugged = true;
+
+            using (DeviceStandIn.Start(device))
+            using (FormAdvanced form = Open(device, false, out _))
+            {
+                Find<TabControl>(form, "TabControl").SelectedTab = Find<TabPage>(form, "TabPageLan");
+                Assert.True(Find<GroupBox>(form, "groupBoxSecondaryNetworkDevice").Visible);
+                Assert.Equal("127.0.7.6", Find<TextBox>(form, "textBoxSecondaryAddress").Text);
+            }
+        }
+
+        [Fact]
+        public void FormAdvancedLetsTheUserRetryANetworkChangeTheDeviceRefusedAndLocksTheDeviceAgain()
+        {
+            DeviceStandIn.Device device = Recorder("127.0.7.7", "S7007");
+            device.SecondAddress = "127.0.7.8";
+
+            using (DeviceStandIn.Start(device))
+            using (FormAdvanced form = Open(device, false, out DeviceProgressIndicatorControl control))
+            {
+                control.Device.Authenticator.DeviceSupportsWebUpdate = true;
+                control.IsSelected = true;
+                Assert.True(control.IsSelected);
+                Find<TabControl>(form, "TabControl").SelectedTab = Find<TabPage>(form, "TabPageLan");
+                Find<RadioButton>(form, "radioButtonPrimaryStatic").Checked = true;
+                // The address of the other port, which the device refuses.
+                Find<TextBox>(form, "textBoxPrimaryAddress").Text = "127.0.7.8";
+                Find<TextBox>(form, "textBoxPrimaryGateway").Text = "127.0.7.1";
+                Find<TextBox>(form, "textBoxPrimaryDNS").Text = "127.0.7.1";
+                using (new DialogResponder())
+                {
+                    Find<Button>(form, "buttonPrimaryApply").PerformClick();
+                }
+
+                Assert.True(Find<GroupBox>(form, "groupBoxPrimaryNetworkDevice").Enabled);
+                Assert.True(Find<Button>(form, "buttonPrimaryApply").Enabled);
+                Assert.Equal("dhcp", WebUpdaterClient.GetNetworkInterfaces("127.0.7.7")[0].IPV4.Method);
+                // Only the host holding the lock may start a transfer.
+                Assert.True(control.Device.Authenticator.UpdaterClient.StartTransfer(true));
+            }
+        }
+
+        [Fact]
+        public void FormAdvancedOpensForADeviceWithoutAnAuthenticator()
+        {
+            MatroxSv2NetworkDevice device = new MatroxSv2NetworkDevice("127.0.7.99", null, string.Empty, "localhost", "S7099", MatroxCommon.ResourceManager, null, null);
+            device.Firmware.ProductInformation = new ProductInformation { PcbNumber = "PCB", SubsysID = "SUBSYS", ProductIdentifier = "ENCODER" };
+            DeviceProgressIndicatorControl control = new DeviceProgressIndicatorControl("S7099", "S7099", false, null, new DeviceLocater.Device { Address = "127.0.7.99", SerialNumber = "S7099" });
+            control.Device = device;
+            control.FileContents = new MatroxSv2FirmwareComponents.UpdatePackageContents { FileName = "package.xml" };
+
+            using (FormAdvanced form = new FormAdvanced(MatroxCommon.ResourceManager, "127.0.7.99", control, false))
+            {
+                form.Show();
+                Assert.Equal("PCB", Find<Label>(form, "labelPcbValue").Text);
+            }
+        }
+
+        [Fact]
+        public void FormAdvancedEnablesItsTabsAgainOnItsOwnThreadAfterAReboot()
+        {
+            DeviceStandIn.Device device = Recorder("127.0.7.9", "S7009");
+            device.RebootSeconds = 0.1;
+
+            using (DeviceStandIn.Start(device))
+            using (FormAdvanced form = Open(device, false, out _))
+            {
+                TabControl tabs = Find<TabControl>(form, "TabControl");
+                int enabledOn = 0;
+                System.Threading.SynchronizationContext testContext = System.Threading.SynchronizationContext.Current;
+
+                // As under Application.Run, what the click awaits comes back to the form's thread;
+                // the dialogs' controls must not put Mono's own context in its place.
+                WindowsFormsSynchronizationContext.AutoInstall = false;
+                System.Threading.SynchronizationContext.SetSynchronizationContext(new ControlContext(form));
+                try
+                {
+                    using (new DialogResponder())
+                    {
+                        // The click returns at its wait for the device, with the tabs disabled.
+                        Find<Button>(form, "buttonReboot").PerformClick();
+                        Assert.False(tabs.Enabled);
+                        tabs.EnabledChanged += (sender, e) =>
+                        {
+                            if (tabs.Enabled)
+                            {
+                                enabledOn = System.Threading.Thread.CurrentThread.ManagedThreadId;
+                            }
+                        };
+                        Stopwatch waited = Stopwatch.StartNew();
+                        while (enabledOn == 0 && waited.Elapsed < TimeSpan.FromSeconds(30))
+                        {
+                            Application.DoEvents();
+                            System.Threading.Thread.Sleep(50);
+                        }
+                    }
+                }
+                finally
+                {
+                    System.Threading.SynchronizationContext.SetSynchronizationContext(testContext);
+                    WindowsFormsSynchronizationContext.AutoInstall = true;
+                }
+
+                Assert.Equal(System.Threading.Thread.CurrentThread.ManagedThreadId, enabledOn);
+            }
+        }
+
+        [Fact]
+        public void FormAdvancedHidesTheScheduledRecordingsOnceNoneIsLeft()
+        {
+            DeviceStandIn.Device recorder = Recorder("127.0.7.10", "S7010");
+            recorder.Recordings = new List<object>
+            {
+                new { Id = "r1", Name = "Lecture", StartTime = DateTime.Today.AddHours(9), EndTime = DateTime.Today.AddHours(10), IsBroadcast = false },
+            };
+            FormAdvanced form;
+
+            using (DeviceStandIn.Start(recorder))
+            {
+                form = Open(recorder, true, out _);
+            }
+
+            using (form)
+            {
+                Find<TabControl>(form, "TabControl").SelectedTab = Find<TabPage>(form, "TabPageStatus");
+                Control recordings = Find<TabControl>(form, "TabControlRecording");
+                Assert.True(recordings.Visible);
+
+                recorder.Recordings = null;
+                using (DeviceStandIn.Start(recorder))
+                {
+                    Assert.True((bool)Internals.Call(form, "GetDeviceStatus"));
+                }
+
+                Assert.False(recordings.Visible);
+            }
+        }
+
+        [Fact]
         public void ConfigurationUIAndItsAdvancedSettingsTurnTheirFieldsIntoTheConfiguration()
         {
             using (ConfigurationUI configurationUI = new ConfigurationUI(MatroxCommon.ResourceManager, true, new List<string>(), false))
@@ -184,6 +329,80 @@ namespace Sv2Updater.Tests
             Assert.Equal(unchanged, configuration);
         }
 
+        [Fact]
+        public void AdvancedSettingsUIDoesNotSaveARejectedMulticastBasePort()
+        {
+            TalmevelConfiguration configuration = new TalmevelConfiguration();
+            TalmevelConfiguration.Initialization(ref configuration);
+            TalmevelConfiguration unchanged = configuration.Copy();
+            bool openAfterOK = false;
+
+            using (AdvancedSettingsUI advanced = new AdvancedSettingsUI(MatroxCommon.ResourceManager))
+            {
+                advanced.FillFormWithConfiguration(configuration);
+                using (new DialogResponder(form =>
+                {
+                    Internals.Call(form, "OpenMenu", Enum.Parse(form.GetType().GetNestedType("MenuType", BindingFlags.NonPublic), "StreamProxyOptions"));
+                    Find<CheckBox>(form, "checkBoxPSEnableFreature").Checked = true;
+                    Find<ComboBox>(form, "comboBoxPSScheme").SelectedIndex = (int)ProxyStreamOptions.ProxyScheme.Multicast;
+                    NumericUpDown basePort = Find<NumericUpDown>(form, "numericUpDownPSBasePort");
+                    basePort.Focus();
+                    basePort.Value = 100;
+                    // Clicked as the mouse clicks, outside the responder's tick, which must answer
+                    // the message box; once OK is done, the dialog is seen and cancelled.
+                    form.BeginInvoke(new MethodInvoker(() =>
+                    {
+                        MouseClick(Find<Button>(form, "ButtonOK"));
+                        form.BeginInvoke(new MethodInvoker(() =>
+                        {
+                            openAfterOK = form.Visible;
+                            Find<Button>(form, "ButtonCancel").PerformClick();
+                        }));
+                    }));
+                }))
+                {
+                    advanced.ShowDialog();
+                }
+            }
+
+            Assert.True(openAfterOK);
+            Assert.Equal(unchanged, configuration);
+        }
+
+        [Fact]
+        public void ConfigurationUIStaysOpenWithAnInvalidHostAndKeepsTheConfiguration()
+        {
+            bool openAfterOK = false;
+
+            using (ConfigurationUI configurationUI = new ConfigurationUI(MatroxCommon.ResourceManager, true, new List<string>(), false))
+            {
+                TalmevelConfiguration unchanged = configurationUI.CurrentConfiguration.Copy();
+                using (new DialogResponder(form =>
+                {
+                    Find<TextBox>(form, "TextBoxHost").Text = "site example";
+                    Find<TextBox>(form, "TextBoxNtpServer").Text = "ntp.example";
+                    // OK is clicked outside the responder's tick, which must answer the message
+                    // box; once OK is done, the dialog is seen and cancelled.
+                    form.BeginInvoke(new MethodInvoker(() =>
+                    {
+                        Find<Button>(form, "ButtonOK").PerformClick();
+                        form.BeginInvoke(new MethodInvoker(() =>
+                        {
+                            openAfterOK = form.Visible;
+                            Find<Button>(form, "ButtonCancel").PerformClick();
+                        }));
+                    }));
+                }))
+                {
+                    // Shown as the main window shows it.
+                    configurationUI.ShowDialog();
+                }
+
+                Assert.True(openAfterOK);
+                Assert.Equal(unchanged, configurationUI.CurrentConfiguration);
+            }
+        }
+
         private static DeviceStandIn.Device Recorder(string address, string serial)
         {
             return new DeviceStandIn.Device
@@ -223,9 +442,40 @@ namespace Sv2Updater.Tests
             return form;
         }
 
+        /// <summary>
+        /// A left click in the middle of the control, handled as the mouse's: the focus moves
+        /// first, and a control that refuses to give it up stops the click.
+        /// </summary>
+        private static void MouseClick(Control control)
+        {
+            MethodInfo windowProcedure = typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
+            IntPtr point = (IntPtr)((control.Height / 2 << 16) | control.Width / 2);
+            windowProcedure.Invoke(control, new object[] { Message.Create(control.Handle, 0x201, (IntPtr)1, point) });
+            windowProcedure.Invoke(control, new object[] { Message.Create(control.Handle, 0x202, IntPtr.Zero, point) });
+        }
+
         private static T Find<T>(Control parent, string name) where T : Control
         {
             return (T)parent.Controls.Find(name, true).Single();
+        }
+
+        /// <summary>
+        /// Runs what is posted to it on the thread of a control. Mono's WindowsFormsSynchronizationContext
+        /// posts to the thread of the first one made, which among the tests need not be the test's.
+        /// </summary>
+        private sealed class ControlContext : System.Threading.SynchronizationContext
+        {
+            private readonly Control control;
+
+            public ControlContext(Control control)
+            {
+                this.control = control;
+            }
+
+            public override void Post(System.Threading.SendOrPostCallback callback, object state)
+            {
+                control.BeginInvoke(callback, state);
+            }
         }
 
         /// <summary>

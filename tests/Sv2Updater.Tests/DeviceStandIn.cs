@@ -25,6 +25,8 @@ namespace Sv2Updater.Tests
             public string Address { get; set; }
             /// <summary>Address of a second interface, for two-port devices.</summary>
             public string SecondAddress { get; set; }
+            /// <summary>The second interface is listed but answers nothing, as a port without its cable.</summary>
+            public bool? SecondPortUnplugged { get; set; }
             public string Serial { get; set; }
             /// <summary>"updater" (updater service on 443) or "7112" (routes on 8443 only).</summary>
             public string Family { get; set; }
@@ -55,6 +57,8 @@ namespace Sv2Updater.Tests
             public double? StepSeconds { get; set; }
             /// <summary>Recorder sessions: objects with Id, Title, MediaFiles (FileName, Size).</summary>
             public List<object> Sessions { get; set; }
+            /// <summary>Scheduled recordings: objects with Id, Name, StartTime, EndTime, IsBroadcast.</summary>
+            public List<object> Recordings { get; set; }
             /// <summary>Recorder temperature in °C.</summary>
             public double? Temperature { get; set; }
         }
