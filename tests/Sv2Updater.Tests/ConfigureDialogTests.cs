@@ -307,17 +307,7 @@ namespace Sv2Updater.Tests
                     Find<TextBox>(form, "TextBoxProxyServer").Text = "proxy.example";
                     Find<TextBox>(form, "TextBoxProxyPort").Text = "port";
                     Find<CheckBox>(form, "checkBoxEnableCopyToUSB").Checked = true;
-                    // OK is clicked outside the responder's tick, which must answer the message
-                    // box; once OK is done, the dialog is seen and cancelled.
-                    form.BeginInvoke(new MethodInvoker(() =>
-                    {
-                        Find<Button>(form, "ButtonOK").PerformClick();
-                        form.BeginInvoke(new MethodInvoker(() =>
-                        {
-                            openAfterOK = form.Visible;
-                            Find<Button>(form, "ButtonCancel").PerformClick();
-                        }));
-                    }));
+                    ClickOKThenCancel(form, ok => ok.PerformClick(), open => openAfterOK = open);
                 }))
                 {
                     // Shown as ConfigurationUI shows it.
@@ -348,17 +338,8 @@ namespace Sv2Updater.Tests
                     NumericUpDown basePort = Find<NumericUpDown>(form, "numericUpDownPSBasePort");
                     basePort.Focus();
                     basePort.Value = 100;
-                    // Clicked as the mouse clicks, outside the responder's tick, which must answer
-                    // the message box; once OK is done, the dialog is seen and cancelled.
-                    form.BeginInvoke(new MethodInvoker(() =>
-                    {
-                        MouseClick(Find<Button>(form, "ButtonOK"));
-                        form.BeginInvoke(new MethodInvoker(() =>
-                        {
-                            openAfterOK = form.Visible;
-                            Find<Button>(form, "ButtonCancel").PerformClick();
-                        }));
-                    }));
+                    // Clicked as the mouse clicks.
+                    ClickOKThenCancel(form, MouseClick, open => openAfterOK = open);
                 }))
                 {
                     advanced.ShowDialog();
@@ -381,17 +362,7 @@ namespace Sv2Updater.Tests
                 {
                     Find<TextBox>(form, "TextBoxHost").Text = "site example";
                     Find<TextBox>(form, "TextBoxNtpServer").Text = "ntp.example";
-                    // OK is clicked outside the responder's tick, which must answer the message
-                    // box; once OK is done, the dialog is seen and cancelled.
-                    form.BeginInvoke(new MethodInvoker(() =>
-                    {
-                        Find<Button>(form, "ButtonOK").PerformClick();
-                        form.BeginInvoke(new MethodInvoker(() =>
-                        {
-                            openAfterOK = form.Visible;
-                            Find<Button>(form, "ButtonCancel").PerformClick();
-                        }));
-                    }));
+                    ClickOKThenCancel(form, ok => ok.PerformClick(), open => openAfterOK = open);
                 }))
                 {
                     // Shown as the main window shows it.
@@ -440,6 +411,23 @@ namespace Sv2Updater.Tests
             form.Show();
             Application.DoEvents();
             return form;
+        }
+
+        /// <summary>
+        /// Clicks OK outside the responder's tick, which must answer the message box; once OK is
+        /// done, tells whether the dialog is still shown and cancels it.
+        /// </summary>
+        private static void ClickOKThenCancel(Form form, Action<Button> click, Action<bool> openAfterOK)
+        {
+            form.BeginInvoke(new MethodInvoker(() =>
+            {
+                click(Find<Button>(form, "ButtonOK"));
+                form.BeginInvoke(new MethodInvoker(() =>
+                {
+                    openAfterOK(form.Visible);
+                    Find<Button>(form, "ButtonCancel").PerformClick();
+                }));
+            }));
         }
 
         /// <summary>

@@ -427,13 +427,11 @@ namespace Sv2Updater.Tests
         [Fact]
         public void SortingOrdersTheDeviceList()
         {
-            FlowLayoutPanel list = new FlowLayoutPanel();
-            IntPtr handle = list.Handle;
-            ProgressTracker tracker = new ProgressTracker(new ProgressBar(), list, null, null);
+            ProgressTracker tracker = Tracker(out FlowLayoutPanel list);
             AddRow(tracker, "SN2", "Decoder", "127.0.0.9", DeviceProgressIndicatorControl.UpdateStatus.RequiresUpdate);
             AddRow(tracker, "SN1", "Encoder", "127.0.0.10", DeviceProgressIndicatorControl.UpdateStatus.UpToDate);
             AddRow(tracker, "SN3", "Decoder", "127.0.0.2", DeviceProgressIndicatorControl.UpdateStatus.Unauthorized);
-            Func<string[]> order = () => list.Controls.Cast<DeviceProgressIndicatorControl>().Select(row => row.Identifier).ToArray();
+            Func<string[]> order = () => Identifiers(list);
 
             tracker.SortItems(ProgressTracker.SortByCriteria.Name);
             Assert.Equal(new[] { "SN2", "SN3", "SN1" }, order());
@@ -448,16 +446,14 @@ namespace Sv2Updater.Tests
         [Fact]
         public void SortingByAddressKeepsEveryDeviceWhenTwoShareAnAddress()
         {
-            FlowLayoutPanel list = new FlowLayoutPanel();
-            IntPtr handle = list.Handle;
-            ProgressTracker tracker = new ProgressTracker(new ProgressBar(), list, null, null);
+            ProgressTracker tracker = Tracker(out FlowLayoutPanel list);
             AddRow(tracker, "SN2", "Decoder", "Unknown", DeviceProgressIndicatorControl.UpdateStatus.UpToDate);
             AddRow(tracker, "SN1", "Encoder", "127.0.0.10", DeviceProgressIndicatorControl.UpdateStatus.UpToDate);
             AddRow(tracker, "SN3", "Decoder", "Unknown", DeviceProgressIndicatorControl.UpdateStatus.UpToDate);
 
             tracker.SortItems(ProgressTracker.SortByCriteria.Address);
 
-            Assert.Equal(new[] { "SN1", "SN2", "SN3" }, list.Controls.Cast<DeviceProgressIndicatorControl>().Select(row => row.Identifier).ToArray());
+            Assert.Equal(new[] { "SN1", "SN2", "SN3" }, Identifiers(list));
         }
 
         /// <summary>
@@ -468,9 +464,7 @@ namespace Sv2Updater.Tests
         [Fact]
         public void TheWindowGetsTheDeviceListWhileAWorkerAddsAndClearsRows()
         {
-            FlowLayoutPanel list = new FlowLayoutPanel();
-            IntPtr handle = list.Handle;
-            ProgressTracker tracker = new ProgressTracker(new ProgressBar(), list, null, null);
+            ProgressTracker tracker = Tracker(out FlowLayoutPanel list);
             ReaderWriterLockSlim listLock = (ReaderWriterLockSlim)typeof(ProgressTracker).GetField("deviceProgressIndicatorControlListLocker", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             Thread worker = new Thread(() =>
             {
@@ -495,7 +489,25 @@ namespace Sv2Updater.Tests
             }
 
             Application.DoEvents();
-            Assert.Equal(new[] { "SN2" }, list.Controls.Cast<DeviceProgressIndicatorControl>().Select(row => row.Identifier).ToArray());
+            Assert.Equal(new[] { "SN2" }, Identifiers(list));
+        }
+
+        /// <summary>
+        /// A tracker of a device list whose window handle exists, as the window's does.
+        /// </summary>
+        private static ProgressTracker Tracker(out FlowLayoutPanel list)
+        {
+            list = new FlowLayoutPanel();
+            IntPtr handle = list.Handle;
+            return new ProgressTracker(new ProgressBar(), list, null, null);
+        }
+
+        /// <summary>
+        /// The serial numbers of the list's rows, in their order.
+        /// </summary>
+        private static string[] Identifiers(FlowLayoutPanel list)
+        {
+            return list.Controls.Cast<DeviceProgressIndicatorControl>().Select(row => row.Identifier).ToArray();
         }
 
         private static void AddRow(ProgressTracker tracker, string serialNumber, string model, string address, DeviceProgressIndicatorControl.UpdateStatus status)
