@@ -391,11 +391,11 @@ namespace PELVELIN.SSDP{
 
 				if (remoteEndPoint != null && receiveBytes != null) {
 					//don't leave serially leave unfinished tasks behind - remove complete/queue new one
-					var availableRoom = await RemoveCompletedResponseTasks().ConfigureAwait(false);
+					var bufferFull = await RemoveCompletedResponseTasks().ConfigureAwait(false);
 					// RemoveCompletedResponseTasks returns true when full, so a packet is parsed
 					// only while pending tasks plus queued devices stay under
 					// MaxPendingResponsePackets; other packets are dropped.
-					if (!availableRoom){ //don't process any more broadcast packets once we fill the buffer of outstanding response packets - we will receive next one eventually, but avoid process explosion
+					if (!bufferFull){ //don't process any more broadcast packets once we fill the buffer of outstanding response packets - we will receive next one eventually, but avoid process explosion
 						//not to self - problem was that this proc kept performing new receiveasync calls in spots where client is disposing / was disposed - by locking it gives clear ordering expectations for the connection state
 						var task = CompleteReceiveAsync(new IPEndPoint(remoteEndPoint.Address, remoteEndPoint.Port), receiveBytes); //remote end point has port of our send client, not port that it's coming from, just copy IP address
 						lock (syncObject){
