@@ -508,8 +508,7 @@ namespace PELVELIN.SSDP{
 		
 
 		private string GetMulticastAddress(AddressFamily family){
-			var intf = family == AddressFamily.InterNetworkV6 ? siteLocal ? "[ff05::c]" : "[ff02::c]" : "239.255.255.250";
-			return intf;
+			return family == AddressFamily.InterNetworkV6 ? siteLocal ? "[ff05::c]" : "[ff02::c]" : "239.255.255.250";
 		}
 
 		private class Client{
