@@ -261,10 +261,10 @@ namespace AppWindows
                 }
                 else
                 {
-                    var ex2 = e as AuthenticationException;
-                    if (ex2 != null)
+                    var authenticationException = e as AuthenticationException;
+                    if (authenticationException != null)
                     {
-                        Log.Warn($"[USERS] (AuthenticationException Error Code={ex2.HResult}) user={userName}", e);
+                        Log.Warn($"[USERS] (AuthenticationException Error Code={authenticationException.HResult}) user={userName}", e);
                         bindSucceeded = false;
                     }
                     else
