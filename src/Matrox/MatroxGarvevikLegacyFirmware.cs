@@ -15,7 +15,7 @@ namespace Matrox
 		private const string MaintenanceFileSystemLabel = "updatefs";
 		private const string ReadWriteFileSystemLabel = "rwfs";
 
-		public MatroxGarvevikLegacyFirmware(RunCommands commandDelegate, UpdateDelegate updateDelegate, string sourceFolder, ResourceManager resources, CopyFilesDelegate copyFilesDelegate = null) : base(commandDelegate, updateDelegate, sourceFolder, resources, copyFilesDelegate, (Utilities.Device.DevicePersistentInfoUpdater)null)
+		public MatroxGarvevikLegacyFirmware(RunCommands commandDelegate, UpdateDelegate updateDelegate, string sourceFolder, ResourceManager resources, CopyFilesDelegate copyFilesDelegate = null) : base(commandDelegate, updateDelegate, sourceFolder, resources, copyFilesDelegate, null)
 		{
 		}
 
