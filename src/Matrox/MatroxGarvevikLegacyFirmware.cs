@@ -265,26 +265,26 @@ namespace Matrox
 			}
 
 			bool hasTriedInit = false;
-			bool done = true;
+			bool running = true;
 			int retry = 6;
-			// "done" here means "still running". Init stop is tried once, then the process is
+			// Init stop is tried once, then the process is
 			// polled up to 6 times at 500 ms, about 3 s in all.
-			while (done && retry > 0)
+			while (running && retry > 0)
 			{
 				List<string> response;
 				RunCommand("ps | grep " + applicationProcessName, out response);
 
-				done = false;
+				running = false;
 				foreach (var line in response)
 				{
 					if (line.Contains(applicationProcessName + ".exe"))
 					{
-						done = true;
+						running = true;
 						break;
 					}
 				}
 
-				if (done)
+				if (running)
 				{
 					if (!hasTriedInit)
 					{
