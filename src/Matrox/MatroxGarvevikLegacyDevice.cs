@@ -100,11 +100,11 @@ namespace Matrox
 			char[] trimStrings = { '\0' };
 			foreach (MatroxProductInformationStructure.Entry entry in pin.Entries)
 			{
-				string response1 = Encoding.Default.GetString(entry.Data).Trim(trimStrings);
+				string text = Encoding.Default.GetString(entry.Data).Trim(trimStrings);
 
 				if (entry.Tag == 0x5402)
 				{
-					productInfo.SerialNumber = response1;
+					productInfo.SerialNumber = text;
 				}
 				else if (entry.Tag == 0x5403)
 				{
@@ -114,7 +114,7 @@ namespace Matrox
 				}
 				else if (entry.Tag == 0x5409)
 				{
-					productInfo.ProductIdentifier = response1;
+					productInfo.ProductIdentifier = text;
 				}
 				else if (entry.Tag == 0x540B)
 				{
