@@ -1077,12 +1077,12 @@ namespace Matrox
 								}
 								else if (!string.IsNullOrWhiteSpace(fileSystemComponent.LegacyVersionCommand))
 								{
-									string command2 = fileSystemComponent.LegacyVersionCommand.Replace("%tools%", ToolsFolder);
+									string legacyCommand = fileSystemComponent.LegacyVersionCommand.Replace("%tools%", ToolsFolder);
 									if (!string.IsNullOrWhiteSpace(mountPoint))
 									{
-										command2 = command2.Replace("%mount%", mountPoint);
+										legacyCommand = legacyCommand.Replace("%mount%", mountPoint);
 									}
-									RunCommand(command2, out response);
+									RunCommand(legacyCommand, out response);
 									if (response[response.Count - 1] == "0")
 									{
 										currentVersion = response[0];
@@ -1503,11 +1503,11 @@ namespace Matrox
 					component = fileContents.FirmwareComponentList[index2];
 					if (!string.IsNullOrWhiteSpace(component.UpdateFileName))
 					{
-						List<string> response2;
+						List<string> response;
 						foreach (string fileName in component.UpdateFileName.Split(' '))
 						{
-							RunCommand("ls " + SourceFolder + fileName + " >& /dev/null", out response2);
-							if (response2[0] != "0")
+							RunCommand("ls " + SourceFolder + fileName + " >& /dev/null", out response);
+							if (response[0] != "0")
 							{
 								SetLedFlashState(LedColor.Red, LedBlink.Solid, true);
 								return UpdateReturnState.MissingSourceFiles;
@@ -1549,9 +1549,9 @@ namespace Matrox
 						{
 							if (completeComponent.Name.Contains("COREBOOT"))
 							{
-								List<string> response2 = null;
-								RunCommand("cat " + SourceFolder + completeComponent.UpdateFileName + " | grep 'video=1280x720-32@60' >& /dev/null ; echo $?", out response2);
-								if (response2[0] == "0")
+								List<string> response = null;
+								RunCommand("cat " + SourceFolder + completeComponent.UpdateFileName + " | grep 'video=1280x720-32@60' >& /dev/null ; echo $?", out response);
+								if (response[0] == "0")
 								{
 									changeResolution = false;
 								}
@@ -1730,9 +1730,9 @@ namespace Matrox
 				}
 
 				bool oemVersionSuffixPresent = false;
-				foreach (var component2 in fileContents.CompleteFirmwareComponentList)
+				foreach (var completeComponent in fileContents.CompleteFirmwareComponentList)
 				{
-					if (component2.Name == OEM_VERSION_SUFFIX)
+					if (completeComponent.Name == OEM_VERSION_SUFFIX)
 					{
 						oemVersionSuffixPresent = true;
 						break;
@@ -1773,11 +1773,11 @@ namespace Matrox
 				{
 					if (!exclusiveUpdateQueued || (updateList.Name != ExclusiveComponent))
 					{
-						foreach (MatroxSv2FirmwareComponents.FirmwareComponent component2 in updateList.FirmwareComponentList)
+						foreach (MatroxSv2FirmwareComponents.FirmwareComponent groupComponent in updateList.FirmwareComponentList)
 						{
-							if (component2.Completed)
+							if (groupComponent.Completed)
 							{
-								fileContents.FirmwareComponentList.Remove(component2);
+								fileContents.FirmwareComponentList.Remove(groupComponent);
 							}
 						}
 					}
@@ -2902,12 +2902,12 @@ namespace Matrox
 
 								if (component.Name == "SMART" && !string.IsNullOrWhiteSpace(cmdString))
 								{
-									string devicePath2 = MountPartition(devicePath + "p2", true, 3, "/rw");
+									string partitionDevice2Path = MountPartition(devicePath + "p2", true, 3, "/rw");
 									if (!filesCopiedLocally)
 									{
 										SetNextBoot(true, true, fileContents);
 									}
-									if (string.IsNullOrWhiteSpace(devicePath2))
+									if (string.IsNullOrWhiteSpace(partitionDevice2Path))
 									{
 										RunCommand("touch /rw/boot/rpm ; sync");
 										component.RebootRequired = true; // Next component will be aware that it should start working in a second reboot cycle
@@ -2916,7 +2916,7 @@ namespace Matrox
 									// Finish setting up chroot
 									MountForChroot(partitionMountPath);
 
-									string command = ReplaceCommandVariables(((MatroxSv2FirmwareComponents.ScriptComponent)component).Command, partitionMountPath, devicePath2 + "/firmware/new/");
+									string command = ReplaceCommandVariables(((MatroxSv2FirmwareComponents.ScriptComponent)component).Command, partitionMountPath, partitionDevice2Path + "/firmware/new/");
 									RunCommand(cmdString + command, out response);
 								}
 								else
