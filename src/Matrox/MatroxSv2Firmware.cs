@@ -312,7 +312,7 @@ namespace Matrox
 					}
 					else
 					{
-						string validBoardNumber = string.Empty;
+						string newVersion = string.Empty;
 						if (versionList == null)
 						{
 							List<string> response;
@@ -498,7 +498,7 @@ namespace Matrox
 
 														if (component.ComponentImportance == MatroxSv2FirmwareComponents.Importance.Primary)
 														{
-															validBoardNumber = component.VersionList[0];
+															newVersion = component.VersionList[0];
 															Version = version;
 														}
 
@@ -605,7 +605,7 @@ namespace Matrox
 
 									if (component.ComponentImportance == MatroxSv2FirmwareComponents.Importance.Primary)
 									{
-										validBoardNumber = component.VersionList[0];
+										newVersion = component.VersionList[0];
 										Version = version;
 									}
 
@@ -650,7 +650,7 @@ namespace Matrox
 								{
 									if (!string.IsNullOrWhiteSpace(component.VersionList[0]))
 									{
-										validBoardNumber += component.VersionList[0];
+										newVersion += component.VersionList[0];
 									}
 									break;
 								}
@@ -678,9 +678,9 @@ namespace Matrox
 
 						if (returnValue == UpdateReturnState.Success)
 						{
-							if (!string.IsNullOrWhiteSpace(validBoardNumber))
+							if (!string.IsNullOrWhiteSpace(newVersion))
 							{
-								ProgressReport(-1, GetResource("FirmwareVersionUpdate").Replace("%current%", Version).Replace("%new%", validBoardNumber), false);
+								ProgressReport(-1, GetResource("FirmwareVersionUpdate").Replace("%current%", Version).Replace("%new%", newVersion), false);
 							}
 						}
 						else
