@@ -2784,8 +2784,7 @@ namespace Matrox
 									{
 										RunCommand("ls -l " + SourceFolder + component.UpdateFileName, out response);
 										string[] details = response[0].Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries);
-										long componentSize = component.Size;
-										if (componentSize.ToString() != details[4])
+										if (component.Size.ToString() != details[4])
 										{
 											copyFiles = false;
 										}
