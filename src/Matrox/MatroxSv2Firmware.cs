@@ -1926,7 +1926,7 @@ namespace Matrox
 		/// <returns>A size value.</returns>
 		public int GetPartitionSize(string devicePath, string partitionIdentifier)
 		{
-			int byteSize = 0;
+			int partitionSize = 0;
 			List<string> response = null;
 
 			RunCommand("/sbin/fdisk -u -l " + devicePath, out response);
@@ -1937,11 +1937,11 @@ namespace Matrox
 				{
 					string[] values = responseLine.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries);
 
-					byteSize = Convert.ToInt32(values[2]) - Convert.ToInt32(values[1]);
+					partitionSize = Convert.ToInt32(values[2]) - Convert.ToInt32(values[1]);
 					break;
 				}
 			}
-			return byteSize;
+			return partitionSize;
 		}
 
 		/// <summary>
@@ -1951,7 +1951,7 @@ namespace Matrox
 		/// <returns>Size including blocks used by partitions.</returns>
 		public int GetLastPartitionBlock(string devicePath)
 		{
-			int byteSize = 0;
+			int lastBlock = 0;
 			List<string> response = null;
 
 			RunCommand("/sbin/fdisk -u -l " + devicePath, out response);
@@ -1960,14 +1960,14 @@ namespace Matrox
 			{
 				if (responseLine.StartsWith(devicePath))
 				{
-					int index = Convert.ToInt32(responseLine.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries)[2]);
-					if (index > byteSize)
+					int endBlock = Convert.ToInt32(responseLine.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries)[2]);
+					if (endBlock > lastBlock)
 					{
-						byteSize = index;
+						lastBlock = endBlock;
 					}
 				}
 			}
-			return byteSize;
+			return lastBlock;
 		}
 
 		/// <summary>
@@ -3388,15 +3388,15 @@ namespace Matrox
 		/// <param name="partitionComponent">Partition to create.</param>
 		private void CreatePartition(string devicePath, string rootMountDevice, ref bool rebootToContinue, MatroxSv2FirmwareComponents.PartitionInformation partitionComponent)
 		{
-			int byteSize = GetPartitionSize(devicePath, partitionComponent.Path);
+			int partitionSize = GetPartitionSize(devicePath, partitionComponent.Path);
 			bool createSpace = false;
 
 			if (partitionComponent.VersionList[0].StartsWith("+"))
 			{
 				int recommendedMinSize = Convert.ToInt32(partitionComponent.VersionList[0].Substring(1));
-				if (byteSize > recommendedMinSize)
+				if (partitionSize > recommendedMinSize)
 				{
-					partitionComponent.VersionList[0] = byteSize.ToString();
+					partitionComponent.VersionList[0] = partitionSize.ToString();
 				}
 				else
 				{
@@ -3404,7 +3404,7 @@ namespace Matrox
 				}
 			}
 
-			if (byteSize == 0 || createSpace || byteSize.ToString() != partitionComponent.VersionList[0])
+			if (partitionSize == 0 || createSpace || partitionSize.ToString() != partitionComponent.VersionList[0])
 			{
 				List<string> response;
 				List<string> commands = new List<string>();
@@ -3429,7 +3429,7 @@ namespace Matrox
 					}
 				}
 
-				if (byteSize > 0)
+				if (partitionSize > 0)
 				{
 					if (rootMountDevice.Contains(devicePath) && !rootMountDevice.EndsWith("1") && partitionComponent.Path.EndsWith("1"))
 					{
@@ -3478,7 +3478,7 @@ namespace Matrox
 					commands.Add("/tmp/part.sh ; echo $?");
 					RunCommands(commands, out response);
 				}
-				int blockSize = GetLastPartitionBlock(devicePath);
+				int lastBlock = GetLastPartitionBlock(devicePath);
 
 				// Create the partition
 				commands.Clear();
@@ -3487,13 +3487,13 @@ namespace Matrox
 				commands.Add("echo 'n' >> /tmp/part.sh");
 				commands.Add("echo 'p' >> /tmp/part.sh");
 				commands.Add("echo '" + partitionNumber.ToString() + "' >> /tmp/part.sh");
-				if (blockSize == 0)
+				if (lastBlock == 0)
 				{
 					commands.Add("echo ' ' >> /tmp/part.sh");
 				}
 				else
 				{
-					commands.Add("echo '" + (blockSize + 1).ToString() + "' >> /tmp/part.sh");
+					commands.Add("echo '" + (lastBlock + 1).ToString() + "' >> /tmp/part.sh");
 				}
 				commands.Add("echo '" + (createSpace ? " " : "+" + partitionComponent.VersionList[0]) + "' >> /tmp/part.sh");
 				commands.Add("echo 'w' >> /tmp/part.sh");
