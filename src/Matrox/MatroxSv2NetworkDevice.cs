@@ -714,16 +714,16 @@ namespace Matrox
         public int CommandDelegate(IEnumerable<string> commands, out List<string> response)
         {
             response = null;
-            int numberOfResults = 0;
+            int result = 0;
 
             if (this.SshCommunication != null)
             {
                 // The return value is cast to int; the response stays null when there is no SSH
                 // connection.
-                numberOfResults = (int)this.SshCommunication.RunCommands(commands, out response);
+                result = (int)this.SshCommunication.RunCommands(commands, out response);
             }
 
-            return numberOfResults;
+            return result;
         }
 
         public bool RespondsToNetworkQuery()
