@@ -9,7 +9,7 @@ namespace Matrox
     /// </summary>
     public class ValidateBoard
     {
-        private bool returnMode;
+        private bool testMode;
         private bool enabledPort;
         private bool PartitionOpenWrite;
 
@@ -26,7 +26,7 @@ namespace Matrox
 
         public void Initialize()
         {
-            returnMode = false;
+            testMode = false;
             MainPartition();
             PortEnabled();
         }
@@ -37,8 +37,8 @@ namespace Matrox
         /// </summary>
         public bool IsMeOSInTestMode()
         {
-            returnMode = PartitionOpenWrite || enabledPort;
-            return returnMode;
+            testMode = PartitionOpenWrite || enabledPort;
+            return testMode;
         }
 
         public void PrintInfo()
@@ -46,7 +46,7 @@ namespace Matrox
             Console.WriteLine("========================     ");
             Console.WriteLine("Main Partition Open: " + PartitionOpenWrite.ToString());
             Console.WriteLine("Enabled_Port: " + enabledPort.ToString());
-            Console.WriteLine("Meos in Test Mode: " + returnMode.ToString());
+            Console.WriteLine("Meos in Test Mode: " + testMode.ToString());
             Console.WriteLine("========================     ");
         }
 
@@ -89,8 +89,8 @@ namespace Matrox
         {
             enabledPort = false;
             // Piping through cat keeps systemctl from paging its output.
-            var portNumber = GetInfoCommand("systemctl status serial-getty@ttyS0.service | cat ");
-            foreach (var s in portNumber)
+            var statusLines = GetInfoCommand("systemctl status serial-getty@ttyS0.service | cat ");
+            foreach (var s in statusLines)
             {
                 if (s.Contains("enabled;"))
                 {
