@@ -312,7 +312,7 @@ namespace Matrox
 					}
 					else
 					{
-						string validBoardNumber = string.Empty;
+						string newVersion = string.Empty;
 						if (versionList == null)
 						{
 							List<string> response;
@@ -498,7 +498,7 @@ namespace Matrox
 
 														if (component.ComponentImportance == MatroxSv2FirmwareComponents.Importance.Primary)
 														{
-															validBoardNumber = component.VersionList[0];
+															newVersion = component.VersionList[0];
 															Version = version;
 														}
 
@@ -605,7 +605,7 @@ namespace Matrox
 
 									if (component.ComponentImportance == MatroxSv2FirmwareComponents.Importance.Primary)
 									{
-										validBoardNumber = component.VersionList[0];
+										newVersion = component.VersionList[0];
 										Version = version;
 									}
 
@@ -650,7 +650,7 @@ namespace Matrox
 								{
 									if (!string.IsNullOrWhiteSpace(component.VersionList[0]))
 									{
-										validBoardNumber += component.VersionList[0];
+										newVersion += component.VersionList[0];
 									}
 									break;
 								}
@@ -678,9 +678,9 @@ namespace Matrox
 
 						if (returnValue == UpdateReturnState.Success)
 						{
-							if (!string.IsNullOrWhiteSpace(validBoardNumber))
+							if (!string.IsNullOrWhiteSpace(newVersion))
 							{
-								ProgressReport(-1, GetResource("FirmwareVersionUpdate").Replace("%current%", Version).Replace("%new%", validBoardNumber), false);
+								ProgressReport(-1, GetResource("FirmwareVersionUpdate").Replace("%current%", Version).Replace("%new%", newVersion), false);
 							}
 						}
 						else
@@ -1077,12 +1077,12 @@ namespace Matrox
 								}
 								else if (!string.IsNullOrWhiteSpace(fileSystemComponent.LegacyVersionCommand))
 								{
-									string command2 = fileSystemComponent.LegacyVersionCommand.Replace("%tools%", ToolsFolder);
+									string legacyCommand = fileSystemComponent.LegacyVersionCommand.Replace("%tools%", ToolsFolder);
 									if (!string.IsNullOrWhiteSpace(mountPoint))
 									{
-										command2 = command2.Replace("%mount%", mountPoint);
+										legacyCommand = legacyCommand.Replace("%mount%", mountPoint);
 									}
-									RunCommand(command2, out response);
+									RunCommand(legacyCommand, out response);
 									if (response[response.Count - 1] == "0")
 									{
 										currentVersion = response[0];
@@ -1503,11 +1503,11 @@ namespace Matrox
 					component = fileContents.FirmwareComponentList[index2];
 					if (!string.IsNullOrWhiteSpace(component.UpdateFileName))
 					{
-						List<string> response2;
+						List<string> response;
 						foreach (string fileName in component.UpdateFileName.Split(' '))
 						{
-							RunCommand("ls " + SourceFolder + fileName + " >& /dev/null", out response2);
-							if (response2[0] != "0")
+							RunCommand("ls " + SourceFolder + fileName + " >& /dev/null", out response);
+							if (response[0] != "0")
 							{
 								SetLedFlashState(LedColor.Red, LedBlink.Solid, true);
 								return UpdateReturnState.MissingSourceFiles;
@@ -1549,9 +1549,9 @@ namespace Matrox
 						{
 							if (completeComponent.Name.Contains("COREBOOT"))
 							{
-								List<string> response2 = null;
-								RunCommand("cat " + SourceFolder + completeComponent.UpdateFileName + " | grep 'video=1280x720-32@60' >& /dev/null ; echo $?", out response2);
-								if (response2[0] == "0")
+								List<string> response = null;
+								RunCommand("cat " + SourceFolder + completeComponent.UpdateFileName + " | grep 'video=1280x720-32@60' >& /dev/null ; echo $?", out response);
+								if (response[0] == "0")
 								{
 									changeResolution = false;
 								}
@@ -1730,9 +1730,9 @@ namespace Matrox
 				}
 
 				bool oemVersionSuffixPresent = false;
-				foreach (var component2 in fileContents.CompleteFirmwareComponentList)
+				foreach (var completeComponent in fileContents.CompleteFirmwareComponentList)
 				{
-					if (component2.Name == OEM_VERSION_SUFFIX)
+					if (completeComponent.Name == OEM_VERSION_SUFFIX)
 					{
 						oemVersionSuffixPresent = true;
 						break;
@@ -1773,11 +1773,11 @@ namespace Matrox
 				{
 					if (!exclusiveUpdateQueued || (updateList.Name != ExclusiveComponent))
 					{
-						foreach (MatroxSv2FirmwareComponents.FirmwareComponent component2 in updateList.FirmwareComponentList)
+						foreach (MatroxSv2FirmwareComponents.FirmwareComponent groupComponent in updateList.FirmwareComponentList)
 						{
-							if (component2.Completed)
+							if (groupComponent.Completed)
 							{
-								fileContents.FirmwareComponentList.Remove(component2);
+								fileContents.FirmwareComponentList.Remove(groupComponent);
 							}
 						}
 					}
@@ -1926,7 +1926,7 @@ namespace Matrox
 		/// <returns>A size value.</returns>
 		public int GetPartitionSize(string devicePath, string partitionIdentifier)
 		{
-			int byteSize = 0;
+			int partitionSize = 0;
 			List<string> response = null;
 
 			RunCommand("/sbin/fdisk -u -l " + devicePath, out response);
@@ -1937,11 +1937,11 @@ namespace Matrox
 				{
 					string[] values = responseLine.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries);
 
-					byteSize = Convert.ToInt32(values[2]) - Convert.ToInt32(values[1]);
+					partitionSize = Convert.ToInt32(values[2]) - Convert.ToInt32(values[1]);
 					break;
 				}
 			}
-			return byteSize;
+			return partitionSize;
 		}
 
 		/// <summary>
@@ -1951,7 +1951,7 @@ namespace Matrox
 		/// <returns>Size including blocks used by partitions.</returns>
 		public int GetLastPartitionBlock(string devicePath)
 		{
-			int byteSize = 0;
+			int lastBlock = 0;
 			List<string> response = null;
 
 			RunCommand("/sbin/fdisk -u -l " + devicePath, out response);
@@ -1960,14 +1960,14 @@ namespace Matrox
 			{
 				if (responseLine.StartsWith(devicePath))
 				{
-					int index = Convert.ToInt32(responseLine.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries)[2]);
-					if (index > byteSize)
+					int endBlock = Convert.ToInt32(responseLine.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries)[2]);
+					if (endBlock > lastBlock)
 					{
-						byteSize = index;
+						lastBlock = endBlock;
 					}
 				}
 			}
-			return byteSize;
+			return lastBlock;
 		}
 
 		/// <summary>
@@ -2784,8 +2784,7 @@ namespace Matrox
 									{
 										RunCommand("ls -l " + SourceFolder + component.UpdateFileName, out response);
 										string[] details = response[0].Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries);
-										long componentSize = component.Size;
-										if (componentSize.ToString() != details[4])
+										if (component.Size.ToString() != details[4])
 										{
 											copyFiles = false;
 										}
@@ -2902,12 +2901,12 @@ namespace Matrox
 
 								if (component.Name == "SMART" && !string.IsNullOrWhiteSpace(cmdString))
 								{
-									string devicePath2 = MountPartition(devicePath + "p2", true, 3, "/rw");
+									string partitionDevice2Path = MountPartition(devicePath + "p2", true, 3, "/rw");
 									if (!filesCopiedLocally)
 									{
 										SetNextBoot(true, true, fileContents);
 									}
-									if (string.IsNullOrWhiteSpace(devicePath2))
+									if (string.IsNullOrWhiteSpace(partitionDevice2Path))
 									{
 										RunCommand("touch /rw/boot/rpm ; sync");
 										component.RebootRequired = true; // Next component will be aware that it should start working in a second reboot cycle
@@ -2916,7 +2915,7 @@ namespace Matrox
 									// Finish setting up chroot
 									MountForChroot(partitionMountPath);
 
-									string command = ReplaceCommandVariables(((MatroxSv2FirmwareComponents.ScriptComponent)component).Command, partitionMountPath, devicePath2 + "/firmware/new/");
+									string command = ReplaceCommandVariables(((MatroxSv2FirmwareComponents.ScriptComponent)component).Command, partitionMountPath, partitionDevice2Path + "/firmware/new/");
 									RunCommand(cmdString + command, out response);
 								}
 								else
@@ -3389,15 +3388,15 @@ namespace Matrox
 		/// <param name="partitionComponent">Partition to create.</param>
 		private void CreatePartition(string devicePath, string rootMountDevice, ref bool rebootToContinue, MatroxSv2FirmwareComponents.PartitionInformation partitionComponent)
 		{
-			int byteSize = GetPartitionSize(devicePath, partitionComponent.Path);
+			int partitionSize = GetPartitionSize(devicePath, partitionComponent.Path);
 			bool createSpace = false;
 
 			if (partitionComponent.VersionList[0].StartsWith("+"))
 			{
 				int recommendedMinSize = Convert.ToInt32(partitionComponent.VersionList[0].Substring(1));
-				if (byteSize > recommendedMinSize)
+				if (partitionSize > recommendedMinSize)
 				{
-					partitionComponent.VersionList[0] = byteSize.ToString();
+					partitionComponent.VersionList[0] = partitionSize.ToString();
 				}
 				else
 				{
@@ -3405,7 +3404,7 @@ namespace Matrox
 				}
 			}
 
-			if (byteSize == 0 || createSpace || byteSize.ToString() != partitionComponent.VersionList[0])
+			if (partitionSize == 0 || createSpace || partitionSize.ToString() != partitionComponent.VersionList[0])
 			{
 				List<string> response;
 				List<string> commands = new List<string>();
@@ -3430,7 +3429,7 @@ namespace Matrox
 					}
 				}
 
-				if (byteSize > 0)
+				if (partitionSize > 0)
 				{
 					if (rootMountDevice.Contains(devicePath) && !rootMountDevice.EndsWith("1") && partitionComponent.Path.EndsWith("1"))
 					{
@@ -3479,7 +3478,7 @@ namespace Matrox
 					commands.Add("/tmp/part.sh ; echo $?");
 					RunCommands(commands, out response);
 				}
-				int blockSize = GetLastPartitionBlock(devicePath);
+				int lastBlock = GetLastPartitionBlock(devicePath);
 
 				// Create the partition
 				commands.Clear();
@@ -3488,13 +3487,13 @@ namespace Matrox
 				commands.Add("echo 'n' >> /tmp/part.sh");
 				commands.Add("echo 'p' >> /tmp/part.sh");
 				commands.Add("echo '" + partitionNumber.ToString() + "' >> /tmp/part.sh");
-				if (blockSize == 0)
+				if (lastBlock == 0)
 				{
 					commands.Add("echo ' ' >> /tmp/part.sh");
 				}
 				else
 				{
-					commands.Add("echo '" + (blockSize + 1).ToString() + "' >> /tmp/part.sh");
+					commands.Add("echo '" + (lastBlock + 1).ToString() + "' >> /tmp/part.sh");
 				}
 				commands.Add("echo '" + (createSpace ? " " : "+" + partitionComponent.VersionList[0]) + "' >> /tmp/part.sh");
 				commands.Add("echo 'w' >> /tmp/part.sh");
