@@ -21,7 +21,7 @@ namespace Sv2Updater
         /// Must stay ascending for FindRoundUpIndexInArray.
         /// </summary>
         private readonly int[] SerialPortBaudRates = new int[] { 9600, 19200, 38400, 57600, 115200 };
-        private readonly int[] SerialPortDateBits = new int[] { 7, 8 };
+        private readonly int[] SerialPortDataBits = new int[] { 7, 8 };
         private readonly ProxyStreamOptions.ProxyScheme[] ProxyStreamSchemes = (ProxyStreamOptions.ProxyScheme[])Enum.GetValues(typeof(ProxyStreamOptions.ProxyScheme));
 
         private string brightIntensity = "Bright";
@@ -132,7 +132,7 @@ namespace Sv2Updater
                 LabelHandShake.Text = GetResource("ConfigurationSerialHandShake");
 
                 ComboBoxBaudRate.DataSource = SerialPortBaudRates;
-                ComboBoxDataBits.DataSource = SerialPortDateBits;
+                ComboBoxDataBits.DataSource = SerialPortDataBits;
                 FillComboBoxWithEnum(ComboBoxParity, typeof(SerialPortSerializable.ParityEnum));
                 FillComboBoxWithEnum(ComboBoxStopBits, typeof(SerialPortSerializable.StopBitsEnum));
                 FillComboBoxWithEnum(ComboBoxHandShake, typeof(SerialPortSerializable.HandShakeEnum));
@@ -263,7 +263,7 @@ namespace Sv2Updater
 
                 //Select values for the 5 ComboBoxes.
                 ComboBoxBaudRate.SelectedIndex = FindRoundUpIndexInArray(SerialPortBaudRates, serialPort.BaudRate);
-                ComboBoxDataBits.SelectedIndex = FindRoundUpIndexInArray(SerialPortDateBits, serialPort.DataBits);
+                ComboBoxDataBits.SelectedIndex = FindRoundUpIndexInArray(SerialPortDataBits, serialPort.DataBits);
                 // The enum is cast straight to a combo index. This only holds while the enum
                 // values run 0, 1, 2… in declaration order, because FillComboBoxWithEnum lists
                 // them in Enum.GetValues order.
@@ -417,7 +417,7 @@ namespace Sv2Updater
 
                     //Set all the values from the boxes.
                     Configuration.SerialPort.BaudRate = SerialPortBaudRates[ComboBoxBaudRate.SelectedIndex];
-                    Configuration.SerialPort.DataBits = SerialPortDateBits[ComboBoxDataBits.SelectedIndex];
+                    Configuration.SerialPort.DataBits = SerialPortDataBits[ComboBoxDataBits.SelectedIndex];
                     Configuration.SerialPort.Parity = (SerialPortSerializable.ParityEnum)ComboBoxParity.SelectedIndex;
                     Configuration.SerialPort.StopBits = (SerialPortSerializable.StopBitsEnum)ComboBoxStopBits.SelectedIndex;
                     Configuration.SerialPort.Handshake = (SerialPortSerializable.HandShakeEnum)ComboBoxHandShake.SelectedIndex;
