@@ -458,11 +458,11 @@ namespace Sv2Updater
 
                     for (int i = 0; i < 4; i++)
                     {
-                        int int1 = Convert.ToInt32(address1[i]);
-                        int int2 = Convert.ToInt32(address2[i]);
-                        int int3 = Convert.ToInt32(subnet1[i]);
+                        int octet1 = Convert.ToInt32(address1[i]);
+                        int octet2 = Convert.ToInt32(address2[i]);
+                        int maskOctet = Convert.ToInt32(subnet1[i]);
 
-                        if ((int1 & int3) != (int2 & int3))
+                        if ((octet1 & maskOctet) != (octet2 & maskOctet))
                         {
                             match = false;
                             break;
@@ -512,11 +512,11 @@ namespace Sv2Updater
 
                     for (int i = 0; i < 4; i++)
                     {
-                        int int1 = Convert.ToInt32(address1[i]);
-                        int int2 = Convert.ToInt32(address2[i]);
-                        int int3 = Convert.ToInt32(subnet1[i]);
+                        int octet1 = Convert.ToInt32(address1[i]);
+                        int octet2 = Convert.ToInt32(address2[i]);
+                        int maskOctet = Convert.ToInt32(subnet1[i]);
 
-                        if ((int1 & int3) != (int2 & int3))
+                        if ((octet1 & maskOctet) != (octet2 & maskOctet))
                         {
                             match = false;
                             break;
