@@ -570,7 +570,7 @@ namespace Sv2Updater
             {
                 if (UnusedGarvevik2PasswordAvailable())
                 {
-                    State = AttemptAuthenticationWithUnuse7112Passwords();
+                    State = AttemptAuthenticationWithUnused7112Passwords();
                     if (State == ReturnState.Success)
                     {
                         authenticated = true;
@@ -802,7 +802,7 @@ namespace Sv2Updater
             return contains;
         }
 
-        internal ReturnState AttemptAuthenticationWithUnuse7112Passwords()
+        internal ReturnState AttemptAuthenticationWithUnused7112Passwords()
         {
             ReturnState localState = ReturnState.Error;
 
