@@ -488,13 +488,13 @@ namespace Sv2Updater
                         }
                     }//end of Response
                 }
-                catch (Exception mine)
+                catch (Exception ex)
                 {
-                    if (mine.Message.Contains("(401)"))
+                    if (ex.Message.Contains("(401)"))
                     {
                         localState = ReturnState.BadPassword;
                     }
-                    else if (mine.Message.Contains("(502)"))
+                    else if (ex.Message.Contains("(502)"))
                     {
                         localState = ReturnState.BadGateway;
                     }
@@ -894,8 +894,8 @@ namespace Sv2Updater
                 string token = "";
                 if (IsDomain(userNamePassword.Name))
                 {
-                    string u = userNamePassword.Name.Split(new char[] { '@' })[0];
-                    token = this.GetToken(u, userNamePassword.Value);
+                    string login = userNamePassword.Name.Split(new char[] { '@' })[0];
+                    token = this.GetToken(login, userNamePassword.Value);
                     authenticatedToken = token;
                 }
                 if(WebUpdaterClient.GetDeviceInfo(Address, ":8443/api/v1/system/user", userNamePassword.Name, userNamePassword.Value, IsDomain(userNamePassword.Name), token, "8443").Count > 0)
@@ -909,13 +909,13 @@ namespace Sv2Updater
                     localState = ReturnState.BadPassword;
                 }
             }
-            catch (Exception mine)
+            catch (Exception ex)
             {
-                if (mine.Message.Contains("(401)"))
+                if (ex.Message.Contains("(401)"))
                 {
                     localState = ReturnState.BadPassword;
                 }
-                else if (mine.Message.Contains("(502)"))
+                else if (ex.Message.Contains("(502)"))
                 {
                     localState = ReturnState.BadGateway;
                 }
