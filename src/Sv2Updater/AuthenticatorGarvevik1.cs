@@ -291,12 +291,12 @@ namespace Sv2Updater
 
     private bool UnusedGarvevik1PasswordAvailable()
     {
-      bool b = false;
+      bool available = false;
 
       try
       {
         passwordListLockerGarvevik1.EnterReadLock();
-        b = ((PasswordList.Where(p => (p.Name == UserNameGarvevik1))).Count() > usedGarvevik1PasswordCount);
+        available = ((PasswordList.Where(p => (p.Name == UserNameGarvevik1))).Count() > usedGarvevik1PasswordCount);
       }
       catch (Exception)
       {
@@ -306,7 +306,7 @@ namespace Sv2Updater
         passwordListLockerGarvevik1.ExitReadLock();
       }
 
-      return b;
+      return available;
     }
 
     private ReturnState CheckPasswordGarvevik1(string password)
