@@ -831,7 +831,7 @@ namespace Sv2Updater
         {
             // Nodes without a MenuType tag, such as the Configuration root, map to 0, which is
             // Network.
-            MenuType menuType = (MenuType)(e.Node.Tag is MenuType ? (MenuType)e.Node.Tag : 0);
+            MenuType menuType = e.Node.Tag is MenuType ? (MenuType)e.Node.Tag : 0;
             OpenMenu(menuType);
         }
 

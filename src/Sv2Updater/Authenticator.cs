@@ -102,7 +102,7 @@ namespace Sv2Updater
         {
             authenticateForm.labelUserName.Enabled = enable;
             authenticateForm.textBoxUserName.Enabled = enable;
-            authenticateForm.ActiveControl = enable ? (Control)authenticateForm.textBoxUserName : authenticateForm.textBoxPassword;
+            authenticateForm.ActiveControl = enable ? authenticateForm.textBoxUserName : authenticateForm.textBoxPassword;
         }
 
         /// <summary>

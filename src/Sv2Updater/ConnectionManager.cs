@@ -404,7 +404,7 @@ namespace Sv2Updater
             {
                 try
                 {
-                    HttpWebRequest request = (HttpWebRequest)WebRequest.CreateHttp(url);
+                    HttpWebRequest request = WebRequest.CreateHttp(url);
                     request.Proxy = null;
                     request.Accept = "application/json";
                     request.ContentType = "application/json";
