@@ -53,8 +53,6 @@ namespace Sv2Updater
         /// <param name="deviceProgressIndicatorControl">The progress indicator object<see cref="DeviceProgressIndicatorControl"/>.</param>
         public FormAdvanced(ResourceManager resourcesManager, string initialAddress, DeviceProgressIndicatorControl deviceProgressIndicatorControl, bool allowTalmevelOpt)
         {
-            bool bResult = true;
-
             resources = resourcesManager;
             initialIpAddress = initialAddress;
             InitializeComponent();
@@ -301,7 +299,7 @@ namespace Sv2Updater
             {
                 // The non-short-circuit & runs every fetch, so each tab gets filled even after an
                 // earlier call fails. Any failure removes all of these tabs.
-                if (bResult & GetDeviceStatus() & GetDeviceInfo() & GetOutputsInfo() & GetSessionsAndUpdateForm() & GetInputs() & GetStreamProxy())
+                if (GetDeviceStatus() & GetDeviceInfo() & GetOutputsInfo() & GetSessionsAndUpdateForm() & GetInputs() & GetStreamProxy())
                 {
                     // Polling only starts when the user switches tabs. The initial timer is never
                     // started.
