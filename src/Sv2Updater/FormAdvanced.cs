@@ -53,8 +53,6 @@ namespace Sv2Updater
         /// <param name="deviceProgressIndicatorControl">The progress indicator object<see cref="DeviceProgressIndicatorControl"/>.</param>
         public FormAdvanced(ResourceManager resourcesManager, string initialAddress, DeviceProgressIndicatorControl deviceProgressIndicatorControl, bool allowTalmevelOpt)
         {
-            bool bResult = true;
-
             resources = resourcesManager;
             initialIpAddress = initialAddress;
             InitializeComponent();
@@ -301,7 +299,7 @@ namespace Sv2Updater
             {
                 // The non-short-circuit & runs every fetch, so each tab gets filled even after an
                 // earlier call fails. Any failure removes all of these tabs.
-                if (bResult & GetDeviceStatus() & GetDeviceInfo() & GetOutputsInfo() & GetSessionsAndUpdateForm() & GetInputs() & GetStreamProxy())
+                if (GetDeviceStatus() & GetDeviceInfo() & GetOutputsInfo() & GetSessionsAndUpdateForm() & GetInputs() & GetStreamProxy())
                 {
                     // Polling only starts when the user switches tabs. The initial timer is never
                     // started.
@@ -458,11 +456,11 @@ namespace Sv2Updater
 
                     for (int i = 0; i < 4; i++)
                     {
-                        int int1 = Convert.ToInt32(address1[i]);
-                        int int2 = Convert.ToInt32(address2[i]);
-                        int int3 = Convert.ToInt32(subnet1[i]);
+                        int octet1 = Convert.ToInt32(address1[i]);
+                        int octet2 = Convert.ToInt32(address2[i]);
+                        int maskOctet = Convert.ToInt32(subnet1[i]);
 
-                        if ((int1 & int3) != (int2 & int3))
+                        if ((octet1 & maskOctet) != (octet2 & maskOctet))
                         {
                             match = false;
                             break;
@@ -512,11 +510,11 @@ namespace Sv2Updater
 
                     for (int i = 0; i < 4; i++)
                     {
-                        int int1 = Convert.ToInt32(address1[i]);
-                        int int2 = Convert.ToInt32(address2[i]);
-                        int int3 = Convert.ToInt32(subnet1[i]);
+                        int octet1 = Convert.ToInt32(address1[i]);
+                        int octet2 = Convert.ToInt32(address2[i]);
+                        int maskOctet = Convert.ToInt32(subnet1[i]);
 
-                        if ((int1 & int3) != (int2 & int3))
+                        if ((octet1 & maskOctet) != (octet2 & maskOctet))
                         {
                             match = false;
                             break;
