@@ -236,12 +236,12 @@ namespace Sv2Updater
                 // Wait completely for the reboot to happen
                 int tryReboot = 225;
                 // This polls until the device reports that it booted from the package's device
-                // path with "p3" appended. There are 225 tries, each sleeping MinimumTextWidth
+                // path with "p3" appended. There are 225 tries, each sleeping 200
                 // milliseconds. Because tryReboot reaches 0 only on the last failed try, tryReboot
                 // == 0 below means the wait timed out.
                 while (networkDevice.Authenticator.UpdaterClient.GetBootPath() != fileContents.DevicePath + "p3")
                 {
-                    Thread.Sleep(MinimumTextWidth);
+                    Thread.Sleep(200);
                     tryReboot--;
                     if (tryReboot == 0)
                     {
@@ -273,7 +273,7 @@ namespace Sv2Updater
                     tryReboot = 225;
                     while (networkDevice.Authenticator.UpdaterClient.GetBootPath() != fileContents.DevicePath + "p3")
                     {
-                        Thread.Sleep(MinimumTextWidth);
+                        Thread.Sleep(200);
                         tryReboot--;
                         if (tryReboot == 0)
                         {
@@ -912,12 +912,12 @@ namespace Sv2Updater
         }
 
         /// <summary>
-        /// Runs off the UI thread after a delay of MinimumTextWidth milliseconds. Dialogs and
+        /// Runs off the UI thread after a delay of 200 milliseconds. Dialogs and
         /// control changes must therefore be marshalled through Invoke.
         /// </summary>
         private void FinishLoadingUI()
         {
-            Thread.Sleep(MinimumTextWidth);
+            Thread.Sleep(200);
 
             bool requireEula = false;
             foreach (MatroxSv2FirmwareComponents.UpdatePackageContents updateContent in fileContentsList)
