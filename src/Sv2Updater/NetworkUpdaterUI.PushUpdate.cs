@@ -303,8 +303,8 @@ namespace Sv2Updater
             {
                 TimeSpan ts = DateTime.Now - time;
                 // This value holds elapsed seconds, matching the %seconds% placeholder.
-                int minutes = (int)ts.TotalSeconds;
-                ProgressReport(5, control.Identifier + ColonSpace + MatroxCommon.GetResourceString("FileTransferCompleteSeconds").Replace("%seconds%", minutes.ToString()));
+                int seconds = (int)ts.TotalSeconds;
+                ProgressReport(5, control.Identifier + ColonSpace + MatroxCommon.GetResourceString("FileTransferCompleteSeconds").Replace("%seconds%", seconds.ToString()));
                 int flags = (int)updateParameters;
 
                 // We make sure that we didn't reset configuration on devices the user doesn't want to brand.
@@ -493,8 +493,8 @@ namespace Sv2Updater
                         }
 
                         ts = DateTime.Now - time;
-                        minutes = (int)ts.TotalSeconds;
-                        ProgressReport(100, control.Identifier + ColonSpace + MatroxCommon.GetResourceString("UpdateCompleteTime").Replace("%seconds%", minutes.ToString()));
+                        seconds = (int)ts.TotalSeconds;
+                        ProgressReport(100, control.Identifier + ColonSpace + MatroxCommon.GetResourceString("UpdateCompleteTime").Replace("%seconds%", seconds.ToString()));
 
                         processed = true;
                     }
