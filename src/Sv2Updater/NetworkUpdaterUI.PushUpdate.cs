@@ -115,13 +115,13 @@ namespace Sv2Updater
 
             DateTime time = DateTime.Now;
 
-            bool addressCopied = false;
+            bool filesCopied = false;
             if (success)
             {
                 int progress = 4;
                 string protocolMessage = device.UseHttps ? " (HTTP)" : " (FTP)";
   
-                addressCopied = true;
+                filesCopied = true;
 
                 bool retry = false;
                 bool finished = false;
@@ -163,7 +163,7 @@ namespace Sv2Updater
                                 if (copyFile)
                                 {
                                     ProgressReport(-1, control.Identifier + ColonSpace + MatroxCommon.GetResourceString("FileNotFound").Replace("%name%", source));
-                                    addressCopied = false;
+                                    filesCopied = false;
                                     break;
                                 }
                             }
@@ -216,7 +216,7 @@ namespace Sv2Updater
                                     {
                                         if (device.UseHttps)
                                         {
-                                            addressCopied = false;
+                                            filesCopied = false;
                                         }
                                         else
                                         {
@@ -279,7 +279,7 @@ namespace Sv2Updater
                                 if (!fileCopySuccess)
                                 {
                                     ProgressReport(-1, control.Identifier + ColonSpace + MatroxCommon.GetResourceString("FileCopyFailed").Replace("%name%", source) + protocolMessage);
-                                    addressCopied = false;
+                                    filesCopied = false;
                                     break;
                                 }                                
                             }
@@ -287,7 +287,7 @@ namespace Sv2Updater
 
                         // The file loop stops as soon as a restart is requested or a file failed.
                         // When a file failed, finished stays true, so the while loop ends as well.
-                        if (! (finished & addressCopied))
+                        if (! (finished & filesCopied))
                         {
                             break;
                         }
@@ -299,7 +299,7 @@ namespace Sv2Updater
                 ProgressReport(-1, control.Identifier + ColonSpace + MatroxCommon.GetResourceString("FtpConnectionError"));
             }
 
-            if (addressCopied)
+            if (filesCopied)
             {
                 TimeSpan ts = DateTime.Now - time;
                 // This value holds elapsed seconds, matching the %seconds% placeholder.
