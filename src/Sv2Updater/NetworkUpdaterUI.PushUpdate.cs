@@ -311,8 +311,8 @@ namespace Sv2Updater
                 if (Matrox.MatroxSv2Firmware.Rebrand && !control.Device.Branded && CheckBoxResetConfiguration.Checked)
                 {
                     // When branding is pending for an unbranded device and reset configuration is
-                    // checked, the flag bit with value 16 is cleared before the update starts.
-                    flags &= ~16;
+                    // checked, the ResetConfigurationSettings flag is cleared before the update starts.
+                    flags &= ~(int)UpdateParameters.ResetConfigurationSettings;
                 }
 
                 if (!control.Device.Authenticator.UpdaterClient.StartUpdate(flags))
