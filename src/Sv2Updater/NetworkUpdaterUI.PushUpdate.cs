@@ -570,10 +570,10 @@ namespace Sv2Updater
                                         {
                                             if (MatroxSv2FirmwareComponents.ComponentVersionMatch(component, nvp.Value)) //If we are ready to attempt unlocking
                                             {
-                                                // A zero result from Lock, compared as int, is what
-                                                // clears the list. After a zero result, the lock is
+                                                // A Success result from Lock is what clears the
+                                                // list. After a Success result, the lock is
                                                 // released right away.
-                                                if ((int)control.Device.Authenticator.UpdaterClient.Lock() == 0) // no need to update for the primary.
+                                                if (control.Device.Authenticator.UpdaterClient.Lock() == WebUpdaterClient.Status.Success) // no need to update for the primary.
                                                 {
                                                     control.Device.Authenticator.UpdaterClient.Unlock();
                                                     fileContents.FirmwareComponentList.Clear();
