@@ -255,7 +255,7 @@ namespace Sv2Updater
             deviceProgressIndicatorControlListLocker.EnterUpgradeableReadLock();
             foreach (DeviceProgressIndicatorControl control in this.deviceProgressIndicatorControlList)
             {
-                if (control.Identifier == identifier || control.Device.Equals((MatroxSv2Device)device))
+                if (control.Identifier == identifier || control.Device.Equals(device))
                 {
                     returnValue = false;
                     break;
