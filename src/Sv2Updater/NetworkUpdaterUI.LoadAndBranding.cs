@@ -855,7 +855,7 @@ namespace Sv2Updater
 
                 // The update panel loses about 1/1.45 of its height, roughly 69%. The panels below
                 // it are shifted down by the same amount.
-                int toSubstract = (int)((float)panelUpdate.Height / 1.45);
+                int toSubstract = (int)(panelUpdate.Height / 1.45);
                 pictureStep3.Visible = false;
                 panelUpdate.Height -= toSubstract;
                 panelUpdate.Top += toSubstract;
