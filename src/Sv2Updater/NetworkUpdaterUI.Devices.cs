@@ -481,8 +481,7 @@ namespace Sv2Updater
 										{
 											if (!(networkDevice is MatroxGarvevikLegacyDevice))
 											{
-												string friendlyName = WebUpdaterClient.GetFriendlyName(device.Address, productInformation.ProductIdentifier);
-												device.Name = friendlyName;
+												device.Name = WebUpdaterClient.GetFriendlyName(device.Address, productInformation.ProductIdentifier);
 											}
 
 											/* Pass the different informaiton back to our progress tracker for the tracking and addition of a new device */

@@ -345,8 +345,7 @@ namespace Sv2Updater
                     {
                         foreach (string item in requiredFilesListTemp)
                         {
-                            long size = control.Device.Authenticator.UpdaterClient.GetFileSize(item);
-                            copiedSize += size;
+                            copiedSize += control.Device.Authenticator.UpdaterClient.GetFileSize(item);
                         }
                     }
                     else

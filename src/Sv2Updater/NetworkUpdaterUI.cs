@@ -547,8 +547,7 @@ namespace Sv2Updater
         {
             if (!control.Font.Equals(fontFamily))
             {
-                var newFont = new Font(fontFamily, control.Font.Size, control.Font.Style, control.Font.Unit, control.Font.GdiCharSet);
-                control.Font = newFont;
+                control.Font = new Font(fontFamily, control.Font.Size, control.Font.Style, control.Font.Unit, control.Font.GdiCharSet);
             }
         }
 

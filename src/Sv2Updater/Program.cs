@@ -19,13 +19,9 @@ namespace Sv2Updater
 			{
 				// Registered before anything else so every later JsonConvert call uses ISO date
 				// and time-span formats; set as a factory, so each call gets fresh settings.
-				JsonConvert.DefaultSettings = () =>
+				JsonConvert.DefaultSettings = () => new JsonSerializerSettings
 				{
-					var settings = new JsonSerializerSettings
-					{
-						Converters = new List<JsonConverter> { new IsoDateTimeConverter(), new IsoTimeSpanJsonConverter() }
-					};
-					return settings;
+					Converters = new List<JsonConverter> { new IsoDateTimeConverter(), new IsoTimeSpanJsonConverter() }
 				};
 
 				Matrox.MatroxCommon.FixCurrentDirectory();

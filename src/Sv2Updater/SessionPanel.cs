@@ -167,8 +167,7 @@ namespace Sv2Updater
             // For example, 1048576 is shown as "1048576  bytes", with two spaces.
             SessionSize = sessionData.TotalSize.ToString() + "  bytes";
             UnsuccessfullUploads = sessionData.NbOfUnsuccessfulUploads;
-            string uploadingText = sessionData.IsBeingUploaded ? yes : no;
-            SessionUploading = uploadingText;
+            SessionUploading = sessionData.IsBeingUploaded ? yes : no;
             IsBeingUploaded = sessionData.IsBeingUploaded;
 
             // Only names containing ".mp4" anywhere are listed, and case counts: "a.mp4.part" is
