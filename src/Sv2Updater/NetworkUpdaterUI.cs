@@ -373,20 +373,20 @@ namespace Sv2Updater
         /// </summary>
         public void StartUpnpDetection(bool wait = false)
         {
-            bool displayMessage = false;
+            bool startDetection = false;
 
             if (Matrox.MatroxSv2Firmware.Rebrand)
             {
-                displayMessage = 
+                startDetection = 
                     MessageBox.Show(Matrox.MatroxCommon.GetResourceString("WarningBrandingUpnp"),
                         string.Empty, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == DialogResult.OK;
             }
             else
             {
-                displayMessage = true;
+                startDetection = true;
             }
 
-            if (displayMessage)
+            if (startDetection)
             {
 
 
