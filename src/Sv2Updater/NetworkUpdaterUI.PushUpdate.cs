@@ -115,13 +115,13 @@ namespace Sv2Updater
 
             DateTime time = DateTime.Now;
 
-            bool addressCopied = false;
+            bool filesCopied = false;
             if (success)
             {
                 int progress = 4;
                 string protocolMessage = device.UseHttps ? " (HTTP)" : " (FTP)";
   
-                addressCopied = true;
+                filesCopied = true;
 
                 bool retry = false;
                 bool finished = false;
@@ -163,7 +163,7 @@ namespace Sv2Updater
                                 if (copyFile)
                                 {
                                     ProgressReport(-1, control.Identifier + ColonSpace + MatroxCommon.GetResourceString("FileNotFound").Replace("%name%", source));
-                                    addressCopied = false;
+                                    filesCopied = false;
                                     break;
                                 }
                             }
@@ -216,7 +216,7 @@ namespace Sv2Updater
                                     {
                                         if (device.UseHttps)
                                         {
-                                            addressCopied = false;
+                                            filesCopied = false;
                                         }
                                         else
                                         {
@@ -279,7 +279,7 @@ namespace Sv2Updater
                                 if (!fileCopySuccess)
                                 {
                                     ProgressReport(-1, control.Identifier + ColonSpace + MatroxCommon.GetResourceString("FileCopyFailed").Replace("%name%", source) + protocolMessage);
-                                    addressCopied = false;
+                                    filesCopied = false;
                                     break;
                                 }                                
                             }
@@ -287,7 +287,7 @@ namespace Sv2Updater
 
                         // The file loop stops as soon as a restart is requested or a file failed.
                         // When a file failed, finished stays true, so the while loop ends as well.
-                        if (! (finished & addressCopied))
+                        if (! (finished & filesCopied))
                         {
                             break;
                         }
@@ -299,20 +299,20 @@ namespace Sv2Updater
                 ProgressReport(-1, control.Identifier + ColonSpace + MatroxCommon.GetResourceString("FtpConnectionError"));
             }
 
-            if (addressCopied)
+            if (filesCopied)
             {
                 TimeSpan ts = DateTime.Now - time;
                 // This value holds elapsed seconds, matching the %seconds% placeholder.
-                int minutes = (int)ts.TotalSeconds;
-                ProgressReport(5, control.Identifier + ColonSpace + MatroxCommon.GetResourceString("FileTransferCompleteSeconds").Replace("%seconds%", minutes.ToString()));
+                int seconds = (int)ts.TotalSeconds;
+                ProgressReport(5, control.Identifier + ColonSpace + MatroxCommon.GetResourceString("FileTransferCompleteSeconds").Replace("%seconds%", seconds.ToString()));
                 int flags = (int)updateParameters;
 
                 // We make sure that we didn't reset configuration on devices the user doesn't want to brand.
                 if (Matrox.MatroxSv2Firmware.Rebrand && !control.Device.Branded && CheckBoxResetConfiguration.Checked)
                 {
                     // When branding is pending for an unbranded device and reset configuration is
-                    // checked, the flag bit with value 16 is cleared before the update starts.
-                    flags &= ~16;
+                    // checked, the ResetConfigurationSettings flag is cleared before the update starts.
+                    flags &= ~(int)UpdateParameters.ResetConfigurationSettings;
                 }
 
                 if (!control.Device.Authenticator.UpdaterClient.StartUpdate(flags))
@@ -345,8 +345,7 @@ namespace Sv2Updater
                     {
                         foreach (string item in requiredFilesListTemp)
                         {
-                            long size = control.Device.Authenticator.UpdaterClient.GetFileSize(item);
-                            copiedSize += size;
+                            copiedSize += control.Device.Authenticator.UpdaterClient.GetFileSize(item);
                         }
                     }
                     else
@@ -493,8 +492,8 @@ namespace Sv2Updater
                         }
 
                         ts = DateTime.Now - time;
-                        minutes = (int)ts.TotalSeconds;
-                        ProgressReport(100, control.Identifier + ColonSpace + MatroxCommon.GetResourceString("UpdateCompleteTime").Replace("%seconds%", minutes.ToString()));
+                        seconds = (int)ts.TotalSeconds;
+                        ProgressReport(100, control.Identifier + ColonSpace + MatroxCommon.GetResourceString("UpdateCompleteTime").Replace("%seconds%", seconds.ToString()));
 
                         processed = true;
                     }
@@ -570,10 +569,10 @@ namespace Sv2Updater
                                         {
                                             if (MatroxSv2FirmwareComponents.ComponentVersionMatch(component, nvp.Value)) //If we are ready to attempt unlocking
                                             {
-                                                // A zero result from Lock, compared as int, is what
-                                                // clears the list. After a zero result, the lock is
+                                                // A Success result from Lock is what clears the
+                                                // list. After a Success result, the lock is
                                                 // released right away.
-                                                if ((int)control.Device.Authenticator.UpdaterClient.Lock() == 0) // no need to update for the primary.
+                                                if (control.Device.Authenticator.UpdaterClient.Lock() == WebUpdaterClient.Status.Success) // no need to update for the primary.
                                                 {
                                                     control.Device.Authenticator.UpdaterClient.Unlock();
                                                     fileContents.FirmwareComponentList.Clear();
